@@ -1,0 +1,11 @@
+namespace Prinozo.Integration.Printer
+{
+    /// <summary>
+    /// Selects command dialect at initialization; Epson is the default.
+    /// </summary>
+    public enum PrinterType
+    {
+        Epson,
+        EpsonClone
+    }
+}
