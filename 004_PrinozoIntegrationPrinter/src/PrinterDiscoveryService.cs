@@ -1,27 +1,6 @@
 namespace Prinozo.Integration.Printer
 {
     /// <summary>
-    /// Printer capabilities information
-    /// </summary>
-    public class PrinterCapabilities
-    {
-        public string PrinterModel { get; set; } = string.Empty;
-        public string Manufacturer { get; set; } = string.Empty;
-        public bool SupportsCashDrawer { get; set; }
-        public bool SupportsBarcodes { get; set; }
-        public bool SupportsQRCodes { get; set; }
-        public bool SupportsCutting { get; set; }
-        public bool SupportsGraphics { get; set; }
-        public List<string> SupportedCharacterSets { get; set; } = new();
-        /// <summary>
-        /// 48 columns is the default here; the thermal-name path in
-        /// ExtractCapabilitiesFromProperties sets 42 instead.
-        /// </summary>
-        public int MaxPrintWidth { get; set; } = 48; // Default for 80mm thermal printer
-        public Dictionary<string, object> Properties { get; set; } = new();
-    }
-
-    /// <summary>
     /// Printer discovery service implementation
     /// </summary>
     public class PrinterDiscoveryService : IPrinterDiscoveryService

@@ -6,6 +6,8 @@ namespace Prinozo.Integration.Printer
     public enum PrinterType
     {
         Epson,
-        EpsonClone
+        EpsonClone,
+        Star,
+        Other
     }
 }
