@@ -1,0 +1,17 @@
+using System.Globalization;
+
+namespace Prinozo.POS.Salon.Converters;
+
+/// <summary>True when the value is not null.</summary>
+public class IsNotNullConverter : IValueConverter
+{
+    public object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
+    {
+        return value != null;
+    }
+
+    public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)
+    {
+        throw new NotSupportedException();
+    }
+}
