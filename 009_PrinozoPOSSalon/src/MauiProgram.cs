@@ -5,6 +5,9 @@ namespace Prinozo.POS.Salon;
 
 public static class MauiProgram
 {
+    /// <summary>The backend the app talks to unless Preferences["ApiBaseUrl"] says otherwise.</summary>
+    public const string DefaultApiBaseUrl = "http://127.0.0.1:5080/";
+
     public static MauiApp CreateMauiApp()
     {
         var builder = MauiApp.CreateBuilder();

@@ -15,5 +15,8 @@ namespace Prinozo.POS.Salon.Models
         public DateTime? LastVisitDate { get; set; }
         public int DaysSinceLastVisit { get; set; }
         public decimal LifetimeValue { get; set; }
+        public string ChurnRisk { get; set; } = string.Empty;
+        public string Reasoning { get; set; } = string.Empty;
+        public List<string> RetentionActions { get; set; } = new();
     }
 }

@@ -2,7 +2,6 @@ using System.Text.Json;
 using Prinozo.DataModels.Dto;
 using Prinozo.POS.Salon.Models;
 using Prinozo.POS.Salon.Services;
-using Prinozo.Mobile.Shared.Aggregate.SaleOrderAgg;
 using Microsoft.Extensions.Logging;
 
 
@@ -348,7 +347,7 @@ public class AISalesAnalyticsService
             .Select(c => new ChurnRiskCustomer
             {
                 CustomerName = c.CustomerName,
-                LastVisit = c.LastVisit,
+                LastVisitDate = c.LastVisit,
                 DaysSinceLastVisit = (DateTime.Now - c.LastVisit).Days,
                 LifetimeValue = c.TotalSpend,
                 ChurnRisk = DetermineChurnRisk(c.LastVisit, c.TotalSpend),

@@ -86,7 +86,7 @@ public class ApiDeepSeekService : IDeepSeekService
             if (response.IsSuccessStatusCode)
             {
                 var result = JsonConvert.DeserializeObject<ApiResponse<T>>(content);
-                return result?.Data;
+                return result == null ? default : result.Data;
             }
             else
             {

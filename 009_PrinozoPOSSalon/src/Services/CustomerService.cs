@@ -75,7 +75,7 @@ public class CustomerService : ICustomerService
     /// <param name="phone">Customer phone number</param>
     /// <param name="date">Date to check</param>
     /// <returns>Appointment details if found</returns>
-    public async Task<(bool exists, List<AppointmentDto> appointments)> CheckAppointmentByPhoneAndDateAsync(string phone, DateTime date)
+    public async Task<(bool hasAppointment, List<AppointmentDto> appointments)> CheckAppointmentByPhoneAndDateAsync(string phone, DateTime date)
     {
         try
         {

@@ -29,8 +29,8 @@ public interface ICustomerService
     /// Melakukan check-in pelanggan tanpa nomor telepon
     /// </summary>
     /// <param name="signInDto">Object CustomerSignInDto berisi data check-in pelanggan</param>
-    /// <returns>Tuple berisi status keberhasilan, data check-in, dan status keterlambatan</returns>
-    Task<(bool success, CustomerSignInDto signInData, bool isLate)> SignInCustomerAsync(CustomerSignInDto signInDto);
+    /// <returns>Tuple berisi status keberhasilan, data check-in, dan apakah ada appointment</returns>
+    Task<(bool success, CustomerSignInDto signInData, bool hasAppointment)> SignInCustomerAsync(CustomerSignInDto signInDto);
 
     /// <summary>
     /// Mengambil daftar check-in pelanggan berdasarkan tanggal

@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Views;
-using Prinozo.POS.Salon.Services.Interfaces;
 
 namespace Prinozo.POS.Salon.Services
 {

@@ -10,6 +10,7 @@ using iTextSharp.text.pdf;
 using Prinozo.POS.Salon.Models;
 using Font = iTextSharp.text.Font;
 using BaseColor = iTextSharp.text.BaseColor;
+using Element = iTextSharp.text.Element;
 
 namespace Prinozo.POS.Salon.Services
 {
@@ -104,8 +105,8 @@ namespace Prinozo.POS.Salon.Services
                 // Title
                 var titleFont = FontFactory.GetFont("Helvetica-Bold", 18, new BaseColor(0, 0, 255));
                 var headerFont = FontFactory.GetFont("Helvetica-Bold", 14, new BaseColor(0, 0, 255));
-                var normalFont = FontFactory.GetFont("Helvetica", 10, BaseColor.BLACK);
-                var boldFont = FontFactory.GetFont("Helvetica-Bold", 10, BaseColor.BLACK);
+                var normalFont = FontFactory.GetFont("Helvetica", 10, BaseColor.Black);
+                var boldFont = FontFactory.GetFont("Helvetica-Bold", 10, BaseColor.Black);
 
                 var title = new Paragraph("AI Analytics Dashboard Report", titleFont);
                 title.Alignment = Element.ALIGN_CENTER;
@@ -209,8 +210,8 @@ namespace Prinozo.POS.Salon.Services
                 // Title
                 var titleFont = FontFactory.GetFont("Helvetica-Bold", 18, new BaseColor(0, 0, 255));
                 var headerFont = FontFactory.GetFont("Helvetica-Bold", 14, new BaseColor(0, 0, 255));
-                var normalFont = FontFactory.GetFont("Helvetica", 10, BaseColor.BLACK);
-                var boldFont = FontFactory.GetFont("Helvetica-Bold", 10, BaseColor.BLACK);
+                var normalFont = FontFactory.GetFont("Helvetica", 10, BaseColor.Black);
+                var boldFont = FontFactory.GetFont("Helvetica-Bold", 10, BaseColor.Black);
 
                 var title = new Paragraph("Sales Analytics Report", titleFont);
                 title.Alignment = Element.ALIGN_CENTER;
@@ -402,6 +403,10 @@ namespace Prinozo.POS.Salon.Services
         /// </summary>
         private string GetAndroidDownloadsPath()
         {
+#if !ANDROID
+            // Off Android the app's data folder stands in for Downloads.
+            return FileSystem.Current.AppDataDirectory;
+#else
             try
             {
                 // Try to get the public Downloads directory
@@ -430,6 +435,7 @@ namespace Prinozo.POS.Salon.Services
                 var context = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity ?? Android.App.Application.Context;
                 return context.FilesDir.AbsolutePath;
             }
+#endif
         }
     }
 }

@@ -46,6 +46,16 @@ namespace Prinozo.POS.Salon.ViewModels
             }
         }
 
+        // Set once when the message is created; the support chat view model fills these.
+        public bool IsFromUser { get; set; }
+        public ChatMessageType MessageType { get; set; }
+        public string Language { get; set; } = "en";
+        public float ConfidenceScore { get; set; }
+        public string Category { get; set; }
+        public bool RequiresEscalation { get; set; }
+        public string RelatedArticleId { get; set; }
+        public List<Prinozo.POS.Salon.Models.TrainingStep> WorkflowSteps { get; set; }
+
         public event PropertyChangedEventHandler? PropertyChanged;
 
         private void OnPropertyChanged(string propertyName)

@@ -1,0 +1,6 @@
+namespace Prinozo.DataModels.Dto;
+
+public class AddOnGroupDto
+{
+
+}

@@ -1,0 +1,9 @@
+namespace Prinozo.DataModels.Dto;
+
+public class SaleAmountDailyDto
+{
+    public DateTime Date { get; set; }
+    public decimal GrandTotal { get; set; }
+    public int OrderCount { get; set; }
+    // NESTED - `SaleAmountDailyDto.Date` → Month, Year
+}

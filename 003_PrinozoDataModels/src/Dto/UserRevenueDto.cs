@@ -1,0 +1,7 @@
+namespace Prinozo.DataModels.Dto;
+
+public class UserRevenueDto
+{
+    public double CommissionRate { get; set; }
+    public string UserName { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Prinozo.POS.Salon.Models;
+
+/// <summary>A marketing campaign as the salon API sends it (SalonApiService passes it through whole).</summary>
+public class MarketingCampaignViewModel
+{
+}

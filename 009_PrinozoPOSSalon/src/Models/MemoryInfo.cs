@@ -1,0 +1,6 @@
+namespace Prinozo.POS.Salon.Services;
+
+public class MemoryInfo
+{
+
+}

@@ -1,0 +1,15 @@
+namespace Prinozo.POS.Salon.Models;
+
+public class MonthlyOrderCache
+{
+    public DateTime CachedAt { get; set; }
+    public string? CacheVersion { get; set; }
+    public bool IsComplete { get; set; }
+    public int Month { get; set; }
+    public string MonthKey { get; set; }
+    public List<SaleOrderDto> Orders { get; set; }
+    public int Year { get; set; }
+    // NESTED - `MonthlyOrderCache.Orders` → Any, Count, Where
+    // NESTED - `MonthlyOrderCache.Orders[each]` → Time
+    // NESTED - `MonthlyOrderCache.Orders[each].Time` → Date
+}

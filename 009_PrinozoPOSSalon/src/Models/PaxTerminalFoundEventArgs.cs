@@ -1,0 +1,9 @@
+namespace Prinozo.POS.Salon.Models;
+
+public class PaxTerminalFoundEventArgs : EventArgs
+{
+    public TaskCompletionSource<(bool, bool)> ResponseTask { get; set; }
+    public DiscoveredPaxTerminal Terminal { get; set; }
+    // NESTED - `PaxTerminalFoundEventArgs.ResponseTask` → SetResult
+    // NESTED - `PaxTerminalFoundEventArgs.Terminal` → IpAddress, SerialNumber
+}

@@ -1,0 +1,9 @@
+namespace Prinozo.POS.Salon.Models;
+
+public class PrinterFoundEventArgs : EventArgs
+{
+    public DiscoveredPrinter Printer { get; set; }
+    public TaskCompletionSource<(bool, bool)> ResponseTask { get; set; }
+    // NESTED - `PrinterFoundEventArgs.Printer` → IpAddress
+    // NESTED - `PrinterFoundEventArgs.ResponseTask` → SetResult
+}

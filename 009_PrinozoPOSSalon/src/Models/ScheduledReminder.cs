@@ -1,0 +1,13 @@
+namespace Prinozo.POS.Salon.Models;
+
+public class ScheduledReminder
+{
+    public AppointmentDto Appointment { get; set; }
+    public string Id { get; set; }
+    public bool IsSent { get; set; }
+    public DateTime ReminderTime { get; set; }
+    public DateTime SentAt { get; set; }
+    // NESTED - `ScheduledReminder.Appointment` → CustomerName, CustomerPhone, Id, StartTime, Status
+    // NESTED - `ScheduledReminder.Appointment.StartTime` → Value
+    // NESTED - `ScheduledReminder.ReminderTime` → ToString
+}

@@ -1,0 +1,6 @@
+namespace Prinozo.POS.Salon.Models;
+
+public class TimeSlotItem
+{
+
+}
