@@ -96,7 +96,7 @@ namespace Prinozo.Integration.Printer
         public static readonly String reverseModeOn = Encoding.UTF8.GetString(new byte[] { 29, 66, 1 }, 0, 3);
         public static readonly String reverseModeOff = Encoding.UTF8.GetString(new byte[] { 29, 66, 0 }, 0, 3);
         public static readonly String lineFeed = Encoding.UTF8.GetString(new byte[] { 10 }, 0, 1);
-        public static readonly string tearOff = $"{Encoding.UTF8.GetString(new byte[] { 27, 74, 175 }, 0, 3)}";
+        public static readonly string tearOff = $"{Encoding.Latin1.GetString(new byte[] { 27, 74, 175 }, 0, 3)}";
         /// <summary>
         /// This resets the printer before the cut, so any size, alignment or font mode set earlier
         /// is cleared.
@@ -152,7 +152,7 @@ namespace Prinozo.Integration.Printer
             // Unlike GetBarCode128BString, no "{B" prefix is added, so the length counts only
             // codeData.
             byte barlen = (byte)codeData.ToCharArray().Length;
-            string barlength = Encoding.UTF8.GetString(new byte[] { barlen }, 0, 1);
+            string barlength = Encoding.Latin1.GetString(new byte[] { barlen }, 0, 1);
 
             string finalBarCode = header + heightcommand + widthcommand + HRICommand + barlength + codeData;
             return finalBarCode;
@@ -185,7 +185,7 @@ namespace Prinozo.Integration.Printer
             int contentlength = headcontent.Length + 3;
             byte len_low = (byte)(contentlength % 256);
             byte len_high = (byte)(contentlength / 256);
-            string mystring1 = Encoding.UTF8.GetString(new byte[] { 29, 40, 107, len_low, len_high, 49, 80, 48 }, 0, 8);
+            string mystring1 = Encoding.Latin1.GetString(new byte[] { 29, 40, 107, len_low, len_high, 49, 80, 48 }, 0, 8);
             string mystring3 = Encoding.UTF8.GetString(new byte[] { 29, 40, 107, 3, 0, 49, 69, 48 }, 0, 8);
             // The last byte is the QR module size in dots, so raising it prints a larger code.
             string mystring4 = Encoding.UTF8.GetString(new byte[] { 29, 40, 107, 3, 0, 49, 67, 5 }, 0, 8);
@@ -198,11 +198,11 @@ namespace Prinozo.Integration.Printer
         {
             // This is a fixed 16-byte graphics header. Its size and dimension fields are constants
             // and do not change with imagebytes.Length.
-            byte[] header = Encoding.UTF8.GetBytes(new char[] { (char)29, (char)40, (char)76, (char)139, (char)007, (char)048, (char)067, (char)048, (char)71, (char)049, (char)001, (char)128, (char)000, (char)120, (char)000, (char)049 });
+            byte[] header = Encoding.Latin1.GetBytes(new char[] { (char)29, (char)40, (char)76, (char)139, (char)007, (char)048, (char)067, (char)048, (char)71, (char)049, (char)001, (char)128, (char)000, (char)120, (char)000, (char)049 });
             byte[] finalbytes = new byte[header.Length + imagebytes.Length + 1];
             header.CopyTo(finalbytes, 0);
             imagebytes.CopyTo(finalbytes, header.Length);
-            return Encoding.UTF8.GetString(finalbytes, 0, finalbytes.Length);
+            return Encoding.Latin1.GetString(finalbytes, 0, finalbytes.Length);
         }
         
         /// <summary>
@@ -254,7 +254,7 @@ namespace Prinozo.Integration.Printer
             byte nL = (byte)(dots % 256);
             byte nH = (byte)(dots / 256);
             byte[] command = new byte[] { 0x1B, 0x5C, nL, nH };
-            return Encoding.UTF8.GetString(command, 0, 4);
+            return Encoding.Latin1.GetString(command, 0, 4);
         }
 
         /// <summary>
@@ -271,7 +271,7 @@ namespace Prinozo.Integration.Printer
             byte nL = (byte)(dots % 256);
             byte nH = (byte)(dots / 256);
             byte[] command = new byte[] { 0x1B, 0x24, nL, nH };
-            return Encoding.UTF8.GetString(command, 0, 4);
+            return Encoding.Latin1.GetString(command, 0, 4);
         }
 
 

@@ -222,7 +222,7 @@ namespace Prinozo.Integration.Printer
             int successCount = 0;
             var stream = await connection.GetStreamAsync();
             // leaveOpen keeps the connection's stream usable after the writer is disposed.
-            var writer = new StreamWriter(stream, Encoding.UTF8, -1, leaveOpen: true);
+            var writer = new StreamWriter(stream, Encoding.Latin1, -1, leaveOpen: true);
 
             try
             {
@@ -329,7 +329,7 @@ namespace Prinozo.Integration.Printer
             }
 
             var stream = await connection.GetStreamAsync();
-            var writer = new StreamWriter(stream, Encoding.UTF8, -1, leaveOpen: true);
+            var writer = new StreamWriter(stream, Encoding.Latin1, -1, leaveOpen: true);
 
             try
             {

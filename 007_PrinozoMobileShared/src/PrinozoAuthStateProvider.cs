@@ -30,16 +30,14 @@ public class PrinozoAuthStateProvider : AuthenticationStateProvider
         AuthenticationState state = new AuthenticationState(new ClaimsPrincipal(identity));
         try
         {
-            // Uses the keys "accessToken"/"refreshToken", not the underscore keys AuthService
-            // writes.
-            string? accessToken = await SecureStorage.Default.GetAsync("accessToken");
+            string? accessToken = await SecureStorage.Default.GetAsync("access_token");
             // Undoes JSON escaping of '+' and '/' and strips quotes, for tokens saved as
             // serialized JSON strings.
             accessToken = accessToken?.Replace("\\u002B", "+").Replace("\\u002b", "+")
                 .Replace("\\u002F", "/").Replace("\\u002f", "/")
                 .Replace("\"", "");
             
-            string? refreshToken = await SecureStorage.Default.GetAsync("refreshToken");
+            string? refreshToken = await SecureStorage.Default.GetAsync("refresh_token");
             refreshToken = refreshToken?.Replace("\\u002B", "+").Replace("\\u002b", "+")
                 .Replace("\\u002F", "/").Replace("\\u002f", "/")
                 .Replace("\"", "");
@@ -84,8 +82,8 @@ public class PrinozoAuthStateProvider : AuthenticationStateProvider
             if (response.IsSuccessStatusCode)
             {
                 var result = await response.Content.ReadFromJsonAsync<TokenModel>();
-                await SecureStorage.Default.SetAsync("accessToken", result.AccessToken);
-                await SecureStorage.Default.SetAsync("refreshToken", result.RefreshToken);
+                await SecureStorage.Default.SetAsync("access_token", result.AccessToken);
+                await SecureStorage.Default.SetAsync("refresh_token", result.RefreshToken);
                 var updatedIdentity = new ClaimsIdentity(ParseClaimsFromJwt(result.AccessToken), "jwt");
                 var user = new ClaimsPrincipal(updatedIdentity);
                 return new AuthenticationState(user);

@@ -16,9 +16,8 @@ namespace Prinozo.Integration.Valor.Services
         {
             ValorResponse response = new ValorResponse();
 
-            // A null CASHBACK_AMOUNT also differs from "0", so this switches to mode 2 unless
-            // cashback is exactly "0".
-            if (req.CASHBACK_AMOUNT != "0")
+            // Mode 2 only when the sale carries a cashback amount.
+            if (req.CASHBACK_AMOUNT != null && req.CASHBACK_AMOUNT != "0")
             {
                 req.TRAN_MODE = "2";
             }
