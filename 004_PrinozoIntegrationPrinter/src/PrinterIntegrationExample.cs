@@ -11,9 +11,16 @@ namespace Prinozo.Integration.Printer
         private readonly IPrintService _printService;
         private readonly IPrinterDiscoveryService _discoveryService;
         private readonly IPrinterConfigurationService _configService;
+        private readonly string _printerAddress;
+        private readonly int _printerPort;
 
-        public PrinterIntegrationExample()
+        /// <summary>
+        /// The network printer's address and port are settings, passed in by the program that runs the examples.
+        /// </summary>
+        public PrinterIntegrationExample(string printerAddress, int printerPort = 9100)
         {
+            _printerAddress = printerAddress;
+            _printerPort = printerPort;
             // PrintService is built with a null argument; every example shares this one instance.
             _printService = new PrintService(null);
             _discoveryService = new PrinterDiscoveryService();
@@ -68,9 +75,8 @@ namespace Prinozo.Integration.Printer
             
             try
             {
-                // Targets a fixed private-network address and raw port 9100 with a 5000 timeout;
-                // failure is only logged.
-                var result = await _printService.PrintAsync(printData, "192.168.1.100", 9100, 5000);
+                // Targets the configured address and raw port with a 5000 timeout; failure is only logged.
+                var result = await _printService.PrintAsync(printData, _printerAddress, _printerPort, 5000);
                 Console.WriteLine($"Printed {result} lines successfully");
             }
             catch (Exception ex)
@@ -93,8 +99,8 @@ namespace Prinozo.Integration.Printer
             var connectionConfig = new PrinterConnectionConfig
             {
                 ConnectionType = ConnectionType.Network,
-                DeviceIdentifier = "192.168.1.100",
-                Port = 9100
+                DeviceIdentifier = _printerAddress,
+                Port = _printerPort
             };
             
             var printData = new PrintData();
@@ -199,8 +205,11 @@ namespace Prinozo.Integration.Printer
         {
             Console.WriteLine("Managing printer configurations...");
             
-            // 1. Discover available printers
-            var availablePrinters = await _discoveryService.DiscoverAllPrintersAsync();
+            // 1. Discover available printers; network discovery finds none, so the configured network printer comes first
+            var availablePrinters = (await _discoveryService.DiscoverAllPrintersAsync()).Prepend(new PrinterConnectionConfig
+            {
+                ConnectionType = ConnectionType.Network, DeviceIdentifier = _printerAddress, Port = _printerPort
+            });
             
             // 2. Save discovered printers as configurations
             foreach (var printer in availablePrinters.Take(3)) // Just save first 3 for demo
@@ -320,6 +329,7 @@ namespace Prinozo.Integration.Printer
             printData.lines.Add(new PrintLine { text = "https://example.com/order/12345", type = "qr", align = "center" }); // QR Code
             printData.lines.Add(PrintLine.CarriageReturn());
             printData.lines.Add(new PrintLine { text = "Thank you for your order!", align = "center", size = "medium" });
+            printData.lines.Add(new PrintLine { text = "data:image/png;base64,iVBORw0KGgoAAAANSUhEUgAAABAAAAAQCAAAAAA6mKC9AAAADUlEQVR42mNgGAXIAAABEAABf80DtQAAAABJRU5ErkJggg==", type = "image", align = "center" }); // Image
             
             try
             {

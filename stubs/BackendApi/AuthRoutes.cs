@@ -22,7 +22,7 @@ public static class AuthRoutes
         {
             var user = FindUser(store, (string?)body["username"]);
             if (user == null || (string?)user["password"] != (string?)body["password"])
-                return Results.Json(new { Message = "Invalid username or password" }, statusCode: 401);
+                return Results.Json(new { Message = "The username or password is incorrect" }, statusCode: 401);
             return Results.Ok(Tokens((string)user["username"]!, minutes));
         });
 
