@@ -22,7 +22,7 @@ public static class AuthRoutes
         {
             var user = FindUser(store, (string?)body["username"]);
             if (user == null || (string?)user["password"] != (string?)body["password"])
-                return Results.Json(new { Message = "The username or password is incorrect" }, statusCode: 401);
+                return Results.Json(new JsonObject { ["Message"] = "The username or password is incorrect" }, statusCode: 401);
             return Results.Ok(Tokens((string)user["username"]!, minutes));
         });
 
@@ -30,7 +30,7 @@ public static class AuthRoutes
         {
             var refresh = Validate((string?)body["refreshToken"]);
             if (refresh?.FindFirst("token_use")?.Value != "refresh" || FindUser(store, refresh.FindFirst("sub")!.Value) == null)
-                return Results.Json(new { Message = "Invalid refresh token" }, statusCode: 401);
+                return Results.Json(new JsonObject { ["Message"] = "Invalid refresh token" }, statusCode: 401);
             return Results.Ok(Tokens(refresh.FindFirst("sub")!.Value, minutes));
         });
 
