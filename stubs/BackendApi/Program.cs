@@ -17,6 +17,8 @@ app.Use((context, next) =>
     return next(context);
 });
 
+app.MapCheckInRoutes();
+
 app.Run();
 
 public partial class Program;
