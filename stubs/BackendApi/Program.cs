@@ -16,6 +16,7 @@ app.Use((context, next) =>
         context.Request.Path = "/" + string.Join('/', segments.Skip(1));
     return next(context);
 });
+app.UseRouting(); // after the prefix is stripped, so routes match the stripped path
 
 app.MapCheckInRoutes();
 

@@ -1,0 +1,66 @@
+// Stand-ins for the platform's Essentials (Preferences, SecureStorage, FileSystem), kept in memory
+// and a temporary folder, and do-nothing handlers for the window and pages (there is no native view).
+using Microsoft.Maui.Controls.Internals;
+using Microsoft.Maui.Handlers;
+using Microsoft.Maui.Storage;
+
+namespace MauiHost;
+
+public class MemoryPreferences : IPreferences
+{
+    private readonly Dictionary<string, object?> _values = new();
+
+    private static string Key(string key, string? sharedName) => $"{sharedName}/{key}";
+
+    public bool ContainsKey(string key, string? sharedName = null) => _values.ContainsKey(Key(key, sharedName));
+    public void Remove(string key, string? sharedName = null) => _values.Remove(Key(key, sharedName));
+    public void Clear(string? sharedName = null) => _values.Clear();
+    public void Set<T>(string key, T value, string? sharedName = null) => _values[Key(key, sharedName)] = value;
+
+    public T Get<T>(string key, T defaultValue, string? sharedName = null) =>
+        _values.TryGetValue(Key(key, sharedName), out var value) && value != null
+            ? value is T typed ? typed : (T)Convert.ChangeType(value, typeof(T))
+            : defaultValue;
+}
+
+public class MemorySecureStorage : ISecureStorage
+{
+    private readonly Dictionary<string, string> _values = new();
+
+    public Task<string?> GetAsync(string key) => Task.FromResult(_values.TryGetValue(key, out var v) ? v : null);
+    public Task SetAsync(string key, string value) { _values[key] = value; return Task.CompletedTask; }
+    public bool Remove(string key) => _values.Remove(key);
+    public void RemoveAll() => _values.Clear();
+}
+
+public class TempFileSystem : IFileSystem
+{
+    private static readonly string Root = Directory.CreateTempSubdirectory("maui-host-").FullName;
+
+    public string CacheDirectory { get; } = Directory.CreateDirectory(Path.Combine(Root, "cache")).FullName;
+    public string AppDataDirectory { get; } = Directory.CreateDirectory(Path.Combine(Root, "data")).FullName;
+    public Task<Stream> OpenAppPackageFileAsync(string filename) => Task.FromResult<Stream>(File.OpenRead(Path.Combine(AppContext.BaseDirectory, filename)));
+    public Task<bool> AppPackageFileExistsAsync(string filename) => Task.FromResult(File.Exists(Path.Combine(AppContext.BaseDirectory, filename)));
+}
+
+/// <summary>Named font sizes (Device.GetNamedSize) as the platforms' usual points.</summary>
+public class FontSizes : IFontNamedSizeService
+{
+    public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+    {
+        NamedSize.Micro => 10, NamedSize.Small => 12, NamedSize.Medium => 16, NamedSize.Large => 20,
+        NamedSize.Title => 24, NamedSize.Subtitle => 18, NamedSize.Header => 14, NamedSize.Caption => 12, _ => 14
+    };
+}
+
+public class HostWindowHandler : WindowHandler
+{
+    protected override object CreatePlatformElement() => new();
+}
+
+public class HostViewHandler : ViewHandler<IView, object>
+{
+    public HostViewHandler() : base(ViewMapper) { }
+
+    protected override object CreatePlatformView() => new();
+}

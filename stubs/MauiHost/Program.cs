@@ -1,0 +1,42 @@
+// Stand-in for the MAUI platform host of the apps: starts the app named on the command line through
+// its own MauiProgram.CreateMauiApp and acts as the screen on standard input and output.
+// Start: dotnet run --project stubs/MauiHost -- checkin [Preference=value ...]
+// Lines: tap TEXT | type PLACEHOLDER = TEXT | check N | pick [LIST] ITEM | go ROUTE | back | show | wait SECONDS
+using MauiHost;
+
+Func<Action<IServiceCollection>, MauiApp>? createApp = args.FirstOrDefault() switch
+{
+    "checkin" => Prinozo.POS.CheckIn.MauiProgram.CreateMauiApp,
+    _ => null
+};
+if (createApp == null)
+{
+    Console.Error.WriteLine("usage: MauiHost checkin [Preference=value ...]");
+    return 2;
+}
+
+var screen = new Screen();
+foreach (var setting in args.Skip(1).Select(a => a.Split('=', 2)).Where(a => a.Length == 2))
+    screen.Preferences.Set(setting[0], setting[1]);
+screen.Start(createApp);
+
+var lines = new System.Collections.Concurrent.BlockingCollection<string>();
+new Thread(() => { while (Console.ReadLine() is { } line) lines.Add(line); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+
+var shown = screen.Render();
+Console.Write(shown);
+while (true)
+{
+    string? line = null;
+    while (!lines.IsCompleted && !lines.TryTake(out line, 50)) screen.Loop.RunUntilQuiet(TimeSpan.FromMilliseconds(10));
+    if (line == null) break;
+    Console.WriteLine($"> {line}");
+    if (line.StartsWith("wait ", StringComparison.OrdinalIgnoreCase))
+        screen.Loop.RunFor(TimeSpan.FromSeconds(double.Parse(line[5..])));
+    else if (screen.Do(line) is { } message)
+        Console.WriteLine($"! {message}");
+    foreach (var error in screen.Errors) Console.WriteLine($"! {error}");
+    screen.Errors.Clear();
+    Console.Write(shown = screen.Render());
+}
+return 0;
