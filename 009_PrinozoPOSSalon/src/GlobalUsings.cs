@@ -5,3 +5,4 @@ global using CommunityToolkit.Mvvm.Input;
 global using Prinozo.DataModels.Dto;
 global using Prinozo.POS.Salon.Models;
 global using Prinozo.POS.Salon.Services;
+global using CommunityToolkit.Maui.Views;

@@ -1,4 +1,10 @@
+using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Logging;
+using IPrintService = Prinozo.Integration.Printer.IPrintService;
+using PrintService = Prinozo.Integration.Printer.PrintService;
+using Prinozo.Mobile.Shared;
+using Prinozo.POS.Salon.Pages;
+using Prinozo.POS.Salon.Popups;
 using Prinozo.POS.Salon.ViewModels;
 
 namespace Prinozo.POS.Salon;
@@ -8,16 +14,84 @@ public static class MauiProgram
     /// <summary>The backend the app talks to unless Preferences["ApiBaseUrl"] says otherwise.</summary>
     public const string DefaultApiBaseUrl = "http://127.0.0.1:5080/";
 
-    public static MauiApp CreateMauiApp()
+    /// <summary>
+    /// Builds the app. A host may hand over its platform services (preferences, alerts...);
+    /// they are registered first, so the platform defaults below only fill what it left out.
+    /// </summary>
+    public static MauiApp CreateMauiApp(Action<IServiceCollection>? platformServices = null)
     {
         var builder = MauiApp.CreateBuilder();
         builder.UseMauiApp<App>();
+        platformServices?.Invoke(builder.Services);
+
+        builder.Services.TryAddSingleton<IPreferences>(_ => Preferences.Default);
+        builder.Services.TryAddSingleton<ISecureStorage>(_ => SecureStorage.Default);
+        builder.Services.AddHttpClient(SharedConstants.HttpClientName, (sp, client) =>
+            client.BaseAddress = new Uri(sp.GetRequiredService<IPreferences>().Get("ApiBaseUrl", DefaultApiBaseUrl)));
+        builder.Services.TryAddSingleton(sp => sp.GetRequiredService<IHttpClientFactory>().CreateClient(SharedConstants.HttpClientName));
+        builder.Services.AddMemoryCache();
 
         builder.Services.AddSingleton<App>();
         builder.Services.AddSingleton<AppShell>();
         builder.Services.AddSingleton<ShellViewModel>();
-        builder.Services.AddSingleton<IExceptionHandlingService, ExceptionHandlingService>();
 
-        return builder.Build();
+        // Shared sign-in (007) and printing (004)
+        builder.Services.AddSingleton<IAuthService, AuthService>();
+        builder.Services.AddSingleton<ITokenService, TokenService>();
+        builder.Services.AddSingleton<IPrintService, PrintService>();
+
+        // Services
+        builder.Services.AddSingleton<IExceptionHandlingService, ExceptionHandlingService>();
+        builder.Services.AddSingleton<IDialogService, DialogService>();
+        builder.Services.AddSingleton<INavigationService, NavigationService>();
+        builder.Services.AddSingleton<ICacheService, CacheService>();
+        builder.Services.AddSingleton<ITimeService, TimeService>();
+        builder.Services.AddSingleton<ITimeZoneService, TimeZoneService>();
+        builder.Services.AddSingleton<ISettingService, SettingService>();
+        builder.Services.AddSingleton<IMenuService, MenuService>();
+        builder.Services.AddSingleton<IOrderService, OrderService>();
+        builder.Services.AddSingleton<IUserService, UserService>();
+        builder.Services.AddSingleton<ICustomerService, CustomerService>();
+        builder.Services.AddSingleton<IAppointmentService, AppointmentService>();
+        builder.Services.AddSingleton<IDeepSeekService, ApiDeepSeekService>();
+        builder.Services.AddSingleton<IKnowledgeBaseService, KnowledgeBaseService>();
+        builder.Services.AddSingleton<IAISupportService, AISupportService>();
+        builder.Services.AddSingleton<AIOptimizationService>();
+        builder.Services.AddSingleton<AISalesAnalyticsService>();
+        builder.Services.AddSingleton<IMonthlyCacheService, MonthlyCacheService>();
+        builder.Services.AddSingleton<IPdfExportService, PdfExportService>();
+        builder.Services.AddSingleton<ISalonPrintService, SalonPrintService>();
+        builder.Services.AddSingleton<ISalonApiSettingsService, SalonApiSettingsService>();
+        builder.Services.AddSingleton<ISalonApiService, SalonApiService>();
+        builder.Services.AddSingleton<IMemoryMonitoringService, MemoryMonitoringService>();
+        builder.Services.AddSingleton<IPrinterDiscoveryService, PrinterDiscoveryService>();
+        builder.Services.AddSingleton<IPaxDiscoveryService, PaxDiscoveryService>();
+        builder.Services.AddSingleton<IGiftCardService, GiftCardService>();
+        builder.Services.AddSingleton<IPromoCodeService, PromoCodeService>();
+        builder.Services.AddSingleton<PaymentServiceFactory>();
+        builder.Services.AddSingleton<PaymentServiceInitializer>();
+
+        // View models
+        builder.Services.AddTransient<AIAppointmentOptimizationViewModel>();
+        builder.Services.AddTransient<AIAnalyticsDashboardViewModel>();
+        builder.Services.AddTransient<SupportChatViewModel>();
+        builder.Services.AddTransient<MemoryDiagnosticsViewModel>();
+        builder.Services.AddTransient<PrinterScanViewModel>();
+        builder.Services.AddTransient<PaxScanViewModel>();
+        builder.Services.AddTransient<PaymentViewModel>();
+        builder.Services.AddTransient<AppointmentViewModel>();
+        builder.Services.AddTransient<PromoCodePopupViewModel>();
+
+        // Pages and popups
+        builder.Services.AddTransient<AIAppointmentOptimizationPage>();
+        builder.Services.AddTransient<MemoryDiagnosticsPage>();
+        builder.Services.AddTransient<PrinterScanPage>();
+        builder.Services.AddTransient<PaxScanPage>();
+        builder.Services.AddTransient<PromoCodePopup>();
+        builder.Services.AddTransient<StandAlonePaymentPopup>();
+
+        var app = builder.Build();
+        ViewModelLocator.Services = app.Services;
+        return app;
     }
 }

@@ -1,17 +1,18 @@
 // Stand-in for the MAUI platform host of the apps: starts the app named on the command line through
 // its own MauiProgram.CreateMauiApp and acts as the screen on standard input and output.
-// Start: dotnet run --project stubs/MauiHost -- checkin [Preference=value ...]
+// Start: dotnet run --project stubs/MauiHost -- checkin|salon [Preference=value ...]
 // Lines: tap TEXT | type PLACEHOLDER = TEXT | check N | pick [LIST] ITEM | go ROUTE | back | show | wait SECONDS
 using MauiHost;
 
 Func<Action<IServiceCollection>, MauiApp>? createApp = args.FirstOrDefault() switch
 {
     "checkin" => Prinozo.POS.CheckIn.MauiProgram.CreateMauiApp,
+    "salon" => Prinozo.POS.Salon.MauiProgram.CreateMauiApp,
     _ => null
 };
 if (createApp == null)
 {
-    Console.Error.WriteLine("usage: MauiHost checkin [Preference=value ...]");
+    Console.Error.WriteLine("usage: MauiHost checkin|salon [Preference=value ...]");
     return 2;
 }
 

@@ -80,6 +80,8 @@ public class Screen
         get
         {
             var shell = Window.Page as Shell;
+            if (shell is { CurrentPage: null, CurrentItem.CurrentItem.CurrentItem: IShellContentController content })
+                content.GetOrCreateContent(); // a platform builds a section's page when it is shown
             var modal = (shell?.Navigation ?? Window.Navigation).ModalStack;
             var page = modal.Count > 0 ? modal[^1] : shell?.CurrentPage ?? Window.Page!;
             Attach(page);

@@ -63,9 +63,9 @@ public partial class PaxScanPage : ContentPage
             Setters =
             {
                 new Setter { Property = VisualElement.BackgroundColorProperty, Value = cardBackground },
-                new Setter { Property = Frame.CornerRadiusProperty, Value = 12f },
-                new Setter { Property = Frame.HasShadowProperty, Value = true },
-                new Setter { Property = Frame.PaddingProperty, Value = new Thickness(16) },
+                new Setter { Property = Microsoft.Maui.Controls.Frame.CornerRadiusProperty, Value = 12f },
+                new Setter { Property = Microsoft.Maui.Controls.Frame.HasShadowProperty, Value = true },
+                new Setter { Property = Microsoft.Maui.Controls.Frame.PaddingProperty, Value = new Thickness(16) },
                 new Setter { Property = View.MarginProperty, Value = new Thickness(16, 8) }
             }
         };
@@ -448,5 +448,22 @@ public partial class PaxScanPage : ContentPage
         rootGrid.Add(footerFrame, 0, 2);
 
         Content = rootGrid;
+    }
+
+    /// <summary>One found terminal: its address and serial number, and a button to use it.</summary>
+    private object CreateTerminalItemTemplate()
+    {
+        var address = new Label { FontSize = 16, FontAttributes = FontAttributes.Bold, TextColor = (Color)Resources["TextPrimary"] };
+        address.SetBinding(Label.TextProperty, "IpAddress");
+        var serial = new Label { FontSize = 13, TextColor = (Color)Resources["TextSecondary"] };
+        serial.SetBinding(Label.TextProperty, new Binding("SerialNumber", stringFormat: "S/N {0}"));
+        var useButton = new Button { Text = "Use", Style = (Style)Resources["PrimaryButtonStyle"], VerticalOptions = LayoutOptions.Center };
+        useButton.SetBinding(Button.CommandProperty, new Binding("SelectTerminalCommand", source: BindingContext));
+        useButton.SetBinding(Button.CommandParameterProperty, ".");
+
+        var grid = new Grid { ColumnDefinitions = { new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Auto) } };
+        grid.Add(new VerticalStackLayout { Children = { address, serial } }, 0, 0);
+        grid.Add(useButton, 1, 0);
+        return new Border { Style = null, Padding = 12, Margin = new Thickness(16, 4), BackgroundColor = (Color)Resources["CardBackground"], Content = grid };
     }
 }

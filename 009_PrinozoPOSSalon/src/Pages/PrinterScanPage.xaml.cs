@@ -1,4 +1,4 @@
-using Prinozo.POS.Salon.ViewModel;
+using Prinozo.POS.Salon.ViewModels;
 using System.Diagnostics;
 
 namespace Prinozo.POS.Salon.Pages;

@@ -71,6 +71,27 @@ public partial class PrinterScanViewModel : BaseDisposableViewModel
         _printerDiscoveryService.SubnetScanRequest += OnSubnetScanRequest;
     }
 
+    /// <summary>Builds the view model from the app's services (pages made without a container).</summary>
+    public PrinterScanViewModel()
+        : this(ViewModelLocator.Get<IPrinterDiscoveryService>(), ViewModelLocator.Get<IDialogService>(), ViewModelLocator.Get<ISettingService>())
+    {
+    }
+
+    /// <summary>Shows this device's IPv4 addresses, the networks a scan looks at.</summary>
+    [RelayCommand]
+    private void RefreshNetworkInfo()
+    {
+        var addresses = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()
+            .Where(n => n.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up)
+            .SelectMany(n => n.GetIPProperties().UnicastAddresses)
+            .Where(a => a.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+            .Select(a => a.Address.ToString());
+        NetworkInfo = $"This device: {string.Join(", ", addresses)}";
+    }
+
+    [RelayCommand]
+    private Task StopScanAsync() => CancelScanAsync();
+
     [RelayCommand]
     private async Task ScanAsync()
     {

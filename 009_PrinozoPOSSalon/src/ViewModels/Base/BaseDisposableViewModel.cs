@@ -6,13 +6,23 @@ namespace Prinozo.POS.Salon.ViewModels.Base;
 /// </summary>
 public abstract class BaseDisposableViewModel : ObservableObject, IDisposable
 {
+    private static int _activeCount;
     private bool _disposed;
+
+    protected BaseDisposableViewModel()
+    {
+        Interlocked.Increment(ref _activeCount);
+    }
+
+    /// <summary>View models created and not yet disposed (memory diagnostics).</summary>
+    public static int ActiveCount => _activeCount;
 
     public void Dispose()
     {
         if (_disposed)
             return;
         _disposed = true;
+        Interlocked.Decrement(ref _activeCount);
         OnDisposing();
         GC.SuppressFinalize(this);
     }
