@@ -1,0 +1,40 @@
+using MauiHost;
+using Xunit;
+
+namespace Salon.Tests;
+
+/// <summary>The salon starts through its own MauiProgram in the host stand-in and its pages open.</summary>
+public class StartTests
+{
+    private static Screen StartSalon()
+    {
+        var screen = new Screen();
+        screen.Start(Prinozo.POS.Salon.MauiProgram.CreateMauiApp);
+        return screen;
+    }
+
+    [Fact]
+    public void Starts_and_the_shell_lists_its_sections()
+    {
+        var screen = StartSalon();
+
+        var shell = Assert.IsType<Prinozo.POS.Salon.AppShell>(screen.Window.Page);
+        Assert.Equal(new[] { "Tools" }, shell.Items.Select(i => i.Title));
+        Assert.Empty(screen.Errors);
+    }
+
+    [Fact]
+    public void Every_routed_page_opens()
+    {
+        var screen = StartSalon();
+        var shell = (Shell)screen.Window.Page!;
+        var routes = shell.Items.SelectMany(i => i.Items).SelectMany(s => s.Items).Select(c => c.Route).ToList();
+
+        foreach (var route in routes)
+        {
+            Assert.Null(screen.Do($"go //{route}"));
+            Assert.Equal(route, screen.CurrentPage.GetType().Name);
+        }
+        Assert.Empty(screen.Errors);
+    }
+}
