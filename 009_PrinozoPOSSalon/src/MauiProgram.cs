@@ -80,11 +80,17 @@ public static class MauiProgram
         builder.Services.AddTransient<PaxScanViewModel>();
         builder.Services.AddTransient<PaymentViewModel>();
         builder.Services.AddTransient<AppointmentViewModel>();
+        builder.Services.AddTransient<CustomerReportViewModel>();
+        builder.Services.AddTransient<NonVisitCustomerReportViewModel>();
+        builder.Services.AddTransient<CrmCustomersViewModel>();
         builder.Services.AddTransient<PromoCodePopupViewModel>();
 
         // Pages and popups
         builder.Services.AddTransient<AIAppointmentOptimizationPage>();
         builder.Services.AddTransient<MemoryDiagnosticsPage>();
+        builder.Services.AddTransient<CustomerReportPage>();
+        builder.Services.AddTransient<NonVisitCustomerReportPage>();
+        builder.Services.AddTransient<CustomerListPage>();
         builder.Services.AddTransient<PrinterScanPage>();
         builder.Services.AddTransient<PaxScanPage>();
         builder.Services.AddTransient<PromoCodePopup>();

@@ -19,7 +19,7 @@ public class StartTests
         var screen = StartSalon();
 
         var shell = Assert.IsType<Prinozo.POS.Salon.AppShell>(screen.Window.Page);
-        Assert.Equal(new[] { "Tools" }, shell.Items.Select(i => i.Title));
+        Assert.Equal(new[] { "Customer reports", "Tools" }, shell.Items.Select(i => i.Title));
         Assert.Empty(screen.Errors);
     }
 

@@ -1,16 +1,10 @@
 using Microsoft.Extensions.DependencyInjection;
-using Prinozo.POS.Salon.Configurations;
-using Prinozo.POS.Salon.IServices;
-using Prinozo.POS.Salon.Repositories.Interfaces;
-using Prinozo.POS.Salon.Utilities;
 using Prinozo.POS.Salon.ViewModels;
 using Prinozo.DataModels.Dto;
 using Microsoft.Maui.Controls;
 using Prinozo.POS.Salon.Pages;
 using CommunityToolkit.Mvvm.DependencyInjection;
-using Prinozo.POS.Salon.Controls;
 using Microsoft.Maui.Layouts;
-using static Prinozo.POS.Salon.Utilities.BarcodeTypeChecker;
 using Prinozo.POS.Salon.Services;
 
 namespace Prinozo.POS.Salon.Pages;
@@ -24,5 +18,19 @@ public partial class CustomerListPage : ContentPage
     {
         // Builds the XAML layout; named elements exist only after this call.
         InitializeComponent();
+        BindingContext = ViewModelLocator.Get<CrmCustomersViewModel>();
+    }
+
+    protected override async void OnAppearing()
+    {
+        base.OnAppearing();
+        if (BindingContext is CrmCustomersViewModel viewModel && viewModel.Customers.Count == 0)
+            await viewModel.LoadAsync(1);
+    }
+
+    private void OnCustomerSelected(object sender, SelectedItemChangedEventArgs e)
+    {
+        if (e.SelectedItem != null && BindingContext is CrmCustomersViewModel viewModel)
+            viewModel.ForwardCommand.Execute(null);
     }
 }

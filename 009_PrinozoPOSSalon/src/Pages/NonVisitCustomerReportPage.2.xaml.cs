@@ -11,6 +11,8 @@ public partial class NonVisitCustomerReportPage : ContentPage
     private View BuildPagingBar()
     {
         var previousButton = new Button { Text = "Previous" };
+        previousButton.SetBinding(Button.CommandProperty,
+            static (NonVisitCustomerReportViewModel vm) => (System.Windows.Input.ICommand)vm.PreviousPageCommand);
         previousButton.SetBinding(IsEnabledProperty,
             static (NonVisitCustomerReportViewModel vm) => vm.HasPreviousPage);
 
@@ -20,7 +22,7 @@ public partial class NonVisitCustomerReportPage : ContentPage
 
         var nextButton = new Button { Text = "Next" };
         nextButton.SetBinding(Button.CommandProperty,
-            static (NonVisitCustomerReportViewModel vm) => vm.NextPageCommand);
+            static (NonVisitCustomerReportViewModel vm) => (System.Windows.Input.ICommand)vm.NextPageCommand);
         // Enabled state follows HasNextPage, so the button greys out on the last page.
         nextButton.SetBinding(IsEnabledProperty,
             static (NonVisitCustomerReportViewModel vm) => vm.HasNextPage);

@@ -113,7 +113,7 @@ public partial class NonVisitCustomerReportPage : ContentPage
         };
         rootGrid.Add(topSection, 0, 0);
         rootGrid.Add(customersView, 0, 1);
-        rootGrid.Add(new HorizontalStackLayout { Children = { previousPageButton } }, 0, 2);
+        rootGrid.Add(BuildPagingBar(), 0, 2);
 
         Content = rootGrid;
     }

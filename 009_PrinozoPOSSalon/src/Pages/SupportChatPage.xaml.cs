@@ -3,7 +3,6 @@ using Microsoft.Extensions.Logging;
 
 namespace Prinozo.POS.Salon.Pages;
 
-[XamlFilePath("Pages\\SupportChatPage.xaml")]
 public partial class SupportChatPage : ContentPage
 {
     private readonly SupportChatViewModel _viewModel;

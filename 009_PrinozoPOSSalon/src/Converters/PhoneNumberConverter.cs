@@ -1,0 +1,19 @@
+using System.Globalization;
+
+namespace Prinozo.POS.Salon.Converters;
+
+/// <summary>Shows a ten-digit phone number as (555) 123-4567; other numbers are left as they are.</summary>
+public class PhoneNumberConverter : IValueConverter
+{
+    public object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
+    {
+        var text = value?.ToString() ?? string.Empty;
+        var digits = new string(text.Where(char.IsDigit).ToArray());
+        return digits.Length == 10 ? $"({digits[..3]}) {digits[3..6]}-{digits[6..]}" : text;
+    }
+
+    public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)
+    {
+        return new string((value?.ToString() ?? string.Empty).Where(char.IsDigit).ToArray());
+    }
+}
