@@ -28,7 +28,7 @@ public static class MauiProgram
         builder.Services.TryAddSingleton<ISecureStorage>(_ => SecureStorage.Default);
         builder.Services.AddHttpClient(SharedConstants.HttpClientName, (sp, client) =>
             client.BaseAddress = new Uri(sp.GetRequiredService<IPreferences>().Get("ApiBaseUrl", DefaultApiBaseUrl)));
-        builder.Services.TryAddSingleton(sp => sp.GetRequiredService<IHttpClientFactory>().CreateClient(SharedConstants.HttpClientName));
+        builder.Services.AddSingleton(sp => sp.GetRequiredService<IHttpClientFactory>().CreateClient(SharedConstants.HttpClientName));
         builder.Services.AddMemoryCache();
 
         builder.Services.AddSingleton<App>();
@@ -83,6 +83,7 @@ public static class MauiProgram
         builder.Services.AddTransient<CustomerReportViewModel>();
         builder.Services.AddTransient<NonVisitCustomerReportViewModel>();
         builder.Services.AddTransient<CrmCustomersViewModel>();
+        builder.Services.AddTransient<SalesAnalyticsViewModel>();
         builder.Services.AddTransient<PromoCodePopupViewModel>();
 
         // Pages and popups
@@ -91,6 +92,7 @@ public static class MauiProgram
         builder.Services.AddTransient<CustomerReportPage>();
         builder.Services.AddTransient<NonVisitCustomerReportPage>();
         builder.Services.AddTransient<CustomerListPage>();
+        builder.Services.AddTransient<SalesAnalyticsPage>();
         builder.Services.AddTransient<PrinterScanPage>();
         builder.Services.AddTransient<PaxScanPage>();
         builder.Services.AddTransient<PromoCodePopup>();

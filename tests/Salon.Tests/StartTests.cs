@@ -9,6 +9,7 @@ public class StartTests
     private static Screen StartSalon()
     {
         var screen = new Screen();
+        screen.Preferences.Set("ApiBaseUrl", "http://127.0.0.1:9/"); // no backend: pages open without data
         screen.Start(Prinozo.POS.Salon.MauiProgram.CreateMauiApp);
         return screen;
     }
@@ -19,7 +20,7 @@ public class StartTests
         var screen = StartSalon();
 
         var shell = Assert.IsType<Prinozo.POS.Salon.AppShell>(screen.Window.Page);
-        Assert.Equal(new[] { "Customer reports", "Tools" }, shell.Items.Select(i => i.Title));
+        Assert.Equal(new[] { "Operation reports", "Customer reports", "Tools" }, shell.Items.Select(i => i.Title));
         Assert.Empty(screen.Errors);
     }
 
