@@ -93,6 +93,7 @@ public static class MauiProgram
         builder.Services.AddTransient<NonVisitCustomerReportPage>();
         builder.Services.AddTransient<CustomerListPage>();
         builder.Services.AddTransient<SalesAnalyticsPage>();
+        builder.Services.AddTransient<AppointmentPage>();
         builder.Services.AddTransient<PrinterScanPage>();
         builder.Services.AddTransient<PaxScanPage>();
         builder.Services.AddTransient<PromoCodePopup>();

@@ -1,5 +1,4 @@
-using Prinozo.POS.Salon.Handlers;
-using Prinozo.POS.Salon.Methods;
+using Prinozo.POS.Salon.ViewModels;
 
 namespace Prinozo.POS.Salon.Pages;
 
@@ -11,5 +10,13 @@ public partial class AppointmentPage : ContentPage
     public AppointmentPage()
     {
         InitializeComponent();
+        BindingContext = ViewModelLocator.Get<AppointmentViewModel>();
+    }
+
+    protected override async void OnAppearing()
+    {
+        base.OnAppearing();
+        if (BindingContext is AppointmentViewModel viewModel && viewModel.Appointments.Count == 0)
+            await viewModel.LoadAsync();
     }
 }
