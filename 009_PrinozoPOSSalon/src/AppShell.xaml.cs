@@ -1,3 +1,4 @@
+using Prinozo.POS.Salon.Pages;
 using Prinozo.POS.Salon.ViewModels;
 
 namespace Prinozo.POS.Salon;
@@ -8,5 +9,8 @@ public partial class AppShell : Shell
     {
         InitializeComponent();
         BindingContext = viewModel;
+
+        // Pages pushed by route (the AI support chat names "appointment-wizard").
+        Routing.RegisterRoute("appointment-wizard", typeof(AppointmentWizardContainerPage));
     }
 }

@@ -64,6 +64,7 @@ public static class MauiProgram
         builder.Services.AddSingleton<ISalonApiSettingsService, SalonApiSettingsService>();
         builder.Services.AddSingleton<ISalonApiService, SalonApiService>();
         builder.Services.AddSingleton<IMemoryMonitoringService, MemoryMonitoringService>();
+        builder.Services.AddSingleton<ITimeSlotService, TimeSlotService>();
         builder.Services.AddSingleton<IPrinterDiscoveryService, PrinterDiscoveryService>();
         builder.Services.AddSingleton<IPaxDiscoveryService, PaxDiscoveryService>();
         builder.Services.AddSingleton<IGiftCardService, GiftCardService>();
@@ -84,6 +85,7 @@ public static class MauiProgram
         builder.Services.AddTransient<NonVisitCustomerReportViewModel>();
         builder.Services.AddTransient<CrmCustomersViewModel>();
         builder.Services.AddTransient<SalesAnalyticsViewModel>();
+        builder.Services.AddTransient<AppointmentWizardContainerViewModel>();
         builder.Services.AddTransient<PromoCodePopupViewModel>();
 
         // Pages and popups
@@ -94,6 +96,7 @@ public static class MauiProgram
         builder.Services.AddTransient<CustomerListPage>();
         builder.Services.AddTransient<SalesAnalyticsPage>();
         builder.Services.AddTransient<AppointmentPage>();
+        builder.Services.AddTransient<AppointmentWizardContainerPage>();
         builder.Services.AddTransient<PrinterScanPage>();
         builder.Services.AddTransient<PaxScanPage>();
         builder.Services.AddTransient<PromoCodePopup>();

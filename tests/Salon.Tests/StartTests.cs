@@ -36,6 +36,8 @@ public class StartTests
             Assert.Null(screen.Do($"go //{route}"));
             Assert.Equal(route, screen.CurrentPage.GetType().Name);
         }
+        Assert.Null(screen.Do("go appointment-wizard"));
+        Assert.IsType<Prinozo.POS.Salon.Pages.AppointmentWizardContainerPage>(screen.CurrentPage);
         Assert.Empty(screen.Errors);
     }
 }
