@@ -86,6 +86,7 @@ public static class MauiProgram
         builder.Services.AddTransient<CrmCustomersViewModel>();
         builder.Services.AddTransient<SalesAnalyticsViewModel>();
         builder.Services.AddTransient<AppointmentWizardContainerViewModel>();
+        builder.Services.AddTransient<OrderViewModel>();
         builder.Services.AddTransient<PromoCodePopupViewModel>();
 
         // Pages and popups
@@ -97,6 +98,7 @@ public static class MauiProgram
         builder.Services.AddTransient<SalesAnalyticsPage>();
         builder.Services.AddTransient<AppointmentPage>();
         builder.Services.AddTransient<AppointmentWizardContainerPage>();
+        builder.Services.AddTransient<OrderPage>();
         builder.Services.AddTransient<PrinterScanPage>();
         builder.Services.AddTransient<PaxScanPage>();
         builder.Services.AddTransient<PromoCodePopup>();

@@ -20,7 +20,7 @@ public class StartTests
         var screen = StartSalon();
 
         var shell = Assert.IsType<Prinozo.POS.Salon.AppShell>(screen.Window.Page);
-        Assert.Equal(new[] { "Customers", "Operation reports", "Customer reports", "Tools" }, shell.Items.OfType<FlyoutItem>().Select(i => i.Title));
+        Assert.Equal(new[] { "Sales", "Customers", "Operation reports", "Customer reports", "Tools" }, shell.Items.OfType<FlyoutItem>().Select(i => i.Title));
         Assert.Empty(screen.Errors);
     }
 

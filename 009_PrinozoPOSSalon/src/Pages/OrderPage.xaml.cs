@@ -8,6 +8,7 @@ namespace Prinozo.POS.Salon.Pages
         public OrderPage(OrderViewModel viewModel)
         {
             InitializeComponent();
+            OrderItemsView.ItemTemplate = new DataTemplate(new OrderItemTemplate().LoadDataTemplate);
             _viewModel = viewModel;
             BindingContext = _viewModel;
 
