@@ -12,5 +12,6 @@ public partial class AppShell : Shell
 
         // Pages pushed by route (the AI support chat names "appointment-wizard").
         Routing.RegisterRoute("appointment-wizard", typeof(AppointmentWizardContainerPage));
+        Routing.RegisterRoute(nameof(AIAnalyticsDashboardPage), typeof(AIAnalyticsDashboardPage));
     }
 }

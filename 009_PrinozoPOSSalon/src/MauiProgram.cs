@@ -99,6 +99,7 @@ public static class MauiProgram
         builder.Services.AddTransient<AppointmentPage>();
         builder.Services.AddTransient<AppointmentWizardContainerPage>();
         builder.Services.AddTransient<OrderPage>();
+        builder.Services.AddTransient<AIAnalyticsDashboardPage>();
         builder.Services.AddTransient<PrinterScanPage>();
         builder.Services.AddTransient<PaxScanPage>();
         builder.Services.AddTransient<PromoCodePopup>();

@@ -38,6 +38,8 @@ public class StartTests
         }
         Assert.Null(screen.Do("go appointment-wizard"));
         Assert.IsType<Prinozo.POS.Salon.Pages.AppointmentWizardContainerPage>(screen.CurrentPage);
+        Assert.Null(screen.Do("go AIAnalyticsDashboardPage"));
+        Assert.IsType<Prinozo.POS.Salon.Pages.AIAnalyticsDashboardPage>(screen.CurrentPage);
         Assert.Empty(screen.Errors);
     }
 }

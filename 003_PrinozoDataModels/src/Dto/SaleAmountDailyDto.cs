@@ -5,5 +5,4 @@ public class SaleAmountDailyDto
     public DateTime Date { get; set; }
     public decimal GrandTotal { get; set; }
     public int OrderCount { get; set; }
-    // NESTED - `SaleAmountDailyDto.Date` → Month, Year
 }

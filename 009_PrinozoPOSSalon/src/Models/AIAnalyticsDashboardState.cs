@@ -7,7 +7,4 @@ public class AIAnalyticsDashboardState
     public DateTime LastRefresh { get; set; }
     public DashboardMetrics Metrics { get; set; }
     public List<AIRecommendation> Recommendations { get; set; }
-    // NESTED - `AIAnalyticsDashboardState.Insights` → Any, Take
-    // NESTED - `AIAnalyticsDashboardState.Metrics` → AIInsightCount, CustomerRetentionRate, GrowthRate, NewCustomers, RegularCustomers, TotalRevenue, VIPCustomers
-    // NESTED - `AIAnalyticsDashboardState.Recommendations` → Any, Take
 }

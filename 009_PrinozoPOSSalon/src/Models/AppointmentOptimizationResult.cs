@@ -9,6 +9,4 @@ public class AppointmentOptimizationResult
     public List<TimeSlotAnalysis> OptimalTimeSlots { get; set; }
     public string OptimizationSuggestions { get; set; }
     public List<StaffRecommendation> StaffRecommendations { get; set; }
-    // NESTED - `AppointmentOptimizationResult.OptimalTimeSlots` → Where
-    // NESTED - `AppointmentOptimizationResult.OptimalTimeSlots[each]` → HasConflicts
 }

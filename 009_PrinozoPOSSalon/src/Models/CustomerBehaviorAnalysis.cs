@@ -9,9 +9,4 @@ public class CustomerBehaviorAnalysis
     public CustomerRetentionMetrics RetentionMetrics { get; set; }
     public string RetentionStrategies { get; set; }
     public List<SeasonalPattern> SeasonalPatterns { get; set; }
-    // NESTED - `CustomerBehaviorAnalysis.ChurnRiskCustomers` → Count
-    // NESTED - `CustomerBehaviorAnalysis.CustomerSegments` → Select
-    // NESTED - `CustomerBehaviorAnalysis.CustomerSegments[each]` → CustomerCount, SegmentName
-    // NESTED - `CustomerBehaviorAnalysis.RepeatBookingServices` → Take
-    // NESTED - `CustomerBehaviorAnalysis.RetentionMetrics` → CustomerLifetimeValue, RetentionRate
 }

@@ -21,6 +21,4 @@ public class CustomerPreferences
     public bool WantsQuickService { get; set; }
     public bool WantsSkincare { get; set; }
     public bool WantsTreatment { get; set; }
-    // NESTED - `CustomerPreferences.RequestedStartTime` → Value
-    // NESTED - `CustomerPreferences.RequestedStartTime.Value` → Add
 }

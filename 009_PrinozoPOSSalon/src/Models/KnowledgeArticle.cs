@@ -10,6 +10,4 @@ public class KnowledgeArticle
     public string Summary { get; set; }
     public List<string> Tags { get; set; }
     public string Title { get; set; }
-    // NESTED - `KnowledgeArticle.Tags` → Count, Intersect
-    // NESTED - `KnowledgeArticle.Title` → ToLower
 }

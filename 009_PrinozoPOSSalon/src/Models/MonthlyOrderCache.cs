@@ -9,7 +9,4 @@ public class MonthlyOrderCache
     public string MonthKey { get; set; }
     public List<SaleOrderDto> Orders { get; set; }
     public int Year { get; set; }
-    // NESTED - `MonthlyOrderCache.Orders` → Any, Count, Where
-    // NESTED - `MonthlyOrderCache.Orders[each]` → Time
-    // NESTED - `MonthlyOrderCache.Orders[each].Time` → Date
 }

@@ -9,6 +9,4 @@ public class MonthlySalesCache
     public int Month { get; set; }
     public string MonthKey { get; set; }
     public int Year { get; set; }
-    // NESTED - `MonthlySalesCache.DailyData` → Any, Count, Where
-    // NESTED - `MonthlySalesCache.DailyData[each]` → Date
 }

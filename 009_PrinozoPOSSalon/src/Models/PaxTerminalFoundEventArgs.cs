@@ -4,6 +4,4 @@ public class PaxTerminalFoundEventArgs : EventArgs
 {
     public TaskCompletionSource<(bool, bool)> ResponseTask { get; set; }
     public DiscoveredPaxTerminal Terminal { get; set; }
-    // NESTED - `PaxTerminalFoundEventArgs.ResponseTask` → SetResult
-    // NESTED - `PaxTerminalFoundEventArgs.Terminal` → IpAddress, SerialNumber
 }

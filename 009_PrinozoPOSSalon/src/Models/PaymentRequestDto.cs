@@ -9,6 +9,4 @@ public class PaymentRequestDto
     public List<SaleOrderItemDto> SaleOrderItems { get; set; }
     public decimal TipAmount { get; set; }
     public decimal TotalAmount { get; set; }
-    // NESTED - `PaymentRequestDto.SaleOrderItems` → Sum
-    // NESTED - `PaymentRequestDto.SaleOrderItems[each]` → Price, ProductName, Subtotal, TechUserName, Tip
 }

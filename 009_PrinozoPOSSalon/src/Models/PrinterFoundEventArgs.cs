@@ -4,6 +4,4 @@ public class PrinterFoundEventArgs : EventArgs
 {
     public DiscoveredPrinter Printer { get; set; }
     public TaskCompletionSource<(bool, bool)> ResponseTask { get; set; }
-    // NESTED - `PrinterFoundEventArgs.Printer` → IpAddress
-    // NESTED - `PrinterFoundEventArgs.ResponseTask` → SetResult
 }

@@ -11,5 +11,4 @@ public class RevenueTrendAnalysis
     public decimal PredictedNextQuarterRevenue { get; set; }
     public decimal PreviousMonthRevenue { get; set; }
     public List<string> StaffingRecommendations { get; set; }
-    // NESTED - `RevenueTrendAnalysis.PeakSalesHours` → Take
 }

@@ -7,7 +7,4 @@ public class ScheduledReminder
     public bool IsSent { get; set; }
     public DateTime ReminderTime { get; set; }
     public DateTime SentAt { get; set; }
-    // NESTED - `ScheduledReminder.Appointment` → CustomerName, CustomerPhone, Id, StartTime, Status
-    // NESTED - `ScheduledReminder.Appointment.StartTime` → Value
-    // NESTED - `ScheduledReminder.ReminderTime` → ToString
 }

@@ -5,6 +5,4 @@ public class ServiceMatch
     public TimeSpan EstimatedDuration { get; set; }
     public int MatchScore { get; set; }
     public ProductDto Service { get; set; }
-    // NESTED - `ServiceMatch.EstimatedDuration` → TotalMinutes
-    // NESTED - `ServiceMatch.Service` → Name, Price
 }

@@ -9,5 +9,4 @@ public class ServiceMetrics
     public decimal Revenue { get; set; }
     public string ServiceName { get; set; }
     public string Trend { get; set; }
-    // NESTED - `ServiceMetrics.ServiceName` → Contains
 }

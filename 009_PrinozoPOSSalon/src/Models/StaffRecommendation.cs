@@ -7,5 +7,4 @@ public class StaffRecommendation
     public TimeSpan NextAvailableTime { get; set; }
     public string Recommendation { get; set; }
     public StaffDto Staff { get; set; }
-    // NESTED - `StaffRecommendation.Staff` → FullName, UserRole
 }

@@ -6,5 +6,4 @@ public class SubnetScanRequestEventArgs : EventArgs
     public int SubnetIndex { get; set; }
     public string SubnetRange { get; set; }
     public int TotalSubnets { get; set; }
-    // NESTED - `SubnetScanRequestEventArgs.ResponseTask` → SetResult
 }

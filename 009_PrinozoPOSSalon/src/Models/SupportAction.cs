@@ -8,5 +8,4 @@ public class SupportAction
     public bool IsPrimary { get; set; }
     public string Target { get; set; }
     public string Title { get; set; }
-    // NESTED - `SupportAction.ActionType` → ToLower
 }

@@ -8,5 +8,4 @@ public class TimeSlotAnalysis
     public DateTime EndTime { get; set; }
     public bool HasConflicts { get; set; }
     public DateTime StartTime { get; set; }
-    // NESTED - `TimeSlotAnalysis.StartTime` → Hour
 }

@@ -10,6 +10,4 @@ public class UserContext
     public DateTime SessionStart { get; set; }
     public string UserId { get; set; }
     public string UserName { get; set; }
-    // NESTED - `UserContext.CurrentPage` → Contains
-    // NESTED - `UserContext.RecentActions` → Any, Take
 }

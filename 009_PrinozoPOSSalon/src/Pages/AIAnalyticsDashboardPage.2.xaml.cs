@@ -8,6 +8,16 @@ namespace Prinozo.POS.Salon.Pages;
 public partial class AIAnalyticsDashboardPage : ContentPage
 {
     /// <summary>
+    /// The page: the header bar in row 0 and the scrolling cards in row 1. Shown modally, as its
+    /// back button pops a modal page.
+    /// </summary>
+    private void InitializeComponent()
+    {
+        Shell.SetPresentationMode(this, PresentationMode.ModalAnimated);
+        Content = new Grid { RowDefinitions = Rows.Define(Auto, Star) }.Children(BuildHeader(), BuildContentScroll());
+    }
+
+    /// <summary>
     /// Builds the blue top bar. The title column is Star, so it takes whatever width the four Auto
     /// button columns leave over. The bar is placed in row 0 of the page grid. The 45 left margin
     /// moves the whole bar right, back button included. The back button pops a modal page, so this
