@@ -92,6 +92,7 @@ public static class MauiProgram
         // Pages and popups
         builder.Services.AddTransient<AIAppointmentOptimizationPage>();
         builder.Services.AddTransient<MemoryDiagnosticsPage>();
+        builder.Services.AddTransient<SupportChatPage>();
         builder.Services.AddTransient<CustomerReportPage>();
         builder.Services.AddTransient<NonVisitCustomerReportPage>();
         builder.Services.AddTransient<CustomerListPage>();

@@ -1,0 +1,18 @@
+using System.Globalization;
+
+namespace Prinozo.POS.Salon.Converters;
+
+/// <summary>Picks text from the parameter "true text;false text" (True/False when none).</summary>
+public class BoolToStringConverter : IValueConverter
+{
+    public object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
+    {
+        var parts = (parameter as string ?? "True;False").Split(';');
+        return value is bool b && b ? parts[0] : parts.Length > 1 ? parts[1] : string.Empty;
+    }
+
+    public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)
+    {
+        throw new NotSupportedException();
+    }
+}
