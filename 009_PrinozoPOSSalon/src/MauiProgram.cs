@@ -69,6 +69,8 @@ public static class MauiProgram
         builder.Services.AddSingleton<IPaxDiscoveryService, PaxDiscoveryService>();
         builder.Services.AddSingleton<IGiftCardService, GiftCardService>();
         builder.Services.AddSingleton<IPromoCodeService, PromoCodeService>();
+        builder.Services.AddSingleton<IDownloadService, DownloadService>();
+        builder.Services.AddSingleton<IVersionService, VersionService>();
         builder.Services.AddSingleton<PaymentServiceFactory>();
         builder.Services.AddSingleton<PaymentServiceInitializer>();
 
@@ -87,6 +89,8 @@ public static class MauiProgram
         builder.Services.AddTransient<SalesAnalyticsViewModel>();
         builder.Services.AddTransient<AppointmentWizardContainerViewModel>();
         builder.Services.AddTransient<OrderViewModel>();
+        builder.Services.AddTransient<UpdateDialogViewModel>();
+        builder.Services.AddTransient<StaffPerformanceGraphViewModel>();
         builder.Services.AddTransient<PromoCodePopupViewModel>();
 
         // Pages and popups
@@ -105,6 +109,7 @@ public static class MauiProgram
         builder.Services.AddTransient<PaxScanPage>();
         builder.Services.AddTransient<PromoCodePopup>();
         builder.Services.AddTransient<StandAlonePaymentPopup>();
+        builder.Services.AddTransient<StaffPerformanceGraphPopup>();
 
         var app = builder.Build();
         ViewModelLocator.Services = app.Services;

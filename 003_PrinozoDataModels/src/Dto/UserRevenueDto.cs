@@ -4,4 +4,6 @@ public class UserRevenueDto
 {
     public double CommissionRate { get; set; }
     public string UserName { get; set; }
+    public decimal TotalPayout { get; set; }
+    public double TotalWorkingHours { get; set; }
 }

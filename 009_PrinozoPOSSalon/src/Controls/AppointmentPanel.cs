@@ -4,7 +4,7 @@ using System.Linq;
 using Prinozo.POS.Salon.Models;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
-using Prinozo.DataModels.Dto.AppointmentDto;
+using static Prinozo.DataModels.Dto.AppointmentDto;
 using Microsoft.Maui.Graphics;
 using Prinozo.DataModels.Dto;
 

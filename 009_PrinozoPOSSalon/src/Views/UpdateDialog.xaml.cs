@@ -24,12 +24,14 @@ public partial class UpdateDialog : ContentView
     {
         var dialog = new UpdateDialog(viewModel);
 
-        return new Popup
+        var popup = new Popup
         {
             Content = dialog,
             Size = new Size(300, 200),
             Color = Colors.Transparent,
             CanBeDismissedByTappingOutsideOfPopup = false
         };
+        viewModel.CloseAction = () => popup.Close();
+        return popup;
     }
 }
