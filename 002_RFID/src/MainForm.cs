@@ -23,7 +23,6 @@ namespace RFID
 
         private void MainForm_Load(object sender, EventArgs e)
         {
-            this.ShowInTaskbar = true;
             // Timed mode hides the stop button and shows Loops as seconds.
             if (mReader.Continue == 0)
             {

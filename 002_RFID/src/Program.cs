@@ -12,14 +12,8 @@ namespace RFID
     /// file, fills in defaults and hands them to a Reader. The Read call blocks until the form
     /// closes.
     /// </summary>
-    class rfid
+    partial class rfid
     {
-        /// <summary>
-        /// Holds 0 until the scan ends. It becomes 1 once the output file is closed, and -1 when
-        /// the read failed, the reader never connected, or disconnecting threw.
-        /// </summary>
-        public static int OutputComplete = 0;
-
         static void Main(string[] args)
         {
             string mIP = null;

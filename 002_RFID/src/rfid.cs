@@ -15,7 +15,7 @@ namespace RFID
 	[Guid("644F7FDD-690B-44ad-9AFD-C5AFE3168D07")]
 	[ClassInterface(ClassInterfaceType.None)]
 	[ProgId("LorbeVo.RFIDLib")]
-	public class rfid : IRFID
+	public partial class rfid : IRFID
 	{
 
 		private const byte MIN_PORT = 1;
