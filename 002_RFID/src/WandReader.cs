@@ -68,7 +68,6 @@ namespace RFID
 			// remote one gives up after one attempt.
 			while (!mWandReaderConnected) {
 				mStatusMessage = "Connecting to Reader.....";
-				rfid.OutputComplete = -1;
 
 				try {
 					// Connect to the wand reader software running locally
@@ -112,7 +111,6 @@ namespace RFID
 			mStatusMessage = "Starting Reader.....";
 
 			mStatusMessage = "Reading.....";
-			rfid.OutputComplete = 1;
 			// loop for continuos; otherwise, loop for loops
 			if (mContinue == 1)
 			{
