@@ -15,8 +15,17 @@ dotnet build Apps.sln -nologo -v q
 set +e
 dotnet test Apps.sln --no-build -nologo -v q 2>&1 | tee /tmp/apps-test.log
 rc=${PIPESTATUS[0]}
+# RFID tests (net48): the dotnet test host can't run net48 here, so xunit's console runner runs them under Mono.
+packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: *//')
+timeout 900 xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+  tests/RFID.Tests/bin/Debug/net48/RFID.Tests.dll > /tmp/rfid-test.log 2>&1
+rfid_rc=$?
+grep -v -E '^(tag = |Back to sleep)' /tmp/rfid-test.log
+[ "$rfid_rc" -eq 0 ] || rc=$rfid_rc
 set -e
 passed=$(grep -o 'Passed: *[0-9]*' /tmp/apps-test.log | awk '{s+=$2} END {print s+0}')
 failed=$(grep -o 'Failed: *[0-9]*' /tmp/apps-test.log | awk '{s+=$2} END {print s+0}')
+passed=$((passed + $(grep -o 'Total: [0-9]*, Errors: [0-9]*, Failed: [0-9]*, Skipped: [0-9]*' /tmp/rfid-test.log | awk -F'[:,] *' '{s+=$2-$4-$6-$8} END {print s+0}')))
+failed=$((failed + $(grep -o 'Total: [0-9]*, Errors: [0-9]*, Failed: [0-9]*' /tmp/rfid-test.log | awk -F'[:,] *' '{s+=$4+$6} END {print s+0}')))
 echo "$passed passed, $failed failed"
 exit "$rc"

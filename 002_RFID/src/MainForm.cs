@@ -18,6 +18,7 @@ namespace RFID
         public MainForm(Reader reader)
         {
             mReader = reader;
+            readFailed = notConnected = false;
             InitializeComponent();
         }
 
