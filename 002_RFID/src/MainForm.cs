@@ -18,12 +18,12 @@ namespace RFID
         public MainForm(Reader reader)
         {
             mReader = reader;
+            readFailed = notConnected = false;
             InitializeComponent();
         }
 
         private void MainForm_Load(object sender, EventArgs e)
         {
-            this.ShowInTaskbar = true;
             // Timed mode hides the stop button and shows Loops as seconds.
             if (mReader.Continue == 0)
             {
