@@ -16,6 +16,8 @@ public class Screen
     public static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(600);
 
     private (AlertArguments Alert, TaskCompletionSource<bool> Answer)? _alert;
+    private (ActionSheetArguments Sheet, TaskCompletionSource<string> Answer)? _sheet;
+    private (PromptArguments Prompt, TaskCompletionSource<string> Answer)? _prompt;
     private IMauiContext _context = null!;
 
     public MainLoop Loop { get; } = new();
@@ -42,6 +44,10 @@ public class Screen
             services.AddSingleton<IFileSystem>(new TempFileSystem());
             services.AddKeyedSingleton<Func<Page, AlertArguments, Task<bool>>>("Microsoft.Maui.Controls.DisplayAlert",
                 (_, _) => (_, alert) => ShowAlert(alert));
+            services.AddKeyedSingleton<Func<Page, ActionSheetArguments, Task<string>>>("Microsoft.Maui.Controls.DisplayActionSheet",
+                (_, _) => (_, sheet) => { var answer = new TaskCompletionSource<string>(); _sheet = (sheet, answer); return answer.Task; });
+            services.AddKeyedSingleton<Func<Page, PromptArguments, Task<string>>>("Microsoft.Maui.Controls.DisplayPrompt",
+                (_, _) => (_, prompt) => { var answer = new TaskCompletionSource<string>(); _prompt = (prompt, answer); return answer.Task; });
             moreServices?.Invoke(services);
         });
         Services = app.Services;
@@ -107,6 +113,10 @@ public class Screen
         }
         if (_alert is { } shown)
             text.AppendLine($"--- alert: {shown.Alert.Title} ---\n{shown.Alert.Message}\n<{shown.Alert.Accept}>{(shown.Alert.Cancel == null ? "" : $" <{shown.Alert.Cancel}>")}");
+        if (_sheet is { } sheet)
+            text.AppendLine($"--- choose: {sheet.Sheet.Title} ---\n{string.Join(" ", sheet.Sheet.Buttons.Select(b => $"<{b}>"))}{(sheet.Sheet.Cancel == null ? "" : $" <{sheet.Sheet.Cancel}>")}");
+        if (_prompt is { } prompt)
+            text.AppendLine($"--- prompt: {prompt.Prompt.Title} ---\n{prompt.Prompt.Message}\n[answer: {prompt.Prompt.InitialValue}] <{prompt.Prompt.Accept}> <{prompt.Prompt.Cancel}>");
         return text.ToString();
     }
 
@@ -176,11 +186,24 @@ public class Screen
 
     /// <summary>
     /// Runs one input line: tap TEXT | type PLACEHOLDER = TEXT | check N | pick [LIST] ITEM | go ROUTE | back | show.
+    /// A choice is answered with tap OPTION, a prompt with type ANSWER (or tap its buttons).
     /// Returns a message for the person when the line could not be done.
     /// </summary>
     public async Task<string?> ExecuteAsync(string line)
     {
         var (verb, rest) = (line.Split(' ', 2)[0].ToLowerInvariant(), line.Contains(' ') ? line.Split(' ', 2)[1].Trim() : "");
+        if (_sheet is { } sheet && verb == "tap")
+        {
+            _sheet = null;
+            sheet.Answer.SetResult(rest);
+            return null;
+        }
+        if (_prompt is { } prompt && verb is "type" or "tap")
+        {
+            _prompt = null;
+            prompt.Answer.SetResult(verb == "type" ? rest.Split('=', 2)[^1].Trim() : string.Equals(rest, prompt.Prompt.Accept, StringComparison.OrdinalIgnoreCase) ? prompt.Prompt.InitialValue : null!);
+            return null;
+        }
         if (_alert is { } shown && verb == "tap")
         {
             _alert = null;
