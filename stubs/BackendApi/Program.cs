@@ -22,6 +22,7 @@ app.MapCheckInRoutes();
 
 app.MapAuthRoutes();
 app.MapSpinRoutes();
+app.MapSalonRoutes();
 app.Run();
 
 public partial class Program;
