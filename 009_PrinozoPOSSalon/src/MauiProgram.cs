@@ -110,6 +110,7 @@ public static class MauiProgram
         builder.Services.AddTransient<PromoCodePopup>();
         builder.Services.AddTransient<StandAlonePaymentPopup>();
         builder.Services.AddTransient<StaffPerformanceGraphPopup>();
+        builder.Services.AddTransient<Prinozo.POS.Salon.Controls.SupportChatWidget>();
 
         var app = builder.Build();
         ViewModelLocator.Services = app.Services;

@@ -16,14 +16,6 @@ public partial class SupportChatWidget : ContentView
     private ScrollView CompactChatScrollView;
 
     /// <summary>
-    /// Initializes a new instance of the <see cref="SupportChatWidget"/> class.
-    /// </summary>
-    public SupportChatWidget()
-    {
-        InitializeComponent();
-    }
-
-    /// <summary>
     /// Builds the view in code; the template selector must be created after both message templates.
     /// </summary>
     private void InitializeComponent()
@@ -345,5 +337,31 @@ public partial class SupportChatWidget : ContentView
         // the active flag gets a white background.
         button.SetBinding(VisualElement.BackgroundColorProperty, new Binding("SelectedLanguage", converter: colorConverter, converterParameter: $"{languageCode};#FFFFFF;Transparent"));
         return button;
+    }
+
+    private static object CreateUserMessageView() => new _BindingInfo().LoadDataTemplate();
+
+    private static object CreateAIMessageView() => new IncomingMessageTemplate().LoadDataTemplate();
+
+    private static object CreateSuggestionView() => CreateProactiveSuggestionTemplate().CreateContent();
+
+    /// <summary>A quick reply chip: tapping it sends the reply through the chat's view model.</summary>
+    private object CreateQuickReplyView()
+    {
+        var button = new Button { FontSize = 11, Padding = new Thickness(8, 2), CornerRadius = 12, BackgroundColor = Color.FromArgb("#E9ECEF"), TextColor = Colors.Black };
+        button.SetBinding(Button.TextProperty, "Text");
+        button.SetBinding(Button.CommandProperty, new Binding("SendQuickReplyCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ViewModels.SupportChatViewModel))));
+        button.SetBinding(Button.CommandParameterProperty, ".");
+        return button;
+    }
+
+    /// <summary>The user's messages get the user bubble, every other message the assistant's.</summary>
+    private class CompactMessageTemplateSelector : DataTemplateSelector
+    {
+        public DataTemplate? UserTemplate { get; set; }
+        public DataTemplate? AITemplate { get; set; }
+
+        protected override DataTemplate? OnSelectTemplate(object item, BindableObject container) =>
+            item is ViewModels.ChatMessage { IsFromUser: true } ? UserTemplate : AITemplate;
     }
 }
