@@ -22,6 +22,7 @@ public static class MauiProgram
     {
         var builder = MauiApp.CreateBuilder();
         builder.UseMauiApp<App>();
+        builder.Logging.AddDebug();
         platformServices?.Invoke(builder.Services);
 
         builder.Services.TryAddSingleton<IPreferences>(_ => Preferences.Default);

@@ -13,7 +13,8 @@ namespace MauiHost;
 
 public class Screen
 {
-    public static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(600);
+    /// <summary>How long the app must stay idle before a step counts as done.</summary>
+    public TimeSpan Quiet { get; set; } = TimeSpan.FromMilliseconds(600);
 
     private (AlertArguments Alert, TaskCompletionSource<bool> Answer)? _alert;
     private IMauiContext _context = null!;

@@ -1,0 +1,63 @@
+using System.Net.Http.Json;
+using CommunityToolkit.Maui.Views;
+using MauiHost;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Prinozo.DataModels.Dto;
+using Prinozo.POS.CheckIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace CheckIn.Tests;
+
+/// <summary>
+/// The kiosk app started by the host stand-in against a fresh in-memory backend stand-in.
+/// </summary>
+public sealed class Kiosk : IDisposable
+{
+    public WebApplicationFactory<Program> Api { get; } = new();
+    public Screen Screen { get; } = new() { Quiet = TimeSpan.FromMilliseconds(150) };
+    public List<string> Logged { get; } = new();
+
+    public Kiosk(params string[] preferences)
+    {
+        PopupExtensions.OpenPopups.Clear();
+        foreach (var setting in preferences.Select(p => p.Split('=')))
+            Screen.Preferences.Set(setting[0], setting[1]);
+        Screen.Start(MauiProgram.CreateMauiApp, services =>
+        {
+            services.AddSingleton(Api.CreateClient());
+            services.AddSingleton<ILoggerProvider>(new ListLogger(Logged));
+        });
+    }
+
+    public void Do(params string[] lines)
+    {
+        foreach (var line in lines) Assert.Null(Screen.Do(line));
+    }
+
+    public void Dial(string digits) => Do(digits.Select(d => $"tap {d}").ToArray());
+
+    public T Page<T>() => Assert.IsType<T>(Screen.CurrentPage);
+
+    public T Backend<T>(string url) => Off(() => Api.CreateClient().GetFromJsonAsync<T>(url))!;
+
+    /// <summary>Waits for a call made off the kiosk's UI thread (the test thread is that thread).</summary>
+    public static T Off<T>(Func<Task<T>> call) => Task.Run(call).GetAwaiter().GetResult();
+
+    public List<CustomerSignInDto> SignInsToday() => Backend<List<CustomerSignInDto>>($"api/CustomerSignIn/GetByDate?date={DateTime.Now:yyyy-MM-dd}");
+
+    public void Dispose() => Api.Dispose();
+
+    private sealed class ListLogger(List<string> lines) : ILoggerProvider, ILogger
+    {
+        public ILogger CreateLogger(string categoryName) => this;
+        public IDisposable? BeginScope<TState>(TState state) where TState : notnull => null;
+        public bool IsEnabled(LogLevel logLevel) => true;
+        public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception? exception, Func<TState, Exception?, string> formatter) =>
+            lines.Add($"{logLevel}: {formatter(state, exception)} {exception?.Message}");
+        public void Dispose() { }
+    }
+}
