@@ -105,7 +105,8 @@ public class Screen
             Write(popup, text, ref lists, ref checkBoxes);
         }
         if (_alert is { } shown)
-            text.AppendLine($"--- alert: {shown.Alert.Title} ---\n{shown.Alert.Message}\n<{shown.Alert.Accept}>{(shown.Alert.Cancel == null ? "" : $" <{shown.Alert.Cancel}>")}");
+            text.AppendLine($"--- alert: {shown.Alert.Title} ---\n{shown.Alert.Message}\n" +
+                string.Join(" ", new[] { shown.Alert.Accept, shown.Alert.Cancel }.Where(b => !string.IsNullOrEmpty(b)).Select(b => $"<{b}>")));
         return text.ToString();
     }
 
