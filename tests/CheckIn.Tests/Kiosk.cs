@@ -1,6 +1,7 @@
 using System.Net.Http.Json;
 using CommunityToolkit.Maui.Views;
 using MauiHost;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -17,7 +18,8 @@ namespace CheckIn.Tests;
 /// </summary>
 public sealed class Kiosk : IDisposable
 {
-    public WebApplicationFactory<Program> Api { get; } = new();
+    public WebApplicationFactory<Program> Api { get; } =
+        new WebApplicationFactory<Program>().WithWebHostBuilder(web => web.ConfigureLogging(logging => logging.ClearProviders()));
     public Screen Screen { get; } = new() { Quiet = TimeSpan.FromMilliseconds(150) };
     public List<string> Logged { get; } = new();
 
