@@ -13,7 +13,8 @@ namespace MauiHost;
 
 public class Screen
 {
-    public static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(600);
+    /// <summary>How long the app must stay idle before a step counts as done.</summary>
+    public TimeSpan Quiet { get; set; } = TimeSpan.FromMilliseconds(600);
 
     private (AlertArguments Alert, TaskCompletionSource<bool> Answer)? _alert;
     private (ActionSheetArguments Sheet, TaskCompletionSource<string> Answer)? _sheet;
@@ -112,7 +113,8 @@ public class Screen
             Write(popup, text, ref lists, ref checkBoxes);
         }
         if (_alert is { } shown)
-            text.AppendLine($"--- alert: {shown.Alert.Title} ---\n{shown.Alert.Message}\n<{shown.Alert.Accept}>{(shown.Alert.Cancel == null ? "" : $" <{shown.Alert.Cancel}>")}");
+            text.AppendLine($"--- alert: {shown.Alert.Title} ---\n{shown.Alert.Message}\n" +
+                string.Join(" ", new[] { shown.Alert.Accept, shown.Alert.Cancel }.Where(b => !string.IsNullOrEmpty(b)).Select(b => $"<{b}>")));
         if (_sheet is { } sheet)
             text.AppendLine($"--- choose: {sheet.Sheet.Title} ---\n{string.Join(" ", sheet.Sheet.Buttons.Select(b => $"<{b}>"))}{(sheet.Sheet.Cancel == null ? "" : $" <{sheet.Sheet.Cancel}>")}");
         if (_prompt is { } prompt)
