@@ -23,6 +23,7 @@ app.MapCheckInRoutes();
 app.MapAuthRoutes();
 app.MapSpinRoutes();
 app.MapSalonRoutes();
+app.MapAiRoutes();
 app.Run();
 
 public partial class Program;
