@@ -51,9 +51,12 @@ public partial class App : Application
         e.SetObserved();
     }
 
-    protected override void OnStart()
+    protected override async void OnStart()
     {
         base.OnStart();
+        // Offer the update dialog when the backend has a newer version
+        if (await ViewModelLocator.Get<IVersionService>().CheckForUpdatesAsync())
+            await ViewModelLocator.Get<INavigationService>().ShowPopUpAsync(Views.UpdateDialog.CreatePopup(ViewModelLocator.Get<UpdateDialogViewModel>()));
     }
     
     protected override void OnSleep()

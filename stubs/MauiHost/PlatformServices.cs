@@ -3,6 +3,7 @@
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Handlers;
 using Microsoft.Maui.Storage;
+using Microsoft.Extensions.Logging;
 
 namespace MauiHost;
 
@@ -63,4 +64,33 @@ public class HostViewHandler : ViewHandler<IView, object>
     public HostViewHandler() : base(ViewMapper) { }
 
     protected override object CreatePlatformView() => new();
+}
+
+/// <summary>The platform's launcher: opening a file (e.g. an update package to install) is reported, not done.</summary>
+public class HostLauncher(Action<string> report) : ILauncher
+{
+    public Task<bool> CanOpenAsync(Uri uri) => Task.FromResult(true);
+    public Task<bool> OpenAsync(Uri uri) { report($"opened {uri}"); return Task.FromResult(true); }
+    public Task<bool> TryOpenAsync(Uri uri) => OpenAsync(uri);
+
+    public Task<bool> OpenAsync(OpenFileRequest request)
+    {
+        report($"opened {request.File.FullPath} ({new FileInfo(request.File.FullPath).Length} bytes): {request.Title}");
+        return Task.FromResult(true);
+    }
+}
+
+/// <summary>The app's log (Information and up; not the framework's own), reported as lines.</summary>
+public class HostLog(Action<string> report) : ILoggerProvider, ILogger
+{
+    public ILogger CreateLogger(string categoryName) => categoryName.StartsWith("System.") ? Microsoft.Extensions.Logging.Abstractions.NullLogger.Instance : this;
+    public IDisposable? BeginScope<TState>(TState state) where TState : notnull => null;
+    public bool IsEnabled(LogLevel logLevel) => logLevel >= LogLevel.Information;
+    public void Dispose() { }
+
+    public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception? exception, Func<TState, Exception?, string> formatter)
+    {
+        if (IsEnabled(logLevel))
+            report($"log {logLevel}: {formatter(state, exception)}{(exception == null ? "" : $" ({exception.GetType().Name}: {exception.Message})")}");
+    }
 }

@@ -38,6 +38,11 @@ while (true)
         Console.WriteLine($"! {message}");
     foreach (var error in screen.Errors) Console.WriteLine($"! {error}");
     screen.Errors.Clear();
+    lock (screen.Reports)
+    {
+        foreach (var report in screen.Reports) Console.WriteLine($"# {report}");
+        screen.Reports.Clear();
+    }
     Console.Write(shown = screen.Render());
 }
 return 0;

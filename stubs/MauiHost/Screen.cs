@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Text;
 using CommunityToolkit.Maui.Views;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Storage;
@@ -27,6 +28,14 @@ public class Screen
     public IServiceProvider Services { get; private set; } = null!;
     public List<string> Errors { get; } = new();
 
+    /// <summary>What the platform reports: log lines and files opened (e.g. an update to install).</summary>
+    public List<string> Reports { get; } = new();
+
+    private void Report(string line)
+    {
+        lock (Reports) Reports.Add(line);
+    }
+
     /// <summary>
     /// Builds the app with the host's platform services, creates its window and shows the first page.
     /// </summary>
@@ -43,6 +52,8 @@ public class Screen
             services.AddSingleton<IPreferences>(Preferences);
             services.AddSingleton<ISecureStorage>(new MemorySecureStorage());
             services.AddSingleton<IFileSystem>(new TempFileSystem());
+            services.AddSingleton<ILauncher>(new HostLauncher(Report));
+            services.AddSingleton<ILoggerProvider>(new HostLog(Report));
             services.AddKeyedSingleton<Func<Page, AlertArguments, Task<bool>>>("Microsoft.Maui.Controls.DisplayAlert",
                 (_, _) => (_, alert) => ShowAlert(alert));
             services.AddKeyedSingleton<Func<Page, ActionSheetArguments, Task<string>>>("Microsoft.Maui.Controls.DisplayActionSheet",

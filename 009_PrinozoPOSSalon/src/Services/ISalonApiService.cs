@@ -13,7 +13,7 @@ namespace Prinozo.POS.Salon.Services
         /// In SalonApiService every method reports failure through Success and Message instead of
         /// throwing.
         /// </summary>
-        Task<MarketingApiResponse<MarketingCampaignViewModel>> GetMarketingCampaignsAsync(CancellationToken cancellationToken = default);
+        Task<MarketingApiResponse<List<MarketingCampaignViewModel>>> GetMarketingCampaignsAsync(CancellationToken cancellationToken = default);
         Task<MarketingApiResponse<MarketingCampaignViewModel>> GetMarketingCampaignAsync(Guid id, CancellationToken cancellationToken = default);
         Task<MarketingApiResponse<MarketingCampaignViewModel>> CreateMarketingCampaignAsync(CreateMarketingCampaignRequest request, CancellationToken cancellationToken = default);
         /// <summary>

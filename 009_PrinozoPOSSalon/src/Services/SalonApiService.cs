@@ -50,7 +50,7 @@ namespace Prinozo.POS.Salon.Services
         /// create, update, delete, launch or cancel removes that key, so the next read goes to the
         /// server.
         /// </summary>
-        public async Task<MarketingApiResponse<MarketingCampaignViewModel>> GetMarketingCampaignsAsync(CancellationToken cancellationToken = default)
+        public async Task<MarketingApiResponse<List<MarketingCampaignViewModel>>> GetMarketingCampaignsAsync(CancellationToken cancellationToken = default)
         {
             // Every method turns any exception, including OperationCanceledException from the
             // token, into a Success = false response carrying the exception message; none throws
@@ -59,7 +59,7 @@ namespace Prinozo.POS.Salon.Services
             {
                 SetHeaders();
                 var cacheKey = $"{CachePrefix}Marketing_Campaigns";
-                if (_cache.TryGetValue(cacheKey, out MarketingApiResponse<MarketingCampaignViewModel>? cached))
+                if (_cache.TryGetValue(cacheKey, out MarketingApiResponse<List<MarketingCampaignViewModel>>? cached))
                     return cached!;
 
                 var response = await _http.GetAsync($"{GetBaseUrl()}/marketing/campaigns", cancellationToken);
@@ -68,18 +68,18 @@ namespace Prinozo.POS.Salon.Services
                 // cached. Here the message uses the reason phrase; the writing calls put the
                 // response body in it instead.
                 if (!response.IsSuccessStatusCode)
-                    return new MarketingApiResponse<MarketingCampaignViewModel> { Success = false, Message = $"HTTP {(int)response.StatusCode}: {response.ReasonPhrase}", Data = new() };
+                    return new MarketingApiResponse<List<MarketingCampaignViewModel>> { Success = false, Message = $"HTTP {(int)response.StatusCode}: {response.ReasonPhrase}", Data = new() };
 
-                var result = JsonSerializer.Deserialize<MarketingApiResponse<MarketingCampaignViewModel>>(content, _jsonOptions);
+                var result = JsonSerializer.Deserialize<MarketingApiResponse<List<MarketingCampaignViewModel>>>(content, _jsonOptions);
                 // A body of JSON null becomes a failure response, and that response is cached like
                 // any other.
-                var data = result ?? new MarketingApiResponse<MarketingCampaignViewModel> { Success = false, Message = "Deserialization failed", Data = new() };
+                var data = result ?? new MarketingApiResponse<List<MarketingCampaignViewModel>> { Success = false, Message = "Deserialization failed", Data = new() };
                 _cache.Set(cacheKey, data, TimeSpan.FromMinutes(3));
                 return data;
             }
             catch (Exception ex)
             {
-                return new MarketingApiResponse<MarketingCampaignViewModel> { Success = false, Message = ex.Message, Data = new() };
+                return new MarketingApiResponse<List<MarketingCampaignViewModel>> { Success = false, Message = ex.Message, Data = new() };
             }
         }
 

@@ -38,7 +38,7 @@ namespace Prinozo.POS.Salon.Services
         {
             try
             {
-                var response = await _httpClient.GetAsync("demosalon/api/Setting/GetAppVersion");
+                var response = await _httpClient.GetAsync($"{Preferences.Default.Get("CurrentStoreName", "demosalon")}/api/Setting/GetAppVersion");
                 if (response.IsSuccessStatusCode)
                 {
                     var versionInfo = JsonConvert.DeserializeObject<VersionInfo>(await response.Content.ReadAsStringAsync());
@@ -69,7 +69,7 @@ namespace Prinozo.POS.Salon.Services
         {
             try
             {
-                var downloadUrl = "https://updates.example/downloads/SalonG2.apk";
+                var downloadUrl = Preferences.Default.Get("UpdateDownloadUrl", "downloads/SalonG2.apk");
                 var downloadPath = Path.Combine(FileSystem.CacheDirectory, "SalonG2.apk");
                 _logger.LogInformation("Starting download from {Url} to {Path}", downloadUrl, downloadPath);
                 
