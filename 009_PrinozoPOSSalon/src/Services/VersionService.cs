@@ -38,7 +38,7 @@ namespace Prinozo.POS.Salon.Services
         {
             try
             {
-                var response = await _httpClient.GetAsync($"{Preferences.Default.Get("CurrentStoreName", "demosalon")}/api/Setting/GetAppVersion");
+                var response = await _httpClient.GetAsync($"{Preferences.Default.Get("AppVersionStoreName", "demosalon")}/api/Setting/GetAppVersion");
                 if (response.IsSuccessStatusCode)
                 {
                     var versionInfo = JsonConvert.DeserializeObject<VersionInfo>(await response.Content.ReadAsStringAsync());
