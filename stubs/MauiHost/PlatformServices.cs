@@ -1,5 +1,5 @@
 // Stand-ins for the platform's Essentials (Preferences, SecureStorage, FileSystem), kept in memory
-// and a temporary folder, and do-nothing handlers for the window and pages (there is no native view).
+// and a temporary folder, its launcher and log (both report lines to the host), and do-nothing handlers for the window and pages (there is no native view).
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Handlers;
 using Microsoft.Maui.Storage;

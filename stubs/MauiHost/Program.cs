@@ -2,6 +2,7 @@
 // its own MauiProgram.CreateMauiApp and acts as the screen on standard input and output.
 // Start: dotnet run --project stubs/MauiHost -- checkin|salon [Preference=value ...]
 // Lines: tap TEXT | type PLACEHOLDER = TEXT | check N | pick [LIST] ITEM | go ROUTE | back | show | wait SECONDS
+// Printed lines starting "# " are what the platform reports (the app's log, files opened).
 using MauiHost;
 
 Func<Action<IServiceCollection>, MauiApp>? createApp = args.FirstOrDefault() switch
