@@ -37,6 +37,7 @@ public static class CheckInRoutes
 
         api.MapPost("/Customer/Add", (JsonObject customer) =>
         {
+            if (Digits(customer["phone"]).Length == 0) customer["phone"] = customer["phoneNumber"]?.DeepClone(); // the salon's form sends phoneNumber
             if (Digits(customer["phone"]).Length == 0) return Results.BadRequest("Phone number is required");
             lock (store) return Results.Json(store.Add("customers", customer).DeepClone());
         });

@@ -48,6 +48,7 @@ public static class CustomerRoutes
             }
         });
 
+        // Reward points change only through their own route, so a form's zero does not wipe them.
         api.MapPut("/update", (int id, JsonObject customer) =>
         {
             lock (store)
@@ -55,7 +56,7 @@ public static class CustomerRoutes
                 var stored = store["customers"].OfType<JsonObject>().FirstOrDefault(c => (int?)c["id"] == id);
                 if (stored == null) return Results.NotFound($"Customer {id} not found");
                 foreach (var (key, value) in customer.ToList())
-                    if (key is not ("id" or "customerId") && value != null)
+                    if (key is not ("id" or "customerId" or "currentRewardPoints") && value != null)
                         stored[key] = value.DeepClone();
                 if (customer["phoneNumber"] != null) stored["phone"] = customer["phoneNumber"]!.DeepClone();
                 return Results.Json(stored.DeepClone());

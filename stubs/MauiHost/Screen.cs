@@ -130,11 +130,25 @@ public class Screen
             case Label label when !string.IsNullOrWhiteSpace(label.Text ?? label.FormattedText?.ToString()):
                 text.AppendLine(label.Text ?? label.FormattedText!.ToString());
                 return;
-            case Entry entry:
+            case InputView entry:
                 text.AppendLine($"[{entry.Placeholder}: {entry.Text}]");
                 return;
             case Button button:
                 text.AppendLine($"<{button.Text}>{(button.IsEnabled ? "" : " (off)")}");
+                return;
+            case ImageButton imageButton when ToolTipProperties.GetText(imageButton) is string tip: // an icon is tapped by its tooltip
+                text.AppendLine($"<{tip}>{(imageButton.IsEnabled ? "" : " (off)")}");
+                return;
+            case Picker picker:
+                text.AppendLine($"list {++lists}: {picker.Title}");
+                for (var i = 0; i < picker.Items.Count; i++)
+                    text.AppendLine($" {(picker.SelectedIndex == i ? "*" : " ")}{i + 1}. {picker.Items[i]}");
+                return;
+            case ListView listView:
+                text.AppendLine($"list {++lists}:");
+                var row = 0;
+                foreach (var item in listView.ItemsSource ?? Array.Empty<object>())
+                    text.AppendLine($" {(Equals(listView.SelectedItem, item) ? "*" : " ")}{++row}. {ItemText(listView.ItemTemplate, listView, item)}");
                 return;
             case CheckBox checkBox:
                 text.AppendLine($"[{(checkBox.IsChecked ? "x" : " ")}] (check {++checkBoxes})");
@@ -151,7 +165,7 @@ public class Screen
                 foreach (var item in items.ItemsSource ?? Array.Empty<object>())
                 {
                     var selected = items is SelectableItemsView { SelectedItem: { } s } && Equals(s, item) ? "*" : " ";
-                    text.AppendLine($" {selected}{++number}. {ItemText(items, item)}");
+                    text.AppendLine($" {selected}{++number}. {ItemText(items.ItemTemplate, items, item)}");
                 }
                 return;
         }
@@ -159,18 +173,19 @@ public class Screen
             Write(child, text, ref lists, ref checkBoxes);
     }
 
-    private View? Realize(ItemsView items, object item)
+    private View? Realize(DataTemplate? itemTemplate, View items, object item)
     {
-        var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
-        if (template?.CreateContent() is not View view) return null;
+        var template = itemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : itemTemplate;
+        var content = template?.CreateContent();
+        if (((content as ViewCell)?.View ?? content) is not View view) return null;
         view.BindingContext = item;
         view.Parent = items;
         return view;
     }
 
-    private string ItemText(ItemsView items, object item)
+    private string ItemText(DataTemplate? template, View items, object item)
     {
-        if (Realize(items, item) is not { } view) return item.ToString() ?? "";
+        if (Realize(template, items, item) is not { } view) return item.ToString() ?? "";
         var text = new StringBuilder();
         int lists = 0, checkBoxes = 0;
         Write(view, text, ref lists, ref checkBoxes);
@@ -215,14 +230,21 @@ public class Screen
         switch (verb)
         {
             case "tap":
-                var button = Visible<Button>(Front).FirstOrDefault(b => string.Equals(b.Text, rest, StringComparison.OrdinalIgnoreCase));
+                var button = Visible<View>(Front).OfType<IButtonController>().FirstOrDefault(b => string.Equals(b is Button t ? t.Text : ToolTipProperties.GetText((View)b) as string, rest, StringComparison.OrdinalIgnoreCase)) as View;
+                var tapped = button == null ? Visible<View>(Front).Where(v => Visible<Label>(v).Any(l => string.Equals(l.Text, rest, StringComparison.OrdinalIgnoreCase)))
+                    .SelectMany(v => v.GestureRecognizers.OfType<TapGestureRecognizer>()).LastOrDefault() : null; // a tappable label, e.g. a column header
+                if (tapped?.Command != null)
+                {
+                    tapped.Command.Execute(tapped.CommandParameter);
+                    return null;
+                }
                 if (button == null) return $"no button '{rest}'";
                 if (!button.IsEnabled) return $"'{rest}' is off";
                 ((IButtonController)button).SendClicked();
                 return null;
             case "type":
                 var parts = rest.Split('=', 2);
-                var entry = Visible<Entry>(Front).FirstOrDefault(e => string.Equals(e.Placeholder, parts[0].Trim(), StringComparison.OrdinalIgnoreCase));
+                var entry = Visible<InputView>(Front).FirstOrDefault(e => string.Equals(e.Placeholder, parts[0].Trim(), StringComparison.OrdinalIgnoreCase));
                 if (entry == null || parts.Length < 2) return $"no entry '{parts[0].Trim()}'";
                 entry.Text = parts[1].Trim();
                 return null;
@@ -233,15 +255,26 @@ public class Screen
                 return null;
             case "pick":
                 var numbers = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
-                var list = Visible<ItemsView>(Front).ElementAtOrDefault(numbers.Length > 1 ? numbers[0] - 1 : 0);
-                var picked = list?.ItemsSource?.Cast<object>().ElementAtOrDefault(numbers[^1] - 1);
+                var list = Visible<View>(Front).Where(v => v is ItemsView or ListView or Picker).ElementAtOrDefault(numbers.Length > 1 ? numbers[0] - 1 : 0);
+                if (list is Picker listPicker && numbers[^1] >= 1 && numbers[^1] <= listPicker.Items.Count)
+                {
+                    listPicker.SelectedIndex = numbers[^1] - 1;
+                    return null;
+                }
+                var picked = (list as ItemsView)?.ItemsSource?.Cast<object>().ElementAtOrDefault(numbers[^1] - 1)
+                    ?? (list as ListView)?.ItemsSource?.Cast<object>().ElementAtOrDefault(numbers[^1] - 1);
                 if (list == null || picked == null) return "no such list item";
+                if (list is ListView listView)
+                {
+                    listView.SelectedItem = picked;
+                    return null;
+                }
                 if (list is SelectableItemsView { SelectionMode: not SelectionMode.None } selectable)
                 {
                     selectable.SelectedItem = picked;
                     return null;
                 }
-                var view = Realize(list, picked);
+                var view = Realize(((ItemsView)list).ItemTemplate, list, picked);
                 var tap = view == null ? null : Visible<View>(view).SelectMany(v => v.GestureRecognizers.OfType<TapGestureRecognizer>()).FirstOrDefault();
                 if (tap?.Command == null) return "that item can't be tapped";
                 tap.Command.Execute(tap.CommandParameter);

@@ -20,5 +20,6 @@ namespace Prinozo.DataModels.Dto
         public string? Notes { get; set; }
         public bool ReceiveCoupon { get; set; }
         public decimal CurrentRewardPoints { get; set; }
+        public List<CustomerPreferencesDto>? Preferences { get; set; }
     }
 }

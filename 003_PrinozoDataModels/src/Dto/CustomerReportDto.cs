@@ -18,5 +18,6 @@ namespace Prinozo.DataModels.Dto
         public DateTime? LastVisit { get; set; }
         public int TotalVisits { get; set; }
         public decimal CurrentRewardPoints { get; set; }
+        public decimal TotalPurchaseAmount { get; set; }
     }
 }

@@ -11,16 +11,6 @@ namespace Prinozo.POS.Salon.Pages;
 
 public partial class CustomerListPage : ContentPage
 {
-    /// <summary>
-    /// Sets no BindingContext itself; the XAML bindings are compiled against CrmCustomersViewModel.
-    /// </summary>
-    public CustomerListPage()
-    {
-        // Builds the XAML layout; named elements exist only after this call.
-        InitializeComponent();
-        BindingContext = ViewModelLocator.Get<CrmCustomersViewModel>();
-    }
-
     protected override async void OnAppearing()
     {
         base.OnAppearing();

@@ -2,12 +2,13 @@ using Prinozo.DataModels;
 using Prinozo.DataModels.Dto;
 using Prinozo.POS.Salon.ViewModels;
 using System.Collections.ObjectModel;
+using CustomerPreferences = Prinozo.DataModels.Enums.CustomerPreferences;
 
 namespace Prinozo.POS.Salon.Pages;
 
 public partial class CustomerListPage : ContentPage
 {
-    private CustomerListViewModel _viewModel;
+    private CrmCustomersViewModel _viewModel;
 
     // Collections for pickers
     public ObservableCollection<ComboBoxItem> GenderOptions { get; set; } = new ObservableCollection<ComboBoxItem>
@@ -23,7 +24,7 @@ public partial class CustomerListPage : ContentPage
     {
         InitializeComponent();
 
-        _viewModel = new CustomerListViewModel();
+        _viewModel = ViewModelLocator.Get<CrmCustomersViewModel>();
         BindingContext = _viewModel;
 
         // Initialize month and day pickers
@@ -188,6 +189,7 @@ public partial class CustomerListPage : ContentPage
 
         var customerForSave = new CustomerDto
         {
+            Id = _viewModel.IsEditing ? _viewModel.SelectedCustomerId : 0,
             CustomerId = _viewModel.IsEditing ? _viewModel.SelectedCustomerId : 0,
             FirstName = FirstNameEntry.Text.Trim(),
             LastName = LastNameEntry.Text.Trim(),
@@ -208,11 +210,11 @@ public partial class CustomerListPage : ContentPage
         bool success;
         if (_viewModel.IsEditing)
         {
-            success = await _viewModel.ApiClient.SaveCustomer(customerForSave);
+            success = await _viewModel.CustomerService.UpdateCustomerAsync(customerForSave);
         }
         else
         {
-            success = await _viewModel.ApiClient.SaveCustomer(customerForSave);
+            success = await _viewModel.CustomerService.AddCustomerAsync(customerForSave);
         }
 
         if (success)

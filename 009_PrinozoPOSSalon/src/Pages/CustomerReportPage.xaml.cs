@@ -10,6 +10,7 @@ public partial class CustomerReportPage : ContentPage
     public CustomerReportPage(CustomerReportViewModel viewModel)
     {
         InitializeComponent();
+        CustomersView.ItemTemplate = CreateCustomerRowTemplate();
         _viewModel = viewModel;
         BindingContext = _viewModel;
     }

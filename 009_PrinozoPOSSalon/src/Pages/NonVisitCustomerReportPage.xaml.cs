@@ -129,7 +129,7 @@ public partial class NonVisitCustomerReportPage : ContentPage
         var descendingLabel = new Label { Text = "▼" };
         descendingLabel.SetBinding(VisualElement.IsVisibleProperty, $"SortedDescending[{key}]");
 
-        return new HorizontalStackLayout
+        var header = new HorizontalStackLayout
         {
             Spacing = 2,
             Children =
@@ -139,5 +139,9 @@ public partial class NonVisitCustomerReportPage : ContentPage
                 descendingLabel
             }
         };
+        var tap = new TapGestureRecognizer { CommandParameter = key };
+        tap.SetBinding(TapGestureRecognizer.CommandProperty, "SortCommand");
+        header.GestureRecognizers.Add(tap);
+        return header;
     }
 }

@@ -525,6 +525,29 @@ public class CustomerService : ICustomerService
     }
 
     /// <summary>
+    /// Adds a new customer through Customer/Add
+    /// </summary>
+    /// <param name="customer">The customer to add</param>
+    /// <returns>True if the customer was stored</returns>
+    public async Task<bool> AddCustomerAsync(CustomerDto customer)
+    {
+        try
+        {
+            var response = await _httpClient.PostAsJsonAsync(GetBaseUrl("Customer/Add"), customer);
+            if (response.IsSuccessStatusCode)
+                return true;
+
+            _logger.LogWarning("Failed to add customer: {StatusCode} - {Error}", response.StatusCode, await response.Content.ReadAsStringAsync());
+            return false;
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Error adding customer");
+            return false;
+        }
+    }
+
+    /// <summary>
     /// Updates a customer's reward points
     /// </summary>
     /// <param name="customerId">The customer ID</param>

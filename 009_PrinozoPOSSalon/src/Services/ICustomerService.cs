@@ -118,6 +118,9 @@ public interface ICustomerService
     /// <returns>Status berhasil atau gagalnya update</returns>
     Task<bool> UpdateCustomerAsync(CustomerDto customer);
 
+    /// <summary>Adds a new customer; true when the server stored it.</summary>
+    Task<bool> AddCustomerAsync(CustomerDto customer);
+
     /// <summary>
     /// Memperbarui reward points dari customer
     /// </summary>

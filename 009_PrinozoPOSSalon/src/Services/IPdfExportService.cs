@@ -28,6 +28,9 @@ public interface IPdfExportService
     /// <param name="pdfData">PDF data as byte array</param>
     /// <param name="fileName">Desired filename</param>
     /// <returns>Success status</returns>
+    /// <summary>Writes the customers as a table; returns the file name.</summary>
+    Task<string> ExportCustomerListToPdfAsync(IEnumerable<CustomerReportDto> customers);
+
     Task<bool> SavePdfToDownloadsAsync(byte[] pdfData, string fileName);
 
     /// <summary>

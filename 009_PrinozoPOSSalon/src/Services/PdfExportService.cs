@@ -90,6 +90,46 @@ namespace Prinozo.POS.Salon.Services
             }
         }
 
+        public async Task<string> ExportCustomerListToPdfAsync(IEnumerable<CustomerReportDto> customers)
+        {
+            string fileName = $"Customer_List_{DateTime.Now:yyyyMMdd_HHmmss}.pdf";
+            if (!await SavePdfToDownloadsAsync(GenerateCustomerListPdf(customers.ToList()), fileName))
+                throw new Exception("Failed to export customer list: Failed to save PDF file");
+            return fileName;
+        }
+
+        private byte[] GenerateCustomerListPdf(List<CustomerReportDto> customers)
+        {
+            using (var stream = new MemoryStream())
+            {
+                var document = new Document(PageSize.A4, 50, 50, 50, 50);
+                PdfWriter.GetInstance(document, stream);
+                document.Open();
+
+                var titleFont = FontFactory.GetFont("Helvetica-Bold", 18, new BaseColor(0, 0, 255));
+                var normalFont = FontFactory.GetFont("Helvetica", 10, BaseColor.Black);
+                var boldFont = FontFactory.GetFont("Helvetica-Bold", 10, BaseColor.Black);
+
+                var title = new Paragraph("Customer List", titleFont);
+                title.Alignment = Element.ALIGN_CENTER;
+                title.SpacingAfter = 20;
+                document.Add(title);
+                document.Add(new Paragraph($"Generated: {DateTime.Now:yyyy-MM-dd HH:mm:ss}   Customers: {customers.Count}", normalFont));
+                document.Add(new Paragraph(" ", normalFont));
+
+                var table = new PdfPTable(6) { WidthPercentage = 100 };
+                foreach (var header in new[] { "Name", "Phone", "Birthday", "Last Visit", "Visits", "Points" })
+                    table.AddCell(new Phrase(header, boldFont));
+                foreach (var c in customers)
+                    foreach (var cell in new[] { c.FullName, c.Phone, c.BirthInfo, c.LastVisit?.ToLocalTime().ToString("MM/dd/yyyy"), c.TotalVisits.ToString(), c.CurrentRewardPoints.ToString("0") })
+                        table.AddCell(new Phrase(cell ?? string.Empty, normalFont));
+                document.Add(table);
+
+                document.Close();
+                return stream.ToArray();
+            }
+        }
+
         /// <summary>
         /// Sections with no data are skipped entirely, except the Key Metrics header, which is
         /// written even when Metrics is null and then has nothing under it.

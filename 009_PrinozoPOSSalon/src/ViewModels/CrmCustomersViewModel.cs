@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 
 namespace Prinozo.POS.Salon.ViewModels;
@@ -15,6 +16,7 @@ public partial class CrmCustomersViewModel : ObservableObject
     };
     private readonly ICustomerService _customerService;
     private readonly IDialogService _dialogService;
+    private readonly IPdfExportService _pdfExportService;
     private int _page = 1;
 
     [ObservableProperty]
@@ -35,13 +37,36 @@ public partial class CrmCustomersViewModel : ObservableObject
 
     public bool HasSearchText => !string.IsNullOrEmpty(SearchText);
 
-    public CrmCustomersViewModel(ICustomerService customerService, IDialogService dialogService)
+    /// <summary>The add/edit form's state: editing SelectedCustomerId, or adding a new customer.</summary>
+    public bool IsEditing { get; set; }
+    public int SelectedCustomerId { get; set; }
+    public ICustomerService CustomerService => _customerService;
+    public ObservableCollection<ComboBoxItem> Months { get; } = new();
+    public ObservableCollection<ComboBoxItem> Preferences { get; } = new(
+        new[] { "Latex", "Acetone", "Fragrance", "Nickel" }.Select(a => new ComboBoxItem { ValueMember = a, DisplayMember = a }));
+
+    public CrmCustomersViewModel(ICustomerService customerService, IDialogService dialogService, IPdfExportService pdfExportService)
     {
         _customerService = customerService;
         _dialogService = dialogService;
+        _pdfExportService = pdfExportService;
     }
 
     partial void OnSortOptionChanged(string value) => _ = LoadAsync(1);
+
+    partial void OnSearchTextChanged(string value) => _ = LoadAsync(1);
+
+    /// <summary>An empty first entry, then the twelve months, so a month's number is its index.</summary>
+    public ObservableCollection<ComboBoxItem> InitializeMonths()
+    {
+        Months.Clear();
+        Months.Add(new ComboBoxItem { ValueMember = null, DisplayMember = "" });
+        for (int month = 1; month <= 12; month++)
+            Months.Add(new ComboBoxItem { ValueMember = month, DisplayMember = CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(month) });
+        return Months;
+    }
+
+    public Task ExecuteLoadCustomersCommand() => LoadAsync(_page);
 
     [RelayCommand]
     private Task SearchFocused() => LoadAsync(1);
@@ -85,6 +110,21 @@ public partial class CrmCustomersViewModel : ObservableObject
         await _dialogService.ShowAlertAsync($"Saved {Customers.Count} customers to {path}", "Export");
     }
 
+    [RelayCommand]
+    private async Task ExportToPdf()
+    {
+        try
+        {
+            var fileName = await _pdfExportService.ExportCustomerListToPdfAsync(Customers);
+            var path = Path.Combine(await _pdfExportService.GetDownloadsFolderPathAsync(), fileName);
+            await _dialogService.ShowAlertAsync($"Saved {Customers.Count} customers to {path}", "Export");
+        }
+        catch (Exception ex)
+        {
+            await _dialogService.ShowAlertAsync(ex.Message, "Export");
+        }
+    }
+
     /// <summary>Loads one page with the current search and sort; the stat cards sum up that page.</summary>
     public async Task LoadAsync(int page)
     {
@@ -99,8 +139,10 @@ public partial class CrmCustomersViewModel : ObservableObject
             foreach (var customer in result?.Items ?? new List<CustomerReportDto>())
                 Customers.Add(customer);
             TotalCustomers = result?.TotalCount ?? 0;
-            PaxValue = Customers.Count == 0 ? 0 : Math.Round((decimal)Customers.Average(c => c.TotalVisits), 1);
-            AoVRevenue = Customers.Sum(c => c.CurrentRewardPoints);
+            // Average spend per customer and per visit on this page.
+            PaxValue = Customers.Count == 0 ? 0 : Customers.Average(c => c.TotalPurchaseAmount);
+            var visits = Customers.Sum(c => c.TotalVisits);
+            AoVRevenue = visits == 0 ? 0 : Math.Round(Customers.Sum(c => c.TotalPurchaseAmount) / visits, 2);
         }
         catch (Exception ex)
         {

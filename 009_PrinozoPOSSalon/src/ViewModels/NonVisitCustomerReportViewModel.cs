@@ -10,7 +10,8 @@ public partial class NonVisitCustomerReportViewModel : ObservableObject
 {
     private static readonly int[] Periods = { 30, 60, 90, 180, 365 };
     private const int PageSize = 20;
-    private const string SortBy = "DaysSinceLastVisit";
+    private string _sortBy = "DaysSinceLastVisit";
+    private bool _sortAscending;
     private readonly ICustomerService _customerService;
     private readonly IDialogService _dialogService;
     private List<CustomerReportDto> _loaded = new();
@@ -21,15 +22,16 @@ public partial class NonVisitCustomerReportViewModel : ObservableObject
     [ObservableProperty] private bool isBusy;
     [ObservableProperty] private int totalCustomers;
     [ObservableProperty] private double averageDaysSinceLastVisit;
+    [ObservableProperty] private decimal totalPurchaseAmount;
     [ObservableProperty] private int currentPage = 1;
 
     public List<string> PeriodOptions { get; } = Periods.Select(d => $"{d} days").ToList();
 
     public ObservableCollection<CustomerReportDto> Customers { get; } = new();
 
-    /// <summary>The arrow shown on a column header: the report is sorted by days away, longest first.</summary>
-    public SortFlags SortedAscending { get; } = new(string.Empty);
-    public SortFlags SortedDescending { get; } = new(SortBy);
+    /// <summary>The arrow shown on a column header: first by days away, longest first; tapping a header sorts by it.</summary>
+    public SortFlags SortedAscending => new(_sortAscending ? _sortBy : string.Empty);
+    public SortFlags SortedDescending => new(_sortAscending ? string.Empty : _sortBy);
 
     public bool CanExport => Customers.Count > 0;
     public bool HasPreviousPage => CurrentPage > 1;
@@ -58,11 +60,12 @@ public partial class NonVisitCustomerReportViewModel : ObservableObject
         try
         {
             var period = Periods[Math.Clamp(SelectedPeriodIndex, 0, Periods.Length - 1)];
-            var result = await _customerService.GetNonVisitCustomerReportAsync(period, CurrentPage, PageSize, SortBy, false);
+            var result = await _customerService.GetNonVisitCustomerReportAsync(period, CurrentPage, PageSize, _sortBy, _sortAscending);
             _loaded = result?.Items ?? new List<CustomerReportDto>();
             TotalCustomers = result?.TotalCount ?? 0;
             var days = _loaded.Where(c => c.LastVisit.HasValue).Select(c => (DateTime.UtcNow - c.LastVisit!.Value).TotalDays).ToList();
             AverageDaysSinceLastVisit = days.Count == 0 ? 0 : Math.Round(days.Average());
+            TotalPurchaseAmount = _loaded.Sum(c => c.TotalPurchaseAmount);
             FilterBySearchText(SearchText);
         }
         catch (Exception ex)
@@ -88,6 +91,18 @@ public partial class NonVisitCustomerReportViewModel : ObservableObject
                      || (c.Phone ?? string.Empty).Contains(text.Trim())))
             Customers.Add(customer);
         OnPropertyChanged(nameof(CanExport));
+    }
+
+    /// <summary>The shown column flips its direction; another column starts ascending, from page 1.</summary>
+    [RelayCommand]
+    private Task SortAsync(string key)
+    {
+        _sortAscending = key == _sortBy && !_sortAscending;
+        _sortBy = key;
+        CurrentPage = 1;
+        OnPropertyChanged(nameof(SortedAscending));
+        OnPropertyChanged(nameof(SortedDescending));
+        return LoadDataAsync();
     }
 
     [RelayCommand]
