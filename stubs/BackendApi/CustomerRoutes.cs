@@ -81,6 +81,7 @@ public static class CustomerRoutes
                 ["fullName"] = string.Join(" ", new[] { c["firstName"], c["middleName"], c["lastName"] }
                     .Select(n => (string?)n).Where(n => !string.IsNullOrWhiteSpace(n))),
                 ["lastVisit"] = mine.Count == 0 ? null : mine.Max(v => v.time),
+                ["daysSinceLastVisit"] = mine.Count == 0 ? null : (int)(DateTime.UtcNow - mine.Max(v => v.time)).TotalDays,
                 ["totalVisits"] = mine.Select(v => v.time.ToLocalTime().Date).Distinct().Count(),
                 ["totalPurchaseAmount"] = mine.Sum(v => v.total),
                 ["currentRewardPoints"] = c["currentRewardPoints"]?.DeepClone() ?? 0

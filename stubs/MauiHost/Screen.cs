@@ -139,6 +139,9 @@ public class Screen
             case ImageButton imageButton when ToolTipProperties.GetText(imageButton) is string tip: // an icon is tapped by its tooltip
                 text.AppendLine($"<{tip}>{(imageButton.IsEnabled ? "" : " (off)")}");
                 return;
+            case DatePicker datePicker:
+                text.AppendLine($"[date: {datePicker.Date:MM/dd/yyyy}]");
+                return;
             case Picker picker:
                 text.AppendLine($"list {++lists}: {picker.Title}");
                 for (var i = 0; i < picker.Items.Count; i++)
@@ -245,6 +248,13 @@ public class Screen
             case "type":
                 var parts = rest.Split('=', 2);
                 var entry = Visible<InputView>(Front).FirstOrDefault(e => string.Equals(e.Placeholder, parts[0].Trim(), StringComparison.OrdinalIgnoreCase));
+                var datePicker = parts[0].Trim().StartsWith("date", StringComparison.OrdinalIgnoreCase) // type date N = yyyy-MM-dd
+                    ? Visible<DatePicker>(Front).ElementAtOrDefault(int.TryParse(parts[0].Trim()[4..], out var n) ? n - 1 : 0) : null;
+                if (entry == null && datePicker != null && parts.Length == 2 && DateTime.TryParse(parts[1].Trim(), CultureInfo.InvariantCulture, out var date))
+                {
+                    datePicker.Date = date;
+                    return null;
+                }
                 if (entry == null || parts.Length < 2) return $"no entry '{parts[0].Trim()}'";
                 entry.Text = parts[1].Trim();
                 return null;

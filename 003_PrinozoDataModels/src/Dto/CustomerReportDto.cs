@@ -19,5 +19,6 @@ namespace Prinozo.DataModels.Dto
         public int TotalVisits { get; set; }
         public decimal CurrentRewardPoints { get; set; }
         public decimal TotalPurchaseAmount { get; set; }
+        public int? DaysSinceLastVisit { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 using CommunityToolkit.Maui.Converters;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
+using Prinozo.POS.Salon.Converters;
 using Prinozo.POS.Salon.ViewModels;
 using Microsoft.Extensions.Logging;
 using System;
@@ -79,6 +80,7 @@ public partial class NonVisitCustomerReportPage : ContentPage
 
         var customersView = new CollectionView { SelectionMode = SelectionMode.Single };
         customersView.SetBinding(ItemsView.ItemsSourceProperty, "Customers");
+        customersView.ItemTemplate = new DataTemplate(CreateCustomerRow);
         customersView.SetBinding(SelectableItemsView.SelectionChangedCommandProperty, "ViewCustomerDetailsCommand");
         customersView.SetBinding(SelectableItemsView.SelectionChangedCommandParameterProperty, new Binding("SelectedItem", source: customersView));
 
@@ -116,6 +118,21 @@ public partial class NonVisitCustomerReportPage : ContentPage
         rootGrid.Add(BuildPagingBar(), 0, 2);
 
         Content = rootGrid;
+    }
+
+    /// <summary>One row under the six headers, in their order.</summary>
+    private static object CreateCustomerRow()
+    {
+        var row = new Grid { Padding = new Thickness(0, 10) };
+        string[] paths = { "FullName", "Phone", "LastVisit", "DaysSinceLastVisit", "TotalVisits", "CurrentRewardPoints" };
+        for (var i = 0; i < paths.Length; i++)
+        {
+            row.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Star));
+            var cell = new Label();
+            cell.SetBinding(Label.TextProperty, i == 2 ? new Binding(paths[i], converter: new UtcToLocalTimeConverter(), stringFormat: "{0:MM/dd/yyyy}") : new Binding(paths[i]));
+            row.Add(cell, i, 0);
+        }
+        return row;
     }
 
     private static View CreateSortHeader(string title, string key)

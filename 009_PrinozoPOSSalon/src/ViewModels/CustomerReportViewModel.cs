@@ -22,6 +22,8 @@ public partial class CustomerReportViewModel : ObservableObject
     public CustomerReportViewModel(ICustomerService customerService)
     {
         _customerService = customerService;
+        // Set before the page binds its date pickers, which would otherwise push their own dates in.
+        Initialize();
     }
 
     /// <summary>Sets the range to this month the first time; later calls keep the chosen range.</summary>

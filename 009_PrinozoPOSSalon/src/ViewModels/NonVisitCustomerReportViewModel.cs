@@ -97,7 +97,7 @@ public partial class NonVisitCustomerReportViewModel : ObservableObject
     [RelayCommand]
     private Task SortAsync(string key)
     {
-        _sortAscending = key == _sortBy && !_sortAscending;
+        _sortAscending = key != _sortBy || !_sortAscending;
         _sortBy = key;
         CurrentPage = 1;
         OnPropertyChanged(nameof(SortedAscending));
