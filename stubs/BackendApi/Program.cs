@@ -25,6 +25,7 @@ app.MapSpinRoutes();
 app.MapSalonRoutes();
 app.MapAiRoutes();
 app.MapAdminRoutes();
+app.MapCustomerRoutes();
 app.Run();
 
 public partial class Program;

@@ -13,8 +13,6 @@ using Prinozo.POS.Salon.Services;
 using Prinozo.POS.Salon.ViewModels;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Salon.Tests;
 
 /// <summary>Update check, memory diagnostics, marketing campaigns and exception handling, against the API stand-in.</summary>

@@ -1,6 +1,9 @@
 using MauiHost;
 using Xunit;
 
+// The app's statics (Shell.Current, ViewModelLocator) and the host's dispatcher allow one salon at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Salon.Tests;
 
 /// <summary>The salon starts through its own MauiProgram in the host stand-in and its pages open.</summary>

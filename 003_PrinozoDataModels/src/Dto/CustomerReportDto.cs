@@ -18,5 +18,7 @@ namespace Prinozo.DataModels.Dto
         public DateTime? LastVisit { get; set; }
         public int TotalVisits { get; set; }
         public decimal CurrentRewardPoints { get; set; }
+        public decimal TotalPurchaseAmount { get; set; }
+        public int? DaysSinceLastVisit { get; set; }
     }
 }
