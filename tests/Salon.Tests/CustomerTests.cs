@@ -24,6 +24,8 @@ public sealed class CustomerTests : IDisposable
         _screen.Preferences.Set("ApiBaseUrl", "http://localhost/");
         _screen.Start(Prinozo.POS.Salon.MauiProgram.CreateMauiApp, services =>
             services.ConfigureHttpClientDefaults(client => client.ConfigurePrimaryHttpMessageHandler(() => _api.Server.CreateHandler())));
+        _screen.Loop.RunUntilQuiet(_screen.Quiet);
+        if (_screen.Render().Contains("New Version Available")) Do("tap Cancel"); // the seed's newer version (S18)
     }
 
     public void Dispose() => _api.Dispose();
