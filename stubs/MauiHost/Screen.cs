@@ -104,6 +104,8 @@ public class Screen
         var text = new StringBuilder();
         var page = CurrentPage;
         text.AppendLine($"=== {page.GetType().Name}{(string.IsNullOrEmpty(page.Title) ? "" : $": {page.Title}")} ===");
+        if (page.ToolbarItems.Count > 0)
+            text.AppendLine(string.Join(" ", page.ToolbarItems.Select(t => $"<{t.Text}>")));
         var lists = 0;
         var checkBoxes = 0;
         Write(page, text, ref lists, ref checkBoxes);
@@ -135,6 +137,9 @@ public class Screen
                 return;
             case Button button:
                 text.AppendLine($"<{button.Text}>{(button.IsEnabled ? "" : " (off)")}");
+                return;
+            case DatePicker picker:
+                text.AppendLine($"[date: {picker.Date:yyyy-MM-dd}]");
                 return;
             case CheckBox checkBox:
                 text.AppendLine($"[{(checkBox.IsChecked ? "x" : " ")}] (check {++checkBoxes})");
@@ -187,7 +192,7 @@ public class Screen
     }
 
     /// <summary>
-    /// Runs one input line: tap TEXT | type PLACEHOLDER = TEXT | check N | pick [LIST] ITEM | go ROUTE | back | show.
+    /// Runs one input line: tap TEXT | type PLACEHOLDER = TEXT | date N = yyyy-MM-dd | check N | pick [LIST] ITEM | go ROUTE | back | show.
     /// A choice is answered with tap OPTION, a prompt with type ANSWER (or tap its buttons).
     /// Returns a message for the person when the line could not be done.
     /// </summary>
@@ -216,6 +221,12 @@ public class Screen
         {
             case "tap":
                 var button = Visible<Button>(Front).FirstOrDefault(b => string.Equals(b.Text, rest, StringComparison.OrdinalIgnoreCase));
+                var toolbarItem = CurrentPage.ToolbarItems.FirstOrDefault(t => string.Equals(t.Text, rest, StringComparison.OrdinalIgnoreCase));
+                if (button == null && toolbarItem != null)
+                {
+                    ((IMenuItemController)toolbarItem).Activate();
+                    return null;
+                }
                 if (button == null) return $"no button '{rest}'";
                 if (!button.IsEnabled) return $"'{rest}' is off";
                 ((IButtonController)button).SendClicked();
@@ -225,6 +236,12 @@ public class Screen
                 var entry = Visible<Entry>(Front).FirstOrDefault(e => string.Equals(e.Placeholder, parts[0].Trim(), StringComparison.OrdinalIgnoreCase));
                 if (entry == null || parts.Length < 2) return $"no entry '{parts[0].Trim()}'";
                 entry.Text = parts[1].Trim();
+                return null;
+            case "date":
+                var dateParts = rest.Split('=', 2);
+                var datePicker = Visible<DatePicker>(Front).ElementAtOrDefault(int.TryParse(dateParts[0], out var d) ? d - 1 : 0);
+                if (datePicker == null || dateParts.Length < 2) return "no such date picker";
+                datePicker.Date = DateTime.Parse(dateParts[1].Trim(), CultureInfo.InvariantCulture);
                 return null;
             case "check":
                 var checkBox = Visible<CheckBox>(Front).ElementAtOrDefault(int.TryParse(rest, out var c) ? c - 1 : 0);
@@ -258,7 +275,7 @@ public class Screen
             case "":
                 return null;
             default:
-                return $"unknown '{verb}' (tap, type, check, pick, go, back, show, wait)";
+                return $"unknown '{verb}' (tap, type, date, check, pick, go, back, show, wait)";
         }
     }
 

@@ -16,4 +16,11 @@ public partial class AIAnalyticsDashboardPage : ContentPage
         // Set after InitializeComponent so layout bindings resolve against the view model.
         BindingContext = _viewModel;
     }
+
+    /// <summary>The analysis starts once the page shows (its view model asks first).</summary>
+    protected override async void OnAppearing()
+    {
+        base.OnAppearing();
+        await _viewModel.StartAnalysisAsync();
+    }
 }

@@ -89,10 +89,13 @@ namespace Prinozo.POS.Salon.Pages
             var generateButton = new Button { Text = "Generate" };
             generateButton.SetBinding(Button.CommandProperty, nameof(SalesAnalyticsViewModel.GenerateReportCommand));
 
+            var staffButton = new Button { Text = "Staff Performance" };
+            staffButton.SetBinding(Button.CommandProperty, nameof(SalesAnalyticsViewModel.ShowStaffPerformanceCommand));
+
             var dateRangePanel = new HorizontalStackLayout
             {
                 Spacing = 8,
-                Children = { busyIndicator, startDatePicker, endDatePicker, generateButton }
+                Children = { busyIndicator, startDatePicker, endDatePicker, generateButton, staffButton }
             };
 
             // Summary and key figures
@@ -109,13 +112,13 @@ namespace Prinozo.POS.Salon.Pages
             predictedRevenueLabel.SetBinding(Label.TextProperty, nameof(SalesAnalyticsViewModel.PredictedRevenue));
 
             // Services and peak hours
-            var peakHoursView = new CollectionView();
+            var peakHoursView = new CollectionView { ItemTemplate = CreatePeakHourTemplate() };
             peakHoursView.SetBinding(ItemsView.ItemsSourceProperty, nameof(SalesAnalyticsViewModel.PeakHours));
 
-            var topServicesView = new CollectionView();
+            var topServicesView = new CollectionView { ItemTemplate = new DataTemplate(new ServiceRevenueRowTemplate().LoadDataTemplate) };
             topServicesView.SetBinding(ItemsView.ItemsSourceProperty, nameof(SalesAnalyticsViewModel.TopServices));
 
-            var decliningServicesView = new CollectionView();
+            var decliningServicesView = new CollectionView { ItemTemplate = new DataTemplate(new ServiceRevenueRowTemplate().LoadDataTemplate) };
             decliningServicesView.SetBinding(ItemsView.ItemsSourceProperty, nameof(SalesAnalyticsViewModel.DecliningServices));
 
             // Customers
@@ -129,7 +132,7 @@ namespace Prinozo.POS.Salon.Pages
             // if the collection raises property change notifications for Count.
             churnRiskCountLabel.SetBinding(Label.TextProperty, "ChurnRiskCustomers.Count", BindingMode.OneWay);
 
-            var customerSegmentsView = new CollectionView();
+            var customerSegmentsView = new CollectionView { ItemTemplate = SegmentTemplate };
             customerSegmentsView.SetBinding(ItemsView.ItemsSourceProperty, nameof(SalesAnalyticsViewModel.CustomerSegments));
 
             var churnRiskCustomersView = new CollectionView();
@@ -139,7 +142,7 @@ namespace Prinozo.POS.Salon.Pages
             var aiInsightsLabel = new Label();
             aiInsightsLabel.SetBinding(Label.TextProperty, nameof(SalesAnalyticsViewModel.AiInsights));
 
-            var recommendationsView = new CollectionView();
+            var recommendationsView = new CollectionView { ItemTemplate = new DataTemplate(new CategoryNameTemplate().LoadDataTemplate) };
             recommendationsView.SetBinding(ItemsView.ItemsSourceProperty, nameof(SalesAnalyticsViewModel.Recommendations));
 
             // The error panel sits first in the scrolling panel so a failure message appears above

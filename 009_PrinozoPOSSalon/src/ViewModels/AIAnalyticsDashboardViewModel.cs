@@ -172,10 +172,10 @@ namespace Prinozo.POS.Salon.ViewModels
         private async Task<bool> ShowAnalyticsOptInConfirmationAsync()
         {
             var result = await _dialogService.ShowConfirmationAsync(
-                "AI Data Analysis",
+                title: "AI Data Analysis", message:
                 "This operation takes up to 5 minutes to analyze your data. Continue?",
-                "OK",
-                "Cancel");
+                Ok: "OK",
+                Cancel: "Cancel");
 
             return result;
         }
@@ -262,7 +262,7 @@ namespace Prinozo.POS.Salon.ViewModels
                     AiServiceStatus = "Warning";
                     AiServiceStatusText = "Using cached data";
 
-                    await _dialogService.ShowAlertAsync("AI Analytics",
+                    await _dialogService.ShowAlertAsync(title: "AI Analytics", message:
                         $"Unable to fetch latest data: {report.ErrorMessage}. Showing cached analytics.");
                 }
 
@@ -277,7 +277,7 @@ namespace Prinozo.POS.Salon.ViewModels
                 AiServiceStatus = "Error";
                 AiServiceStatusText = "Service unavailable";
 
-                await _dialogService.ShowAlertAsync("Error", $"Failed to load analytics: {ex.Message}");
+                await _dialogService.ShowAlertAsync(title: "Error", message: $"Failed to load analytics: {ex.Message}");
             }
             finally
             {
@@ -468,7 +468,7 @@ namespace Prinozo.POS.Salon.ViewModels
             // Equal dates are rejected as well as reversed ones.
             if (EndDate <= StartDate)
             {
-                await _dialogService.ShowAlertAsync("Invalid Date Range", "End date must be after start date.");
+                await _dialogService.ShowAlertAsync(title: "Invalid Date Range", message: "End date must be after start date.");
                 return;
             }
 
@@ -499,12 +499,12 @@ namespace Prinozo.POS.Salon.ViewModels
                 
                 var downloadsPath = await _pdfExportService.GetDownloadsFolderPathAsync();
                 
-                await _dialogService.ShowAlertAsync("Export Successful", 
+                await _dialogService.ShowAlertAsync(title: "Export Successful", message: 
                     $"AI Analytics Dashboard report has been exported successfully!\n\nFile: {fileName}\nLocation: {downloadsPath}");
             }
             catch (Exception ex)
             {
-                await _dialogService.ShowAlertAsync("Export Error", $"Failed to export report: {ex.Message}");
+                await _dialogService.ShowAlertAsync(title: "Export Error", message: $"Failed to export report: {ex.Message}");
             }
             finally
             {
@@ -532,17 +532,17 @@ namespace Prinozo.POS.Salon.ViewModels
                         report.CustomerBehavior.ChurnRiskCustomers.Take(10).Select(c => 
                             $"• {c.CustomerName} - Last visit: {c.DaysSinceLastVisit} days ago"));
                     
-                    await _dialogService.ShowAlertAsync("Churn Risk Customers", 
+                    await _dialogService.ShowAlertAsync(title: "Churn Risk Customers", message: 
                         $"Customers at risk of churning:\n\n{churnCustomers}");
                 }
                 else
                 {
-                    await _dialogService.ShowAlertAsync("Churn Details", "No churn risk data available.");
+                    await _dialogService.ShowAlertAsync(title: "Churn Details", message: "No churn risk data available.");
                 }
             }
             catch (Exception ex)
             {
-                await _dialogService.ShowAlertAsync("Error", $"Unable to load churn details: {ex.Message}");
+                await _dialogService.ShowAlertAsync(title: "Error", message: $"Unable to load churn details: {ex.Message}");
             }
         }
 
@@ -555,17 +555,17 @@ namespace Prinozo.POS.Salon.ViewModels
                 return;
 
             var execute = await _dialogService.ShowConfirmationAsync(
-                "Execute Recommendation",
+                title: "Execute Recommendation", message:
                 $"Execute: {recommendation.Title}\n\n{recommendation.Description}\n\nProceed with this action?",
-                "OK",
-                "Cancel");
+                Ok: "OK",
+                Cancel: "Cancel");
 
             if (execute)
             {
                 // Sets the flag on the model object, then removes the card from the list. The
                 // change is not persisted here.
                 recommendation.IsImplemented = true;
-                await _dialogService.ShowAlertAsync("Action Executed", 
+                await _dialogService.ShowAlertAsync(title: "Action Executed", message: 
                     $"Recommendation '{recommendation.Title}' has been marked as implemented.");
                 
                 RecommendedActions.Remove(recommendation);

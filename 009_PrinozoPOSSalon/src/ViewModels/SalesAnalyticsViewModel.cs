@@ -1,4 +1,6 @@
 using System.Diagnostics;
+using Microsoft.Extensions.DependencyInjection;
+using Prinozo.POS.Salon.Popups;
 
 namespace Prinozo.POS.Salon.ViewModels;
 
@@ -11,6 +13,8 @@ public partial class SalesAnalyticsViewModel : ObservableObject
     private readonly AISalesAnalyticsService _analyticsService;
     private readonly IPdfExportService _pdfExportService;
     private readonly IDialogService _dialogService;
+    private readonly INavigationService _navigationService;
+    private readonly IServiceProvider _services;
     private SalesAnalyticsReport? _report;
 
     [ObservableProperty] private DateTime startDate = DateTime.Today.AddMonths(-3);
@@ -35,8 +39,11 @@ public partial class SalesAnalyticsViewModel : ObservableObject
     public ObservableCollection<CustomerSegment> CustomerSegments { get; } = new();
     public ObservableCollection<string> Recommendations { get; } = new();
 
-    public SalesAnalyticsViewModel(AISalesAnalyticsService analyticsService, IPdfExportService pdfExportService, IDialogService dialogService)
+    public SalesAnalyticsViewModel(AISalesAnalyticsService analyticsService, IPdfExportService pdfExportService, IDialogService dialogService,
+        INavigationService navigationService, IServiceProvider services)
     {
+        _navigationService = navigationService;
+        _services = services;
         _analyticsService = analyticsService;
         _pdfExportService = pdfExportService;
         _dialogService = dialogService;
@@ -105,6 +112,16 @@ public partial class SalesAnalyticsViewModel : ObservableObject
         }
         var fileName = await _pdfExportService.ExportSalesAnalyticsToPdfAsync(_report);
         await _dialogService.ShowAlertAsync($"Saved {fileName}", "Export");
+    }
+
+    /// <summary>The staff payout graph for the report's date range.</summary>
+    [RelayCommand]
+    private async Task ShowStaffPerformanceAsync()
+    {
+        var staffViewModel = _services.GetRequiredService<StaffPerformanceGraphViewModel>();
+        staffViewModel.StartDate = StartDate;
+        staffViewModel.EndDate = EndDate;
+        await _navigationService.ShowPopUpAsync(new StaffPerformanceGraphPopup(staffViewModel));
     }
 
     /// <summary>Makes the report the first time the page shows.</summary>
