@@ -26,6 +26,7 @@ app.MapSalonRoutes();
 app.MapAiRoutes();
 app.MapAdminRoutes();
 app.MapCustomerRoutes();
+app.MapReportRoutes();
 app.Run();
 
 public partial class Program;

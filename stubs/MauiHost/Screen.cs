@@ -115,6 +115,8 @@ public class Screen
         var text = new StringBuilder();
         var page = CurrentPage;
         text.AppendLine($"=== {page.GetType().Name}{(string.IsNullOrEmpty(page.Title) ? "" : $": {page.Title}")} ===");
+        if (page.ToolbarItems.Count > 0)
+            text.AppendLine(string.Join(" ", page.ToolbarItems.Select(t => $"<{t.Text}>")));
         var lists = 0;
         var checkBoxes = 0;
         Write(page, text, ref lists, ref checkBoxes);
@@ -151,7 +153,7 @@ public class Screen
                 text.AppendLine($"<{tip}>{(imageButton.IsEnabled ? "" : " (off)")}");
                 return;
             case DatePicker datePicker:
-                text.AppendLine($"[date: {datePicker.Date:MM/dd/yyyy}]");
+                text.AppendLine($"[date: {datePicker.Date:yyyy-MM-dd}]");
                 return;
             case Picker picker:
                 text.AppendLine($"list {++lists}: {picker.Title}");
@@ -216,7 +218,7 @@ public class Screen
     }
 
     /// <summary>
-    /// Runs one input line: tap TEXT | type PLACEHOLDER = TEXT | check N | pick [LIST] ITEM | go ROUTE | back | show.
+    /// Runs one input line: tap TEXT | type PLACEHOLDER = TEXT | date N = yyyy-MM-dd | check N | pick [LIST] ITEM | go ROUTE | back | show.
     /// A choice is answered with tap OPTION, a prompt with type ANSWER (or tap its buttons).
     /// Returns a message for the person when the line could not be done.
     /// </summary>
@@ -245,6 +247,12 @@ public class Screen
         {
             case "tap":
                 var button = Visible<View>(Front).OfType<IButtonController>().FirstOrDefault(b => string.Equals(b is Button t ? t.Text : ToolTipProperties.GetText((View)b) as string, rest, StringComparison.OrdinalIgnoreCase)) as View;
+                var toolbarItem = CurrentPage.ToolbarItems.FirstOrDefault(t => string.Equals(t.Text, rest, StringComparison.OrdinalIgnoreCase));
+                if (button == null && toolbarItem != null)
+                {
+                    ((IMenuItemController)toolbarItem).Activate();
+                    return null;
+                }
                 var tapped = button == null ? Visible<View>(Front).Where(v => Visible<Label>(v).Any(l => string.Equals(l.Text, rest, StringComparison.OrdinalIgnoreCase)))
                     .SelectMany(v => v.GestureRecognizers.OfType<TapGestureRecognizer>()).LastOrDefault() : null; // a tappable label, e.g. a column header
                 if (tapped?.Command != null)
@@ -259,15 +267,14 @@ public class Screen
             case "type":
                 var parts = rest.Split('=', 2);
                 var entry = Visible<InputView>(Front).FirstOrDefault(e => string.Equals(e.Placeholder, parts[0].Trim(), StringComparison.OrdinalIgnoreCase));
-                var datePicker = parts[0].Trim().StartsWith("date", StringComparison.OrdinalIgnoreCase) // type date N = yyyy-MM-dd
-                    ? Visible<DatePicker>(Front).ElementAtOrDefault(int.TryParse(parts[0].Trim()[4..], out var n) ? n - 1 : 0) : null;
-                if (entry == null && datePicker != null && parts.Length == 2 && DateTime.TryParse(parts[1].Trim(), CultureInfo.InvariantCulture, out var date))
-                {
-                    datePicker.Date = date;
-                    return null;
-                }
                 if (entry == null || parts.Length < 2) return $"no entry '{parts[0].Trim()}'";
                 entry.Text = parts[1].Trim();
+                return null;
+            case "date":
+                var dateParts = rest.Split('=', 2);
+                var datePicker = Visible<DatePicker>(Front).ElementAtOrDefault(int.TryParse(dateParts[0], out var d) ? d - 1 : 0);
+                if (datePicker == null || dateParts.Length < 2) return "no such date picker";
+                datePicker.Date = DateTime.Parse(dateParts[1].Trim(), CultureInfo.InvariantCulture);
                 return null;
             case "check":
                 var checkBox = Visible<CheckBox>(Front).ElementAtOrDefault(int.TryParse(rest, out var c) ? c - 1 : 0);
@@ -312,7 +319,7 @@ public class Screen
             case "":
                 return null;
             default:
-                return $"unknown '{verb}' (tap, type, check, pick, go, back, show, wait)";
+                return $"unknown '{verb}' (tap, type, date, check, pick, go, back, show, wait)";
         }
     }
 

@@ -77,7 +77,7 @@ public sealed class CustomerTests : IDisposable
         Assert.Contains("Ann Carter", _screen.Render());
         Assert.DoesNotContain("Cora Evans", _screen.Render());
 
-        Do($"type date 1 = {DateTime.Today.AddDays(-120):yyyy-MM-dd}");
+        Do($"date 1 = {DateTime.Today.AddDays(-120):yyyy-MM-dd}");
         Assert.Contains("Cora Evans", _screen.Render());
         Assert.Contains("(3 customers)", _screen.Render());
     }
