@@ -8,11 +8,15 @@ public static class AiRoutes
 {
     public static IResult Ok(object? data) => Results.Json(new { success = true, message = "OK", data });
 
-    /// <summary>A reply that restates the prompt's first line, so callers see it was read.</summary>
+    /// <summary>
+    /// A reply that restates the prompt's question (the support chat's "User question:" line, else the first
+    /// line), so callers see it was read.
+    /// </summary>
     public static string Reply(string? prompt)
     {
-        var topic = (prompt ?? string.Empty).Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
-            .FirstOrDefault() ?? "your question";
+        var lines = (prompt ?? string.Empty).Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+        var topic = lines.FirstOrDefault(l => l.StartsWith("User question:"))?["User question:".Length..].Trim()
+            ?? lines.FirstOrDefault() ?? "your question";
         return $"About \"{topic}\": here is what I suggest, based on what you sent.";
     }
 

@@ -177,6 +177,11 @@ public class Screen
         return text.ToString().Trim().Replace(Environment.NewLine, " | ");
     }
 
+    /// <summary>The buttons inside the items of the visible lists, each item as its template shows it.</summary>
+    private IEnumerable<Button> ItemButtons(Element element) =>
+        Visible<ItemsView>(element).SelectMany(items => (items.ItemsSource ?? Array.Empty<object>()).Cast<object>()
+            .Select(item => Realize(items, item)).OfType<View>().SelectMany(Visible<Button>));
+
     private IEnumerable<T> Visible<T>(Element element) where T : Element
     {
         if (element is VisualElement { IsVisible: false }) yield break;
@@ -187,7 +192,7 @@ public class Screen
     }
 
     /// <summary>
-    /// Runs one input line: tap TEXT | type PLACEHOLDER = TEXT | check N | pick [LIST] ITEM | go ROUTE | back | show.
+    /// Runs one input line: tap TEXT (a button, one in a list item, or a tappable view) | type PLACEHOLDER = TEXT | check N | pick [LIST] ITEM | go ROUTE | back | show.
     /// A choice is answered with tap OPTION, a prompt with type ANSWER (or tap its buttons).
     /// Returns a message for the person when the line could not be done.
     /// </summary>
@@ -215,7 +220,13 @@ public class Screen
         switch (verb)
         {
             case "tap":
-                var button = Visible<Button>(Front).FirstOrDefault(b => string.Equals(b.Text, rest, StringComparison.OrdinalIgnoreCase));
+                var button = Visible<Button>(Front).Concat(ItemButtons(Front)).FirstOrDefault(b => string.Equals(b.Text, rest, StringComparison.OrdinalIgnoreCase));
+                if (button == null && Visible<View>(Front).Where(v => Visible<Label>(v).Any(l => l.Text == rest))
+                        .SelectMany(v => v.GestureRecognizers.OfType<TapGestureRecognizer>()).LastOrDefault(t => t.Command != null) is { } tapped)
+                {
+                    tapped.Command!.Execute(tapped.CommandParameter); // a tappable view showing the text
+                    return null;
+                }
                 if (button == null) return $"no button '{rest}'";
                 if (!button.IsEnabled) return $"'{rest}' is off";
                 ((IButtonController)button).SendClicked();

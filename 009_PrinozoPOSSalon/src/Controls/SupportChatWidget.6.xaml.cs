@@ -29,7 +29,7 @@ public partial class SupportChatWidget : ContentView
             // The item is the card's binding context, so commands are looked up on the nearest
             // ancestor whose context is a SupportChatViewModel.
             tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(
-                "SendMessageCommand",
+                "SendCommonQuestionCommand",
                 source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(SupportChatViewModel))));
             tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("Message"));
             card.GestureRecognizers.Add(tap);

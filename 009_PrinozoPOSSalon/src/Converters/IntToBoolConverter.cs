@@ -7,7 +7,7 @@ public class IntToBoolConverter : IValueConverter
 {
     public object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
     {
-        return value != null && System.Convert.ToInt64(value, culture) > 0;
+        return value != null && System.Convert.ToDouble(value, culture) > 0;
     }
 
     public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)

@@ -7,4 +7,6 @@ public class ProactiveHelpSuggestion
     public bool IsShown { get; set; }
     public string Priority { get; set; }
     public UserRole TargetRole { get; set; }
+    public string Title { get; set; }
+    public string Message { get; set; }
 }

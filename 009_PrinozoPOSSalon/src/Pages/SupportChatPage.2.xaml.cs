@@ -22,18 +22,18 @@ namespace Prinozo.POS.Salon.Pages
             InitializeComponent();
             // The view model comes from the app's service provider, so it must be registered
             // before this page is built.
-            BindingContext = AppLifecycleManager.Services.GetRequiredService<SupportChatViewModel>();
+            BindingContext = ViewModelLocator.Services.GetRequiredService<SupportChatViewModel>();
         }
 
         [MemberNotNull(nameof(ChatScrollView), nameof(MessagesCollectionView))]
         private void InitializeComponent()
         {
             var stringEqualityToColorConverter = new StringEqualityToColorConverter();
-            var isGreaterThanZeroConverter = new IsGreaterThanZeroConverter();
+            var isGreaterThanZeroConverter = new IntToBoolConverter();
             var boolToColorConverter = new BoolToColorConverter();
             var inverseBoolConverter = new InverseBoolConverter();
             var isNotNullOrEmptyConverter = new IsNotNullOrEmptyConverter();
-            var doubleToVisibilityConverter = new DoubleToVisibilityConverter();
+            var doubleToVisibilityConverter = new IntToBoolConverter();
 
             var userMessageTemplate = new DataTemplate(LoadUserMessageTemplate);
             var aiMessageTemplate = new DataTemplate(LoadAIMessageTemplate);
@@ -381,27 +381,6 @@ namespace Prinozo.POS.Salon.Pages
             rootGrid.Children.Add(suggestedActionsFrame);
 
             Content = rootGrid;
-        }
-
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-            
-            // Auto-scroll to bottom when new messages arrive
-            if (BindingContext is SupportChatViewModel viewModel)
-            {
-                // A new handler is attached on every appearance and never removed, so later visits
-                // scroll once per attachment.
-                viewModel.Messages.CollectionChanged += (sender, e) =>
-                {
-                    if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Add)
-                    {
-                        // Fire-and-forget keeps the collection change synchronous; only additions
-                        // scroll, so clears and removals leave the position alone.
-                        _ = ScrollToBottom();
-                    }
-                };
-            }
         }
 
         private async Task ScrollToBottom()

@@ -1,17 +1,11 @@
 using Prinozo.POS.Salon.Models;
 using Prinozo.POS.Salon.ViewModels;
-using CommunityToolkit.Maui.Core.Primitives;
 using System.Runtime.CompilerServices;
 
 namespace Prinozo.POS.Salon.Pages;
 
 public partial class SupportChatPage : ContentPage
 {
-	public SupportChatPage()
-	{
-		InitializeComponent();
-	}
-
 	/// <summary>
 	/// Builds a fresh Button per quick reply; each button's binding context is a QuickReply item,
 	/// so its text and command parameter come from that item.

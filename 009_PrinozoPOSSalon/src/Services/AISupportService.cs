@@ -1311,9 +1311,14 @@ Tính năng Hệ thống:
             return new List<ProactiveHelpSuggestion>();
         }
 
+        /// <summary>
+        /// The page's common questions offered as tips; tapping one asks it.
+        /// </summary>
         private List<ProactiveHelpSuggestion> GetPageSpecificSuggestions(string currentPage, UserRole role)
         {
-            return new List<ProactiveHelpSuggestion>();
+            return GetCommonQuestionsForPage(currentPage)
+                .Select(question => new ProactiveHelpSuggestion { Title = question, Message = question, Priority = "Medium", TargetRole = role, ExpiresAt = DateTime.Now.AddHours(1) })
+                .ToList();
         }
 
         private string DetermineTrend(string category, DateTime startDate, DateTime endDate)

@@ -18,6 +18,8 @@ public class KnowledgeBaseService : IKnowledgeBaseService
     public KnowledgeBaseService(ILogger<KnowledgeBaseService> logger)
     {
         _logger = logger;
+        // Loaded once, when the app first needs the knowledge base (the service is a singleton).
+        _ = InitializeKnowledgeBaseAsync();
     }
 
     /// <summary>

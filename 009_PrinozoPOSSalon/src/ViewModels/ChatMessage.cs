@@ -56,6 +56,10 @@ namespace Prinozo.POS.Salon.ViewModels
         public string RelatedArticleId { get; set; }
         public List<Prinozo.POS.Salon.Models.TrainingStep> WorkflowSteps { get; set; }
 
+        /// <summary>How the chat page shows the message: the user's own, an escalation, or the assistant's.</summary>
+        public ViewModels.MessageType Type =>
+            IsFromUser ? ViewModels.MessageType.User : MessageType == ChatMessageType.Escalation ? ViewModels.MessageType.Escalation : ViewModels.MessageType.AI;
+
         public event PropertyChangedEventHandler? PropertyChanged;
 
         private void OnPropertyChanged(string propertyName)
