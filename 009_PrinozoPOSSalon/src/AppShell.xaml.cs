@@ -1,3 +1,4 @@
+using Prinozo.POS.Salon.Controls;
 using Prinozo.POS.Salon.Pages;
 using Prinozo.POS.Salon.ViewModels;
 
@@ -13,5 +14,23 @@ public partial class AppShell : Shell
         // Pages pushed by route (the AI support chat names "appointment-wizard").
         Routing.RegisterRoute("appointment-wizard", typeof(AppointmentWizardContainerPage));
         Routing.RegisterRoute(nameof(AIAnalyticsDashboardPage), typeof(AIAnalyticsDashboardPage));
+    }
+
+    /// <summary>
+    /// The floating help widget sits over every page but the support chat itself and gets the
+    /// page's name for its help.
+    /// </summary>
+    protected override void OnNavigated(ShellNavigatedEventArgs args)
+    {
+        base.OnNavigated(args);
+        // Added over the page's root grid, so the page's own views (and their two-way bindings) stay where they are.
+        if (CurrentPage is ContentPage { Content: Grid grid } page and not SupportChatPage && !grid.Children.OfType<SupportChatWidget>().Any())
+        {
+            var widget = ViewModelLocator.Get<SupportChatWidget>();
+            Grid.SetRowSpan(widget, Math.Max(1, grid.RowDefinitions.Count));
+            Grid.SetColumnSpan(widget, Math.Max(1, grid.ColumnDefinitions.Count));
+            grid.Children.Add(widget);
+            _ = widget.UpdatePageContextAsync(page.GetType().Name);
+        }
     }
 }

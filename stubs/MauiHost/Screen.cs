@@ -42,6 +42,7 @@ public class Screen
     public void Start(Func<Action<IServiceCollection>, MauiApp> createApp, Action<IServiceCollection>? moreServices = null)
     {
         SynchronizationContext.SetSynchronizationContext(Loop);
+        PopupExtensions.OpenPopups.Clear(); // a new app shows no popups yet
         CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US"); // the kiosk's locale
         Loop.Error += ex => Errors.Add(ex.ToString());
         DispatcherProvider.SetCurrent(Loop);
@@ -208,6 +209,11 @@ public class Screen
         return text.ToString().Trim().Replace(Environment.NewLine, " | ");
     }
 
+    /// <summary>The buttons inside the items of the visible lists, each item as its template shows it.</summary>
+    private IEnumerable<Button> ItemButtons(Element element) =>
+        Visible<ItemsView>(element).SelectMany(items => (items.ItemsSource ?? Array.Empty<object>()).Cast<object>()
+            .Select(item => Realize(items.ItemTemplate, items, item)).OfType<View>().SelectMany(Visible<Button>));
+
     private IEnumerable<T> Visible<T>(Element element) where T : Element
     {
         if (element is VisualElement { IsVisible: false }) yield break;
@@ -218,7 +224,7 @@ public class Screen
     }
 
     /// <summary>
-    /// Runs one input line: tap TEXT | type PLACEHOLDER = TEXT | date N = yyyy-MM-dd | check N | pick [LIST] ITEM | go ROUTE | back | show.
+    /// Runs one input line: tap TEXT (a button, one in a list item, or a tappable view) | type PLACEHOLDER = TEXT | date N = yyyy-MM-dd | check N | pick [LIST] ITEM | go ROUTE | back | show.
     /// A choice is answered with tap OPTION, a prompt with type ANSWER (or tap its buttons).
     /// Returns a message for the person when the line could not be done.
     /// </summary>
@@ -246,18 +252,17 @@ public class Screen
         switch (verb)
         {
             case "tap":
-                var button = Visible<View>(Front).OfType<IButtonController>().FirstOrDefault(b => string.Equals(b is Button t ? t.Text : ToolTipProperties.GetText((View)b) as string, rest, StringComparison.OrdinalIgnoreCase)) as View;
+                var button = Visible<View>(Front).OfType<IButtonController>().Concat(ItemButtons(Front)).FirstOrDefault(b => string.Equals(b is Button t ? t.Text : ToolTipProperties.GetText((View)b) as string, rest, StringComparison.OrdinalIgnoreCase)) as View;
                 var toolbarItem = CurrentPage.ToolbarItems.FirstOrDefault(t => string.Equals(t.Text, rest, StringComparison.OrdinalIgnoreCase));
                 if (button == null && toolbarItem != null)
                 {
                     ((IMenuItemController)toolbarItem).Activate();
                     return null;
                 }
-                var tapped = button == null ? Visible<View>(Front).Where(v => Visible<Label>(v).Any(l => string.Equals(l.Text, rest, StringComparison.OrdinalIgnoreCase)))
-                    .SelectMany(v => v.GestureRecognizers.OfType<TapGestureRecognizer>()).LastOrDefault() : null; // a tappable label, e.g. a column header
-                if (tapped?.Command != null)
+                if (button == null && Visible<View>(Front).Where(v => Visible<Label>(v).Any(l => string.Equals(l.Text, rest, StringComparison.OrdinalIgnoreCase)))
+                        .SelectMany(v => v.GestureRecognizers.OfType<TapGestureRecognizer>()).LastOrDefault(t => t.Command != null) is { } tapped)
                 {
-                    tapped.Command.Execute(tapped.CommandParameter);
+                    tapped.Command!.Execute(tapped.CommandParameter); // a tappable view showing the text, e.g. a column header
                     return null;
                 }
                 if (button == null) return $"no button '{rest}'";
