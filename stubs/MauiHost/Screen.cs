@@ -216,6 +216,14 @@ public class Screen
         {
             case "tap":
                 var button = Visible<Button>(Front).FirstOrDefault(b => string.Equals(b.Text, rest, StringComparison.OrdinalIgnoreCase));
+                if (button == null && Tappable(rest) is { } tappable)
+                {
+                    var (tapped, gesture) = tappable;
+                    if (gesture.Command != null) gesture.Command.Execute(gesture.CommandParameter);
+                    else typeof(TapGestureRecognizer).GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .First(m => m.Name == "SendTapped").Invoke(gesture, new object?[] { tapped, null });
+                    return null;
+                }
                 if (button == null) return $"no button '{rest}'";
                 if (!button.IsEnabled) return $"'{rest}' is off";
                 ((IButtonController)button).SendClicked();
@@ -261,6 +269,12 @@ public class Screen
                 return $"unknown '{verb}' (tap, type, check, pick, go, back, show, wait)";
         }
     }
+
+    /// <summary>A view with a tap gesture that shows a label with the text (e.g. an appointment card).</summary>
+    private (View, TapGestureRecognizer)? Tappable(string text) =>
+        Visible<View>(Front).Where(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
+                && Visible<Label>(v).Any(l => string.Equals(l.Text, text, StringComparison.OrdinalIgnoreCase)))
+            .Select(v => ((View, TapGestureRecognizer)?)(v, v.GestureRecognizers.OfType<TapGestureRecognizer>().First())).LastOrDefault();
 
     /// <summary>Runs a line on the UI thread and lets the app settle.</summary>
     public string? Do(string line)

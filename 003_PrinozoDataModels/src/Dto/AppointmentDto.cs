@@ -16,6 +16,7 @@ namespace Prinozo.DataModels.Dto
         public DateTime? EndTime { get; set; }
         public TimeSpan Duration { get; set; }
         public List<AppointmentServiceDto>? Services { get; set; }
+        public string ServiceNames => string.Join(", ", Services?.Select(s => s.Product?.Name) ?? Array.Empty<string>());
 
         /// <summary>
         /// One booked service: what is done and who does it.

@@ -1,6 +1,7 @@
 namespace Prinozo.DataModels.Dto;
 
-/// <summary>A booked slot in a staff member's schedule (StaffDto.AppointmentSlots).</summary>
+/// <summary>A slot in a staff member's schedule (StaffDto.AppointmentSlots); an hour row of the appointment calendar.</summary>
 public class AppointmentSlot
 {
+    public string HourDisplay { get; set; } = string.Empty;
 }

@@ -1,10 +1,7 @@
 using CommunityToolkit.Maui.Core.Extensions;
-using Prinozo.POS.Common.Extensions;
-using Prinozo.POS.Salon.Constants;
 using Prinozo.POS.Salon.Converters;
-using Prinozo.POS.Salon.Enums;
 using Prinozo.POS.Salon.Services;
-using Prinozo.POS.Salon.ViewModel;
+using Prinozo.POS.Salon.ViewModels;
 
 namespace Prinozo.POS.Salon.Pages;
 

@@ -69,9 +69,4 @@ public partial class AppointmentPage : ContentPage
 
 		return cell;
 	});
-
-	public AppointmentPage(AppointmentViewModel viewModel)
-	{
-		InitializeComponent();
-	}
 }

@@ -1,4 +1,5 @@
-using Prinozo.POS.Salon.ViewModels;
+using Prinozo.POS.Salon.Handlers;
+using Prinozo.POS.Salon.Methods;
 
 namespace Prinozo.POS.Salon.Pages;
 
@@ -10,13 +11,5 @@ public partial class AppointmentPage : ContentPage
     public AppointmentPage()
     {
         InitializeComponent();
-        BindingContext = ViewModelLocator.Get<AppointmentViewModel>();
-    }
-
-    protected override async void OnAppearing()
-    {
-        base.OnAppearing();
-        if (BindingContext is AppointmentViewModel viewModel && viewModel.Appointments.Count == 0)
-            await viewModel.LoadAsync();
     }
 }

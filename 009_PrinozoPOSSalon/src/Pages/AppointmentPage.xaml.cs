@@ -48,6 +48,7 @@ public partial class AppointmentPage : ContentPage
         var staffPanel = this.FindByName<StaffAppointmentsPanel>("StaffAppointmentsPanel");
         if (staffPanel != null)
         {
+            staffPanel.Resources["AppointmentTemplate"] = CreateAppointmentCardTemplate();
             staffPanel.AppointmentTapped += OnAppointmentTapped;
             System.Console.WriteLine("Successfully connected to StaffAppointmentsPanel");
         }

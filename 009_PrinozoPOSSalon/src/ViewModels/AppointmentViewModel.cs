@@ -3,6 +3,8 @@ namespace Prinozo.POS.Salon.ViewModels;
 /// <summary>
 /// The appointment list: appointments of a date range (today, this week, next week, this month),
 /// filtered by status, team (staff member) and customer; an appointment's status can be changed.
+/// The calendar: the chosen day's appointments in staff columns from 8 AM, one staff member's own
+/// column (staff view), and the day's week; it reloads itself while shown.
 /// </summary>
 public partial class AppointmentViewModel : ObservableObject
 {
@@ -19,12 +21,21 @@ public partial class AppointmentViewModel : ObservableObject
     [ObservableProperty] private string dateRange = "Today";
     [ObservableProperty] private TimeBlock? selectedAppointment;
     [ObservableProperty] private bool isBusy;
+    [ObservableProperty] private DateTime selectedDate = DateTime.Today;
+    [ObservableProperty] private bool isStaffView;
+    private List<AppointmentDto> _day = new();
+    private IDispatcherTimer? _refreshTimer;
 
     public List<string> StatusOptions { get; } = new() { All, "Pending", "Confirmed", "Reminded", "Completed", "Cancelled" };
     public List<string> DateIntervalOptions { get; } = new() { "Today", "This week", "Next week", "This month" };
     public ObservableCollection<Team> LandingTeams { get; } = new();
     public ObservableCollection<LandingCustomer> LandingCustomers { get; } = new();
     public ObservableCollection<TimeBlock> Appointments { get; } = new();
+    public ObservableCollection<AppointmentLayout> AppointmentLayouts { get; } = new();
+    public ObservableCollection<StaffAppointmentLayout> StaffAppointments { get; } = new();
+    public ObservableCollection<CalendarDay> WeekDays { get; } = new();
+    public List<AppointmentSlot> TimeSlots { get; } = Enumerable.Range(8, 15)
+        .Select(hour => new AppointmentSlot { HourDisplay = DateTime.Today.AddHours(hour).ToString("h tt") }).ToList();
 
     public AppointmentViewModel(IAppointmentService appointmentService, IDialogService dialogService)
     {
@@ -104,7 +115,7 @@ public partial class AppointmentViewModel : ObservableObject
         var teams = LandingTeams.ToList();
         Appointments.Clear();
         foreach (var appointment in _loaded
-                     .Where(a => StatusFilter == All || string.Equals(a.Status, StatusFilter, StringComparison.OrdinalIgnoreCase))
+                     .Where(a => string.IsNullOrEmpty(StatusFilter) || StatusFilter == All || string.Equals(a.Status, StatusFilter, StringComparison.OrdinalIgnoreCase))
                      .Where(a => SelectedTeam == null || a.TechId == SelectedTeam.Id)
                      .Where(a => SelectedCustomer == null || a.CustomerName == SelectedCustomer.FullName)
                      .OrderBy(a => a.StartTime))
@@ -122,14 +133,106 @@ public partial class AppointmentViewModel : ObservableObject
     private async Task OpenEditPopup(TimeBlock? block)
     {
         block ??= SelectedAppointment;
-        if (block == null)
-            return;
-        var status = await _dialogService.ShowSelectOption("Appointment", $"{block.CustomerName} {block.StartTime:g}", "Cancel", StatusOptions.Skip(1).ToArray());
+        if (block != null)
+            await EditAppointment(block.Appointment);
+    }
+
+    /// <summary>Loads the list (when empty) and the calendar of the chosen day.</summary>
+    [RelayCommand]
+    private async Task LoadCalendar(object? page)
+    {
+        if (_loaded.Count == 0)
+            await LoadAsync();
+        try
+        {
+            _day = await _appointmentService.GetAppointmentsByDateAsync(SelectedDate);
+            var teams = LandingTeams.ToList();
+            AppointmentLayouts.Clear();
+            foreach (var appointment in _day.OrderBy(a => a.StartTime))
+            {
+                var column = teams.FindIndex(t => t.Id == appointment.TechId);
+                AppointmentLayouts.Add(new AppointmentLayout
+                {
+                    Appointment = appointment,
+                    Column = column < 0 ? teams.Count : column,
+                    TotalColumns = teams.Count + (_day.Any(a => teams.All(t => t.Id != a.TechId)) ? 1 : 0)
+                });
+            }
+            RefreshStaffView();
+            WeekDays.Clear();
+            var monday = StartOfWeek(SelectedDate);
+            for (var date = monday; date < monday.AddDays(7); date = date.AddDays(1))
+                WeekDays.Add(new CalendarDay
+                {
+                    Date = date,
+                    IsCurrentMonth = date.Month == SelectedDate.Month,
+                    Appointments = (await _appointmentService.GetAppointmentsByDateAsync(date))
+                        .OrderBy(a => a.StartTime).Select(a => $"{a.StartTime:HH:mm} {a.CustomerName}").ToList()
+                });
+        }
+        catch (Exception ex)
+        {
+            await _dialogService.ShowAlertAsync(ex.Message, "Appointments");
+        }
+    }
+
+    public Task OnDateSelectedAsync(DateTime? date)
+    {
+        SelectedDate = (date ?? DateTime.Today).Date;
+        return LoadCalendarCommand.ExecuteAsync(null);
+    }
+
+    /// <summary>The staff view: the chosen team's (else the first staff member's) appointments of the day in one column.</summary>
+    public void RefreshStaffView()
+    {
+        var staff = SelectedTeam ?? LandingTeams.FirstOrDefault();
+        StaffAppointments.Clear();
+        foreach (var appointment in _day.Where(a => a.TechId == staff?.Id && a.StartTime.HasValue))
+            StaffAppointments.Add(new StaffAppointmentLayout
+            {
+                Appointment = appointment,
+                TopPosition = Math.Max(0, (appointment.StartTime!.Value.TimeOfDay - TimeSpan.FromHours(8)).TotalHours * 80),
+                HeightRequest = Math.Max(40, appointment.Duration.TotalHours * 80)
+            });
+    }
+
+    [RelayCommand]
+    private void NewPersonalAdminView()
+    {
+        IsStaffView = !IsStaffView;
+        RefreshStaffView();
+    }
+
+    /// <summary>Every 30 seconds the shown day is fetched again (not from the cache).</summary>
+    public void StartAutoRefresh()
+    {
+        if (_refreshTimer == null && Application.Current?.Dispatcher.CreateTimer() is { } timer)
+        {
+            timer.Interval = TimeSpan.FromSeconds(30);
+            timer.Tick += async (_, _) =>
+            {
+                await _appointmentService.InvalidateAppointmentCacheAsync(SelectedDate);
+                await LoadCalendarCommand.ExecuteAsync(null);
+            };
+            _refreshTimer = timer;
+        }
+        _refreshTimer?.Start();
+    }
+
+    public void StopAutoRefresh() => _refreshTimer?.Stop();
+
+    /// <summary>A tapped appointment: its status is changed and saved, then list and calendar show it.</summary>
+    [RelayCommand]
+    private async Task EditAppointment(AppointmentDto appointment)
+    {
+        var status = await _dialogService.ShowSelectOption("Appointment", $"{appointment.CustomerName} {appointment.StartTime:g}", "Cancel", StatusOptions.Skip(1).ToArray());
         if (string.IsNullOrEmpty(status) || status == "Cancel")
             return;
-        if (await _appointmentService.UpdateAppointmentStatusAsync(block.Appointment.Id, status))
+        if (await _appointmentService.UpdateAppointmentStatusAsync(appointment.Id, status))
         {
-            block.Appointment.Status = status;
+            appointment.Status = status;
+            await _appointmentService.InvalidateAppointmentCacheAsync(appointment);
+            await LoadCalendarCommand.ExecuteAsync(null);
             ApplyFilters();
         }
         else

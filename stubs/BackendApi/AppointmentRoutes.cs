@@ -1,0 +1,79 @@
+// Stand-in for the backend's appointment book (api/Appointment/...), on the stored collection "appointments"
+// (AppointmentDto as camelCase JSON, times in UTC). A day asked for is the client's day in the zone its
+// X-Timezone header names. Seed times written "tomorrow HH:mm" (local) are placed on the day after it starts.
+using System.Text.Json.Nodes;
+
+namespace BackendApi;
+
+public static class AppointmentRoutes
+{
+    public static void MapAppointmentRoutes(this WebApplication app)
+    {
+        var store = app.Services.GetRequiredService<Store>();
+        lock (store)
+            foreach (var item in store["appointments"].OfType<JsonObject>())
+                foreach (var field in new[] { "time", "startTime", "endTime" })
+                    if (((string?)item[field])?.StartsWith("tomorrow ") == true)
+                        item[field] = DateTime.Today.AddDays(1).Add(TimeSpan.Parse(((string)item[field]!)[9..])).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
+
+        var api = app.MapGroup("/api/Appointment");
+
+        api.MapGet("/GetByDate", (DateTime date, HttpRequest request) =>
+        {
+            var zone = TimeZoneInfo.TryFindSystemTimeZoneById(request.Headers["X-Timezone"].ToString(), out var found) ? found : TimeZoneInfo.Local;
+            lock (store)
+                return Results.Json(new JsonArray(store["appointments"]
+                    .Where(a => DateTimeOffset.TryParse((string?)(a?["startTime"] ?? a?["time"]), out var start)
+                                && TimeZoneInfo.ConvertTime(start, zone).Date == date.Date)
+                    .Select(a => a!.DeepClone()).ToArray()));
+        });
+
+        api.MapGet("/GetById", (int id) =>
+        {
+            lock (store)
+                return Find(store, id) is { } appointment ? Results.Json(appointment.DeepClone()) : Results.NotFound();
+        });
+
+        api.MapPost("/Add", (JsonObject appointment) =>
+        {
+            if (appointment["startTime"] == null) return Results.BadRequest("Start time is required");
+            appointment["status"] ??= "Pending";
+            lock (store) return Results.Json(store.Add("appointments", appointment).DeepClone());
+        });
+
+        api.MapPut("/Update", (int id, JsonObject changes) =>
+        {
+            lock (store)
+            {
+                if (Find(store, id) is not { } appointment) return Results.NotFound();
+                foreach (var (name, value) in changes.ToList())
+                    if (name != "id")
+                        appointment[name] = value?.DeepClone();
+                return Results.Json(appointment.DeepClone());
+            }
+        });
+
+        api.MapDelete("/Delete", (int id) =>
+        {
+            lock (store)
+            {
+                if (Find(store, id) is not { } appointment) return Results.NotFound();
+                store["appointments"].Remove(appointment);
+                return Results.Ok();
+            }
+        });
+
+        api.MapPut("/UpdateStatus", (int id, string status) =>
+        {
+            lock (store)
+            {
+                if (Find(store, id) is not { } appointment) return Results.NotFound();
+                appointment["status"] = status;
+                return Results.Json(appointment.DeepClone());
+            }
+        });
+    }
+
+    private static JsonObject? Find(Store store, int id) =>
+        store["appointments"].OfType<JsonObject>().FirstOrDefault(a => (int?)a["id"] == id);
+}
