@@ -65,6 +65,8 @@ public static class MauiProgram
         builder.Services.AddSingleton<ISalonApiService, SalonApiService>();
         builder.Services.AddSingleton<IMemoryMonitoringService, MemoryMonitoringService>();
         builder.Services.AddSingleton<ITimeSlotService, TimeSlotService>();
+        builder.Services.AddSingleton<ISmsService, SmsService>();
+        builder.Services.AddHostedService<AppointmentWorkerService>();
         builder.Services.AddSingleton<IPrinterDiscoveryService, PrinterDiscoveryService>();
         builder.Services.AddSingleton<IPaxDiscoveryService, PaxDiscoveryService>();
         builder.Services.AddSingleton<IGiftCardService, GiftCardService>();
@@ -114,6 +116,9 @@ public static class MauiProgram
 
         var app = builder.Build();
         ViewModelLocator.Services = app.Services;
+        // Background work (the SMS appointment reminders) starts with the app.
+        foreach (var service in app.Services.GetServices<Microsoft.Extensions.Hosting.IHostedService>())
+            service.StartAsync(CancellationToken.None);
         return app;
     }
 }

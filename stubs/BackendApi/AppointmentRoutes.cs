@@ -37,6 +37,7 @@ public static class AppointmentRoutes
         api.MapPost("/Add", (JsonObject appointment) =>
         {
             if (appointment["startTime"] == null) return Results.BadRequest("Start time is required");
+            appointment = (JsonObject)Camel(appointment);
             appointment["status"] ??= "Pending";
             lock (store) return Results.Json(store.Add("appointments", appointment).DeepClone());
         });
@@ -46,7 +47,7 @@ public static class AppointmentRoutes
             lock (store)
             {
                 if (Find(store, id) is not { } appointment) return Results.NotFound();
-                foreach (var (name, value) in changes.ToList())
+                foreach (var (name, value) in ((JsonObject)Camel(changes)).ToList())
                     if (name != "id")
                         appointment[name] = value?.DeepClone();
                 return Results.Json(appointment.DeepClone());
@@ -73,6 +74,14 @@ public static class AppointmentRoutes
             }
         });
     }
+
+    /// <summary>The app posts its DTOs with PascalCase names; they are kept camelCase like the rest of the store.</summary>
+    private static JsonNode? Camel(JsonNode? node) => node switch
+    {
+        JsonObject o => new JsonObject(o.Select(p => KeyValuePair.Create(char.ToLowerInvariant(p.Key[0]) + p.Key[1..], Camel(p.Value)))),
+        JsonArray a => new JsonArray(a.Select(Camel).ToArray()),
+        _ => node?.DeepClone()
+    };
 
     private static JsonObject? Find(Store store, int id) =>
         store["appointments"].OfType<JsonObject>().FirstOrDefault(a => (int?)a["id"] == id);

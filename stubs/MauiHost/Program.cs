@@ -1,6 +1,6 @@
 // Stand-in for the MAUI platform host of the apps: starts the app named on the command line through
 // its own MauiProgram.CreateMauiApp and acts as the screen on standard input and output.
-// Start: dotnet run --project stubs/MauiHost -- checkin|salon [Preference=value ...]
+// Start: dotnet run --project stubs/MauiHost -- checkin|salon [Preference=value ...] [secure:Key=value ...]
 // Lines: tap TEXT | type PLACEHOLDER = TEXT | check N | pick [LIST] ITEM | go ROUTE | back | show | wait SECONDS
 using MauiHost;
 
@@ -18,7 +18,8 @@ if (createApp == null)
 
 var screen = new Screen();
 foreach (var setting in args.Skip(1).Select(a => a.Split('=', 2)).Where(a => a.Length == 2))
-    screen.Preferences.Set(setting[0], setting[1]);
+    if (setting[0].StartsWith("secure:")) screen.SecureStorage.SetAsync(setting[0][7..], setting[1]);
+    else screen.Preferences.Set(setting[0], setting[1]);
 screen.Start(createApp);
 
 var lines = new System.Collections.Concurrent.BlockingCollection<string>();

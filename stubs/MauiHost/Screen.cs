@@ -23,6 +23,7 @@ public class Screen
 
     public MainLoop Loop { get; } = new();
     public MemoryPreferences Preferences { get; } = new();
+    public MemorySecureStorage SecureStorage { get; } = new();
     public Window Window { get; private set; } = null!;
     public IServiceProvider Services { get; private set; } = null!;
     public List<string> Errors { get; } = new();
@@ -41,7 +42,7 @@ public class Screen
         var app = createApp(services =>
         {
             services.AddSingleton<IPreferences>(Preferences);
-            services.AddSingleton<ISecureStorage>(new MemorySecureStorage());
+            services.AddSingleton<ISecureStorage>(SecureStorage);
             services.AddSingleton<IFileSystem>(new TempFileSystem());
             services.AddKeyedSingleton<Func<Page, AlertArguments, Task<bool>>>("Microsoft.Maui.Controls.DisplayAlert",
                 (_, _) => (_, alert) => ShowAlert(alert));
@@ -133,6 +134,15 @@ public class Screen
             case Entry entry:
                 text.AppendLine($"[{entry.Placeholder}: {entry.Text}]");
                 return;
+            case DatePicker datePicker:
+                text.AppendLine($"[date: {datePicker.Date:yyyy-MM-dd}]");
+                return;
+            case Picker picker:
+                text.AppendLine($"[{picker.Title}: {picker.SelectedItem switch { null => "", _ => picker.Items.ElementAtOrDefault(picker.SelectedIndex) }}]");
+                return;
+            case RadioButton radio:
+                text.AppendLine($"({(radio.IsChecked ? "o" : " ")}) {radio.Content}");
+                return;
             case Button button:
                 text.AppendLine($"<{button.Text}>{(button.IsEnabled ? "" : " (off)")}");
                 return;
@@ -216,12 +226,14 @@ public class Screen
         {
             case "tap":
                 var button = Visible<Button>(Front).FirstOrDefault(b => string.Equals(b.Text, rest, StringComparison.OrdinalIgnoreCase));
+                if (button == null && Visible<RadioButton>(Front).FirstOrDefault(r => string.Equals(r.Content?.ToString(), rest, StringComparison.OrdinalIgnoreCase)) is { } radio)
+                {
+                    radio.IsChecked = true;
+                    return null;
+                }
                 if (button == null && Tappable(rest) is { } tappable)
                 {
-                    var (tapped, gesture) = tappable;
-                    if (gesture.Command != null) gesture.Command.Execute(gesture.CommandParameter);
-                    else typeof(TapGestureRecognizer).GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                        .First(m => m.Name == "SendTapped").Invoke(gesture, new object?[] { tapped, null });
+                    Tap(tappable.Item1, tappable.Item2);
                     return null;
                 }
                 if (button == null) return $"no button '{rest}'";
@@ -230,6 +242,17 @@ public class Screen
                 return null;
             case "type":
                 var parts = rest.Split('=', 2);
+                if (parts.Length == 2 && string.Equals(parts[0].Trim(), "date", StringComparison.OrdinalIgnoreCase)
+                    && Visible<DatePicker>(Front).FirstOrDefault() is { } datePicker && DateTime.TryParse(parts[1], out var date))
+                {
+                    datePicker.Date = date;
+                    return null;
+                }
+                if (parts.Length == 2 && Visible<Picker>(Front).FirstOrDefault(p => string.Equals(p.Title, parts[0].Trim(), StringComparison.OrdinalIgnoreCase)) is { } picker)
+                {
+                    picker.SelectedIndex = picker.Items.IndexOf(picker.Items.FirstOrDefault(i => string.Equals(i, parts[1].Trim(), StringComparison.OrdinalIgnoreCase)) ?? "");
+                    return null;
+                }
                 var entry = Visible<Entry>(Front).FirstOrDefault(e => string.Equals(e.Placeholder, parts[0].Trim(), StringComparison.OrdinalIgnoreCase));
                 if (entry == null || parts.Length < 2) return $"no entry '{parts[0].Trim()}'";
                 entry.Text = parts[1].Trim();
@@ -250,9 +273,14 @@ public class Screen
                     return null;
                 }
                 var view = Realize(list, picked);
-                var tap = view == null ? null : Visible<View>(view).SelectMany(v => v.GestureRecognizers.OfType<TapGestureRecognizer>()).FirstOrDefault();
-                if (tap?.Command == null) return "that item can't be tapped";
-                tap.Command.Execute(tap.CommandParameter);
+                var tap = view == null ? null : Visible<View>(view).SelectMany(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Select(g => ((View v, TapGestureRecognizer g)?)(v, g))).FirstOrDefault();
+                if (tap == null && view != null && Visible<Button>(view).FirstOrDefault() is { } itemButton)
+                {
+                    ((IButtonController)itemButton).SendClicked();
+                    return null;
+                }
+                if (tap?.g == null) return "that item can't be tapped";
+                Tap(tap.Value.v, tap.Value.g);
                 return null;
             case "go":
                 await Shell.Current.GoToAsync(rest);
@@ -268,6 +296,14 @@ public class Screen
             default:
                 return $"unknown '{verb}' (tap, type, check, pick, go, back, show, wait)";
         }
+    }
+
+    /// <summary>Taps a view's gesture: its command, else its Tapped handlers.</summary>
+    private static void Tap(View view, TapGestureRecognizer gesture)
+    {
+        if (gesture.Command != null) gesture.Command.Execute(gesture.CommandParameter);
+        else typeof(TapGestureRecognizer).GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .First(m => m.Name == "SendTapped").Invoke(gesture, new object?[] { view, null });
     }
 
     /// <summary>A view with a tap gesture that shows a label with the text (e.g. an appointment card).</summary>

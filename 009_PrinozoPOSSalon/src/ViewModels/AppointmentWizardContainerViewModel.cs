@@ -2,13 +2,16 @@ namespace Prinozo.POS.Salon.ViewModels;
 
 /// <summary>
 /// The appointment wizard: four steps (services, day and staff, time, customer) sharing one
-/// AppointmentWizardData; the last step books the appointment.
+/// AppointmentWizardData; the last step books the appointment and, when asked, texts the customer
+/// a confirmation.
 /// </summary>
 public partial class AppointmentWizardContainerViewModel : ObservableObject
 {
     private const int StepCount = 4;
     private readonly IAppointmentService _appointmentService;
     private readonly IDialogService _dialogService;
+    private readonly ISmsService _smsService;
+    private readonly ISettingService _settingService;
 
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(ProgressValue), nameof(CanGoBack), nameof(NextButtonText))]
@@ -22,10 +25,12 @@ public partial class AppointmentWizardContainerViewModel : ObservableObject
     public bool CanGoNext => !IsBusy;
     public string NextButtonText => CurrentStep == StepCount ? "Book" : "Next";
 
-    public AppointmentWizardContainerViewModel(IAppointmentService appointmentService, IDialogService dialogService)
+    public AppointmentWizardContainerViewModel(IAppointmentService appointmentService, IDialogService dialogService, ISmsService smsService, ISettingService settingService)
     {
         _appointmentService = appointmentService;
         _dialogService = dialogService;
+        _smsService = smsService;
+        _settingService = settingService;
     }
 
     partial void OnIsBusyChanged(bool value) => OnPropertyChanged(nameof(CanGoNext));
@@ -94,6 +99,11 @@ public partial class AppointmentWizardContainerViewModel : ObservableObject
                 }).ToList()
             };
             await _appointmentService.AddAppointmentAsync(appointment);
+            await _appointmentService.InvalidateAppointmentCacheAsync(start.Date);
+            if (WizardData.SendConfirmationSms)
+                await _smsService.SendAppointmentConfirmationAsync(appointment.CustomerPhone, WizardData.CustomerName, start,
+                    WizardData.SelectedServices.Select(s => s.Name).ToList(), staff?.FullName ?? string.Empty,
+                    (await _settingService.GetBusinessInfoAsync())?.BusinessName ?? "Our Salon");
             await _dialogService.ShowAlertAsync($"{WizardData.CustomerName} is booked for {start:g}.", "Appointment booked");
             await Shell.Current.GoToAsync("..");
         }
