@@ -64,3 +64,20 @@ public class HostViewHandler : ViewHandler<IView, object>
 
     protected override object CreatePlatformView() => new();
 }
+
+/// <summary>The platform clipboard, in memory; what is copied is also written to the console.</summary>
+public class MemoryClipboard : Microsoft.Maui.ApplicationModel.DataTransfer.IClipboard
+{
+    public string? Text { get; private set; }
+    public bool HasText => !string.IsNullOrEmpty(Text);
+    public event EventHandler<EventArgs>? ClipboardContentChanged;
+    public Task<string?> GetTextAsync() => Task.FromResult(Text);
+
+    public Task SetTextAsync(string? text)
+    {
+        Text = text;
+        Console.WriteLine($"[clipboard] {text}");
+        ClipboardContentChanged?.Invoke(this, EventArgs.Empty);
+        return Task.CompletedTask;
+    }
+}

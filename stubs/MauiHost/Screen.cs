@@ -24,6 +24,7 @@ public class Screen
     public MainLoop Loop { get; } = new();
     public MemoryPreferences Preferences { get; } = new();
     public MemorySecureStorage SecureStorage { get; } = new();
+    public MemoryClipboard Clipboard { get; } = new();
     public Window Window { get; private set; } = null!;
     public IServiceProvider Services { get; private set; } = null!;
     public List<string> Errors { get; } = new();
@@ -38,6 +39,8 @@ public class Screen
         Loop.Error += ex => Errors.Add(ex.ToString());
         DispatcherProvider.SetCurrent(Loop);
         DependencyService.RegisterSingleton<IFontNamedSizeService>(new FontSizes());
+        typeof(Microsoft.Maui.ApplicationModel.DataTransfer.Clipboard).GetMethod("SetDefault", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)!
+            .Invoke(null, new object[] { Clipboard });
 
         var app = createApp(services =>
         {
@@ -131,7 +134,7 @@ public class Screen
             case Label label when !string.IsNullOrWhiteSpace(label.Text ?? label.FormattedText?.ToString()):
                 text.AppendLine(label.Text ?? label.FormattedText!.ToString());
                 return;
-            case Entry entry:
+            case InputView entry and (Entry or Editor):
                 text.AppendLine($"[{entry.Placeholder}: {entry.Text}]");
                 return;
             case DatePicker datePicker:
@@ -253,7 +256,7 @@ public class Screen
                     picker.SelectedIndex = picker.Items.IndexOf(picker.Items.FirstOrDefault(i => string.Equals(i, parts[1].Trim(), StringComparison.OrdinalIgnoreCase)) ?? "");
                     return null;
                 }
-                var entry = Visible<Entry>(Front).FirstOrDefault(e => string.Equals(e.Placeholder, parts[0].Trim(), StringComparison.OrdinalIgnoreCase));
+                var entry = Visible<InputView>(Front).FirstOrDefault(e => e is Entry or Editor && string.Equals(e.Placeholder, parts[0].Trim(), StringComparison.OrdinalIgnoreCase));
                 if (entry == null || parts.Length < 2) return $"no entry '{parts[0].Trim()}'";
                 entry.Text = parts[1].Trim();
                 return null;
