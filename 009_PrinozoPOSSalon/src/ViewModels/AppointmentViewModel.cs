@@ -76,13 +76,7 @@ public partial class AppointmentViewModel : ObservableObject
 
     /// <summary>Loads the chosen range's appointments and staff, then applies the filters.</summary>
     [RelayCommand]
-    private async Task Filter()
-    {
-        if (_loaded.Count == 0)
-            await LoadAsync();
-        else
-            ApplyFilters();
-    }
+    private Task Filter() => LoadAsync();
 
     public async Task LoadAsync()
     {
