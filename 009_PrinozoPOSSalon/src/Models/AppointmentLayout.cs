@@ -1,8 +1,8 @@
 namespace Prinozo.POS.Salon.Models;
 
 /// <summary>
-/// Where an appointment sits in a day column: appointments that overlap share a group and split
-/// its width into TotalColumns columns.
+/// Where an appointment sits on the day timeline: a group's width splits into TotalColumns columns
+/// (the calendar gives each staff member a column).
 /// </summary>
 public class AppointmentLayout
 {
