@@ -27,6 +27,7 @@ app.MapAiRoutes();
 app.MapAdminRoutes();
 app.MapCustomerRoutes();
 app.MapReportRoutes();
+app.MapAppointmentRoutes();
 app.Run();
 
 public partial class Program;

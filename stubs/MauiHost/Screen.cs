@@ -24,6 +24,8 @@ public class Screen
 
     public MainLoop Loop { get; } = new();
     public MemoryPreferences Preferences { get; } = new();
+    public MemorySecureStorage SecureStorage { get; } = new();
+    public MemoryClipboard Clipboard { get; } = new();
     public Window Window { get; private set; } = null!;
     public IServiceProvider Services { get; private set; } = null!;
     public List<string> Errors { get; } = new();
@@ -47,11 +49,13 @@ public class Screen
         Loop.Error += ex => Errors.Add(ex.ToString());
         DispatcherProvider.SetCurrent(Loop);
         DependencyService.RegisterSingleton<IFontNamedSizeService>(new FontSizes());
+        typeof(Microsoft.Maui.ApplicationModel.DataTransfer.Clipboard).GetMethod("SetDefault", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)!
+            .Invoke(null, new object[] { Clipboard });
 
         var app = createApp(services =>
         {
             services.AddSingleton<IPreferences>(Preferences);
-            services.AddSingleton<ISecureStorage>(new MemorySecureStorage());
+            services.AddSingleton<ISecureStorage>(SecureStorage);
             services.AddSingleton<IFileSystem>(new TempFileSystem());
             services.AddSingleton<ILauncher>(new HostLauncher(Report));
             services.AddSingleton<ILoggerProvider>(new HostLog(Report));
@@ -146,6 +150,9 @@ public class Screen
                 return;
             case InputView entry:
                 text.AppendLine($"[{entry.Placeholder}: {entry.Text}]");
+                return;
+            case RadioButton radio:
+                text.AppendLine($"({(radio.IsChecked ? "o" : " ")}) {radio.Content}");
                 return;
             case Button button:
                 text.AppendLine($"<{button.Text}>{(button.IsEnabled ? "" : " (off)")}");
@@ -259,10 +266,14 @@ public class Screen
                     ((IMenuItemController)toolbarItem).Activate();
                     return null;
                 }
-                if (button == null && Visible<View>(Front).Where(v => Visible<Label>(v).Any(l => string.Equals(l.Text, rest, StringComparison.OrdinalIgnoreCase)))
-                        .SelectMany(v => v.GestureRecognizers.OfType<TapGestureRecognizer>()).LastOrDefault(t => t.Command != null) is { } tapped)
+                if (button == null && Visible<RadioButton>(Front).FirstOrDefault(r => string.Equals(r.Content?.ToString(), rest, StringComparison.OrdinalIgnoreCase)) is { } radio)
                 {
-                    tapped.Command!.Execute(tapped.CommandParameter); // a tappable view showing the text, e.g. a column header
+                    radio.IsChecked = true;
+                    return null;
+                }
+                if (button == null && Tappable(rest) is { } tappable) // a tappable view showing the text, e.g. a column header or a card
+                {
+                    Tap(tappable.Item1, tappable.Item2);
                     return null;
                 }
                 if (button == null) return $"no button '{rest}'";
@@ -271,6 +282,17 @@ public class Screen
                 return null;
             case "type":
                 var parts = rest.Split('=', 2);
+                if (parts.Length == 2 && string.Equals(parts[0].Trim(), "date", StringComparison.OrdinalIgnoreCase)
+                    && Visible<DatePicker>(Front).FirstOrDefault() is { } firstDatePicker && DateTime.TryParse(parts[1], out var date))
+                {
+                    firstDatePicker.Date = date;
+                    return null;
+                }
+                if (parts.Length == 2 && Visible<Picker>(Front).FirstOrDefault(p => string.Equals(p.Title, parts[0].Trim(), StringComparison.OrdinalIgnoreCase)) is { } picker)
+                {
+                    picker.SelectedIndex = picker.Items.IndexOf(picker.Items.FirstOrDefault(i => string.Equals(i, parts[1].Trim(), StringComparison.OrdinalIgnoreCase)) ?? "");
+                    return null;
+                }
                 var entry = Visible<InputView>(Front).FirstOrDefault(e => string.Equals(e.Placeholder, parts[0].Trim(), StringComparison.OrdinalIgnoreCase));
                 if (entry == null || parts.Length < 2) return $"no entry '{parts[0].Trim()}'";
                 entry.Text = parts[1].Trim();
@@ -308,9 +330,14 @@ public class Screen
                     return null;
                 }
                 var view = Realize(((ItemsView)list).ItemTemplate, list, picked);
-                var tap = view == null ? null : Visible<View>(view).SelectMany(v => v.GestureRecognizers.OfType<TapGestureRecognizer>()).FirstOrDefault();
-                if (tap?.Command == null) return "that item can't be tapped";
-                tap.Command.Execute(tap.CommandParameter);
+                var tap = view == null ? null : Visible<View>(view).SelectMany(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Select(g => ((View v, TapGestureRecognizer g)?)(v, g))).FirstOrDefault();
+                if (tap == null && view != null && Visible<Button>(view).FirstOrDefault() is { } itemButton)
+                {
+                    ((IButtonController)itemButton).SendClicked();
+                    return null;
+                }
+                if (tap?.g == null) return "that item can't be tapped";
+                Tap(tap.Value.v, tap.Value.g);
                 return null;
             case "go":
                 await Shell.Current.GoToAsync(rest);
@@ -327,6 +354,20 @@ public class Screen
                 return $"unknown '{verb}' (tap, type, date, check, pick, go, back, show, wait)";
         }
     }
+
+    /// <summary>Taps a view's gesture: its command, else its Tapped handlers.</summary>
+    private static void Tap(View view, TapGestureRecognizer gesture)
+    {
+        if (gesture.Command != null) gesture.Command.Execute(gesture.CommandParameter);
+        else typeof(TapGestureRecognizer).GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .First(m => m.Name == "SendTapped").Invoke(gesture, new object?[] { view, null });
+    }
+
+    /// <summary>A view with a tap gesture that shows a label with the text (e.g. an appointment card).</summary>
+    private (View, TapGestureRecognizer)? Tappable(string text) =>
+        Visible<View>(Front).Where(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
+                && Visible<Label>(v).Any(l => string.Equals(l.Text, text, StringComparison.OrdinalIgnoreCase)))
+            .Select(v => ((View, TapGestureRecognizer)?)(v, v.GestureRecognizers.OfType<TapGestureRecognizer>().First())).LastOrDefault();
 
     /// <summary>Runs a line on the UI thread and lets the app settle.</summary>
     public string? Do(string line)
