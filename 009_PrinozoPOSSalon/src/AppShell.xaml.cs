@@ -13,5 +13,8 @@ public partial class AppShell : Shell
         // Pages pushed by route (the AI support chat names "appointment-wizard").
         Routing.RegisterRoute("appointment-wizard", typeof(AppointmentWizardContainerPage));
         Routing.RegisterRoute(nameof(AIAnalyticsDashboardPage), typeof(AIAnalyticsDashboardPage));
+        // The order's payment pages (OrderPage -> PaymentPage -> CreditCardPaymentPage).
+        Routing.RegisterRoute(nameof(PaymentPage), typeof(PaymentPage));
+        Routing.RegisterRoute(nameof(CreditCardPaymentPage), typeof(CreditCardPaymentPage));
     }
 }

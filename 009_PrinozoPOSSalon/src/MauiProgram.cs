@@ -2,6 +2,8 @@ using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Logging;
 using IPrintService = Prinozo.Integration.Printer.IPrintService;
 using PrintService = Prinozo.Integration.Printer.PrintService;
+using Prinozo.Integration.SPin.Extensions;
+using Prinozo.Integration.Valor.Services;
 using Prinozo.Mobile.Shared;
 using Prinozo.POS.Salon.Pages;
 using Prinozo.POS.Salon.Popups;
@@ -72,6 +74,13 @@ public static class MauiProgram
         builder.Services.AddSingleton<IDownloadService, DownloadService>();
         builder.Services.AddSingleton<IVersionService, VersionService>();
         builder.Services.AddSingleton<PaymentServiceFactory>();
+        builder.Services.AddSpinServices(_ => { });
+        builder.Services.AddOptions<SpinApiSettings>().Configure<IPreferences>((settings, preferences) =>
+            settings.BaseUrl = preferences.Get("SpinApiBaseUrl", preferences.Get("ApiBaseUrl", DefaultApiBaseUrl) + "api/spin"));
+        builder.Services.AddSingleton<IValorService, ValorService>();
+        builder.Services.AddKeyedTransient<IPaymentService, SpinPaymentService>(nameof(TerminalType.Dejavoo));
+        builder.Services.AddKeyedTransient<IPaymentService, ValorPaymentService>(nameof(TerminalType.ValorPay));
+        builder.Services.AddKeyedTransient<IPaymentService, PaymentService>("PAX");
         builder.Services.AddSingleton<PaymentServiceInitializer>();
 
         // View models
@@ -92,6 +101,7 @@ public static class MauiProgram
         builder.Services.AddTransient<UpdateDialogViewModel>();
         builder.Services.AddTransient<StaffPerformanceGraphViewModel>();
         builder.Services.AddTransient<PromoCodePopupViewModel>();
+        builder.Services.AddTransient<CreditCardPaymentViewModel>();
 
         // Pages and popups
         builder.Services.AddTransient<AIAppointmentOptimizationPage>();
@@ -107,6 +117,8 @@ public static class MauiProgram
         builder.Services.AddTransient<AIAnalyticsDashboardPage>();
         builder.Services.AddTransient<PrinterScanPage>();
         builder.Services.AddTransient<PaxScanPage>();
+        builder.Services.AddTransient<PaymentPage>();
+        builder.Services.AddTransient<CreditCardPaymentPage>();
         builder.Services.AddTransient<PromoCodePopup>();
         builder.Services.AddTransient<StandAlonePaymentPopup>();
         builder.Services.AddTransient<StaffPerformanceGraphPopup>();

@@ -24,6 +24,7 @@ app.MapAuthRoutes();
 app.MapSpinRoutes();
 app.MapSalonRoutes();
 app.MapAiRoutes();
+app.MapOrderRoutes();
 app.Run();
 
 public partial class Program;

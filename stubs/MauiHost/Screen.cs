@@ -215,7 +215,9 @@ public class Screen
         switch (verb)
         {
             case "tap":
-                var button = Visible<Button>(Front).FirstOrDefault(b => string.Equals(b.Text, rest, StringComparison.OrdinalIgnoreCase));
+                var button = Visible<Button>(Front).FirstOrDefault(b => string.Equals(b.Text, rest, StringComparison.OrdinalIgnoreCase))
+                    ?? Visible<ItemsView>(Front).SelectMany(l => (l.ItemsSource?.Cast<object>() ?? []).Select(i => Realize(l, i)).OfType<View>()) // a list item's button, first item first
+                        .SelectMany(Visible<Button>).FirstOrDefault(b => string.Equals(b.Text, rest, StringComparison.OrdinalIgnoreCase));
                 if (button == null) return $"no button '{rest}'";
                 if (!button.IsEnabled) return $"'{rest}' is off";
                 ((IButtonController)button).SendClicked();

@@ -57,4 +57,9 @@ public interface ISettingService
     /// Saves or updates a printer setting
     /// </summary>
     Task SavePrinterSettingAsync(PrinterSetting printerSetting);
+
+    /// <summary>
+    /// Saves or updates the payment terminal setting
+    /// </summary>
+    Task SavePaymentSettingAsync(PaymentSetting paymentSetting);
 }

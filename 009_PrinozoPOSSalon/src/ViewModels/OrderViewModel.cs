@@ -123,7 +123,7 @@ public partial class OrderViewModel : ObservableObject
         OnPropertyChanged(nameof(Total));
     }
 
-    /// <summary>Saves the order for the customer and starts a new one.</summary>
+    /// <summary>Saves the order for the customer, starts a new one and goes to the saved order's payment.</summary>
     [RelayCommand]
     private async Task SaveOrderAsync()
     {
@@ -146,10 +146,10 @@ public partial class OrderViewModel : ObservableObject
                 GrandTotal = Total,
                 BalanceDue = Total
             });
-            await _dialogService.ShowAlertAsync($"Order {order.OrderNumber} saved: {order.GrandTotal:C}", "Order");
             OrderItems = new ObservableCollection<SaleOrderItemDto>();
             CustomerPhone = CustomerName = string.Empty;
             _customer = null;
+            await Shell.Current.GoToAsync("PaymentPage", new Dictionary<string, object> { ["Order"] = order });
         }
         catch (Exception ex)
         {

@@ -203,7 +203,7 @@ public partial class PaxScanViewModel : BaseDisposableViewModel
             RegisterId = terminal.SerialNumber
         };
 
-        await Task.CompletedTask;
+        await _settingService.SavePaymentSettingAsync(paymentSetting);
     }
 
     private void OnScanProgressChanged(object? sender, PaxScanProgressEventArgs e)

@@ -130,8 +130,9 @@ public partial class PrinterScanViewModel : BaseDisposableViewModel
             // Handle the result
             if (discoveredPrinter != null)
             {
-                // User found a printer - add it to the list
-                DiscoveredPrinters.Add(discoveredPrinter);
+                // User found a printer - add it to the list (OnPrinterFound has listed it already)
+                if (!DiscoveredPrinters.Contains(discoveredPrinter))
+                    DiscoveredPrinters.Add(discoveredPrinter);
                 ScanProgress = $"Scan complete. Found printer at {discoveredPrinter.IpAddress}.";
 
                 // Optionally ask if they want to print a test page now
@@ -238,8 +239,8 @@ public partial class PrinterScanViewModel : BaseDisposableViewModel
         {
             try
             {
-                // Only the IP address is stored, together with the network-printer flag and the
-                // local timestamp.
+                // The address and port printing reads are stored, together with the network-printer
+                // flag and the local timestamp.
                 await SaveSelectedPrinterToSettingsAsync(printer);
                 await _dialogService.ShowAlertAsync(
                     $"Receipt printer has been set to {printer.IpAddress}. Don't forget to save your settings!",
@@ -294,7 +295,8 @@ public partial class PrinterScanViewModel : BaseDisposableViewModel
     {
         var printerSetting = new PrinterSetting
         {
-            ReceiptPrinterIpAddress = printer.IpAddress,
+            IpAddress = printer.IpAddress,
+            Port = printer.Port,
             UseNetworkPrinter = true,
             LastUpdated = DateTime.Now
         };
