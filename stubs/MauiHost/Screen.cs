@@ -187,7 +187,7 @@ public class Screen
     }
 
     /// <summary>
-    /// Runs one input line: tap TEXT | type PLACEHOLDER = TEXT | check N | pick [LIST] ITEM | go ROUTE | back | show.
+    /// Runs one input line: tap TEXT [@ITEM] | type PLACEHOLDER = TEXT | check N | pick [LIST] ITEM | go ROUTE | back | show.
     /// A choice is answered with tap OPTION, a prompt with type ANSWER (or tap its buttons).
     /// Returns a message for the person when the line could not be done.
     /// </summary>
@@ -215,9 +215,20 @@ public class Screen
         switch (verb)
         {
             case "tap":
-                var button = Visible<Button>(Front).FirstOrDefault(b => string.Equals(b.Text, rest, StringComparison.OrdinalIgnoreCase))
-                    ?? Visible<ItemsView>(Front).SelectMany(l => (l.ItemsSource?.Cast<object>() ?? []).Select(i => Realize(l, i)).OfType<View>()) // a list item's button, first item first
-                        .SelectMany(Visible<Button>).FirstOrDefault(b => string.Equals(b.Text, rest, StringComparison.OrdinalIgnoreCase));
+                var at = rest.LastIndexOf(" @"); // "tap TEXT @N": the button or swipe item of list item N
+                var itemNo = at > 0 && int.TryParse(rest[(at + 2)..], out var n) ? n : 0;
+                if (itemNo > 0) rest = rest[..at];
+                var items = Visible<ItemsView>(Front).SelectMany(l => (l.ItemsSource?.Cast<object>() ?? []).Select(i => Realize(l, i)).OfType<View>())
+                    .Where((_, i) => itemNo == 0 || i == itemNo - 1).ToList(); // without @N, first item first
+                var swipe = items.SelectMany(Visible<SwipeView>).SelectMany(v => v.RightItems.Concat(v.LeftItems)).OfType<SwipeItem>()
+                    .FirstOrDefault(b => string.Equals(b.Text, rest, StringComparison.OrdinalIgnoreCase));
+                var button = (itemNo == 0 ? Visible<Button>(Front).FirstOrDefault(b => string.Equals(b.Text, rest, StringComparison.OrdinalIgnoreCase)) : null)
+                    ?? items.SelectMany(Visible<Button>).FirstOrDefault(b => string.Equals(b.Text, rest, StringComparison.OrdinalIgnoreCase));
+                if (button == null && swipe != null)
+                {
+                    ((Microsoft.Maui.Controls.ISwipeItem)swipe).OnInvoked();
+                    return null;
+                }
                 if (button == null) return $"no button '{rest}'";
                 if (!button.IsEnabled) return $"'{rest}' is off";
                 ((IButtonController)button).SendClicked();

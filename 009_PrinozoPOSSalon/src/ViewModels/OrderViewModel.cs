@@ -50,7 +50,7 @@ public partial class OrderViewModel : ObservableObject
         }
     }
 
-    /// <summary>Suggests the customers' numbers that contain the typed digits and takes an exact match.</summary>
+    /// <summary>Takes the customer whose number the typed digits are, else suggests the numbers that contain them.</summary>
     [RelayCommand]
     private async Task CustomerPhoneTextChangedAsync(string phone)
     {
@@ -60,10 +60,11 @@ public partial class OrderViewModel : ObservableObject
             return;
         try
         {
-            foreach (var customer in (await _customerService.SearchCustomersByPhoneAsync(digits)).Take(5))
-                PhoneSuggestions.Add(customer.Phone);
-            if (digits.Length >= 10)
+            var matches = (await _customerService.SearchCustomersByPhoneAsync(digits)).Take(5).ToList();
+            if (matches.Any(c => c.Phone == digits))
                 await SelectPhoneNumberSuggestionAsync(digits);
+            else
+                matches.ForEach(c => PhoneSuggestions.Add(c.Phone));
         }
         catch (Exception ex)
         {
