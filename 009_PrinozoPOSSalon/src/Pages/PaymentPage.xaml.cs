@@ -6,11 +6,13 @@ namespace Prinozo.POS.Salon.Pages;
 public partial class PaymentPage : ContentPage
 {
     private readonly PaymentViewModel _viewModel;
+    private readonly IOrderService _orderService;
 
-    public PaymentPage(PaymentViewModel viewModel)
+    public PaymentPage(PaymentViewModel viewModel, IOrderService orderService)
     {
         InitializeComponent();
         BindingContext = _viewModel = viewModel;
+        _orderService = orderService;
     }
 
     protected override async void OnAppearing()
@@ -18,5 +20,8 @@ public partial class PaymentPage : ContentPage
         base.OnAppearing();
         // The view model records payments only once its terminal's payment service is set.
         await _viewModel.InitiatePaymentServiceAsync();
+        // Back from the card payment page: the order shows the payments made there.
+        if (_viewModel.Order?.Id > 0 && await _orderService.GetOrderByIdAsync(_viewModel.Order.Id) is { } order)
+            _viewModel.Order = order;
     }
 }

@@ -293,13 +293,12 @@ public partial class PrinterScanViewModel : BaseDisposableViewModel
 
     private async Task SaveSelectedPrinterToSettingsAsync(DiscoveredPrinter printer)
     {
-        var printerSetting = new PrinterSetting
-        {
-            IpAddress = printer.IpAddress,
-            Port = printer.Port,
-            UseNetworkPrinter = true,
-            LastUpdated = DateTime.Now
-        };
+        // The store's printer setting keeps its type and language; the address and port are the ones printing reads.
+        var printerSetting = await _settingService.GetPrinterSettingsAsync();
+        printerSetting.IpAddress = printer.IpAddress;
+        printerSetting.Port = printer.Port;
+        printerSetting.UseNetworkPrinter = true;
+        printerSetting.LastUpdated = DateTime.Now;
 
         await _settingService.SavePrinterSettingAsync(printerSetting);
     }
