@@ -53,6 +53,11 @@ public class FontSizes : IFontNamedSizeService
     };
 }
 
+public class HostApplicationHandler : ApplicationHandler
+{
+    protected override object CreatePlatformElement() => new();
+}
+
 public class HostWindowHandler : WindowHandler
 {
     protected override object CreatePlatformElement() => new();

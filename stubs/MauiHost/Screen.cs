@@ -54,6 +54,9 @@ public class Screen
         Services = app.Services;
         _context = new MauiContext(app.Services);
         var application = app.Services.GetRequiredService<IApplication>();
+        var applicationHandler = new HostApplicationHandler(); // the app's services through Application.Current.Handler
+        applicationHandler.SetMauiContext(_context);
+        application.Handler = applicationHandler;
         Window = (Window)application.CreateWindow(new ActivationState(_context));
         var windowHandler = new HostWindowHandler();
         windowHandler.SetMauiContext(_context);
