@@ -107,8 +107,9 @@ public partial class PaxScanViewModel : BaseDisposableViewModel
             // Null means either no terminal answered or the user declined every terminal offered.
             if (foundTerminal != null)
             {
-                // Show the found terminal to the user
-                DiscoveredTerminals.Add(foundTerminal);
+                // Show the found terminal to the user (OnPaxTerminalFound has listed it already)
+                if (!DiscoveredTerminals.Any(t => t.IpAddress == foundTerminal.IpAddress))
+                    DiscoveredTerminals.Add(foundTerminal);
                 ScanProgress = $"Scan complete. Found PAX terminal at {foundTerminal.IpAddress}.";
             }
             else
