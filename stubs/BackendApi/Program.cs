@@ -28,6 +28,7 @@ app.MapAdminRoutes();
 app.MapCustomerRoutes();
 app.MapReportRoutes();
 app.MapAppointmentRoutes();
+app.MapOrderRoutes();
 app.Run();
 
 public partial class Program;

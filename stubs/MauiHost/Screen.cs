@@ -70,6 +70,9 @@ public class Screen
         Services = app.Services;
         _context = new MauiContext(app.Services);
         var application = app.Services.GetRequiredService<IApplication>();
+        var applicationHandler = new HostApplicationHandler(); // the app's services through Application.Current.Handler
+        applicationHandler.SetMauiContext(_context);
+        application.Handler = applicationHandler;
         Window = (Window)application.CreateWindow(new ActivationState(_context));
         var windowHandler = new HostWindowHandler();
         windowHandler.SetMauiContext(_context);
@@ -216,11 +219,6 @@ public class Screen
         return text.ToString().Trim().Replace(Environment.NewLine, " | ");
     }
 
-    /// <summary>The buttons inside the items of the visible lists, each item as its template shows it.</summary>
-    private IEnumerable<Button> ItemButtons(Element element) =>
-        Visible<ItemsView>(element).SelectMany(items => (items.ItemsSource ?? Array.Empty<object>()).Cast<object>()
-            .Select(item => Realize(items.ItemTemplate, items, item)).OfType<View>().SelectMany(Visible<Button>));
-
     private IEnumerable<T> Visible<T>(Element element) where T : Element
     {
         if (element is VisualElement { IsVisible: false }) yield break;
@@ -231,7 +229,7 @@ public class Screen
     }
 
     /// <summary>
-    /// Runs one input line: tap TEXT (a button, one in a list item, or a tappable view) | type PLACEHOLDER = TEXT | date N = yyyy-MM-dd | check N | pick [LIST] ITEM | go ROUTE | back | show.
+    /// Runs one input line: tap TEXT [@ITEM] (a button, one in list item ITEM, or a tappable view) | type PLACEHOLDER = TEXT | date N = yyyy-MM-dd | check N | pick [LIST] ITEM | go ROUTE | back | show.
     /// A choice is answered with tap OPTION, a prompt with type ANSWER (or tap its buttons).
     /// Returns a message for the person when the line could not be done.
     /// </summary>
@@ -259,7 +257,20 @@ public class Screen
         switch (verb)
         {
             case "tap":
-                var button = Visible<View>(Front).OfType<IButtonController>().Concat(ItemButtons(Front)).FirstOrDefault(b => string.Equals(b is Button t ? t.Text : ToolTipProperties.GetText((View)b) as string, rest, StringComparison.OrdinalIgnoreCase)) as View;
+                var at = rest.LastIndexOf(" @"); // "tap TEXT @N": the button or swipe item of list item N
+                var itemNo = at > 0 && int.TryParse(rest[(at + 2)..], out var n) ? n : 0;
+                if (itemNo > 0) rest = rest[..at];
+                var items = Visible<ItemsView>(Front).SelectMany(l => (l.ItemsSource?.Cast<object>() ?? []).Select(i => Realize(l.ItemTemplate, l, i)).OfType<View>())
+                    .Where((_, i) => itemNo == 0 || i == itemNo - 1).ToList(); // without @N, first item first
+                var swipe = items.SelectMany(Visible<SwipeView>).SelectMany(v => v.RightItems.Concat(v.LeftItems)).OfType<SwipeItem>()
+                    .FirstOrDefault(b => string.Equals(b.Text, rest, StringComparison.OrdinalIgnoreCase));
+                var button = (itemNo == 0 ? Visible<View>(Front).OfType<IButtonController>().FirstOrDefault(b => string.Equals(b is Button t ? t.Text : ToolTipProperties.GetText((View)b) as string, rest, StringComparison.OrdinalIgnoreCase)) as View : null)
+                    ?? items.SelectMany(Visible<Button>).FirstOrDefault(b => string.Equals(b.Text, rest, StringComparison.OrdinalIgnoreCase));
+                if (button == null && swipe != null)
+                {
+                    ((Microsoft.Maui.Controls.ISwipeItem)swipe).OnInvoked();
+                    return null;
+                }
                 var toolbarItem = CurrentPage.ToolbarItems.FirstOrDefault(t => string.Equals(t.Text, rest, StringComparison.OrdinalIgnoreCase));
                 if (button == null && toolbarItem != null)
                 {

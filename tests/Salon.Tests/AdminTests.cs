@@ -43,6 +43,7 @@ public sealed class AdminTests : IDisposable
         _screen.Preferences.Set("SalonApiEndpoint", "http://localhost/api");
         _screen.Start(Prinozo.POS.Salon.MauiProgram.CreateMauiApp, services => services
             .AddHttpClient(SharedConstants.HttpClientName).ConfigurePrimaryHttpMessageHandler(() => _api.Server.CreateHandler()));
+        _screen.Loop.RunUntilQuiet(_screen.Quiet);
     }
 
     private void Do(string line) => Assert.Null(_screen.Do(line));

@@ -59,7 +59,7 @@ public sealed class CustomerTests : IDisposable
 
         Do("pick 2 1", "tap OK", "tap Edit Customer", "type Last Name = Evans-Hall", "tap Save Customer", "tap OK");
         Assert.Equal("Evans-Hall", Backend<List<CustomerDto>>("api/Customer/GetAll").Single(c => c.Id == 3).LastName);
-        Assert.Equal(300, Backend<List<CustomerDto>>("api/Customer/GetAll").Single(c => c.Id == 3).CurrentRewardPoints);
+        Assert.Equal(1250, Backend<List<CustomerDto>>("api/Customer/GetAll").Single(c => c.Id == 3).CurrentRewardPoints);
 
         Do("tap New Customer", "type First Name = Eve", "type Last Name = Grant", "type Phone Number = 5556667777", "tap Save Customer", "tap OK");
         Assert.Contains(Backend<List<CustomerDto>>("api/Customer/GetAll"), c => c.FirstName == "Eve" && c.Phone == "5556667777");

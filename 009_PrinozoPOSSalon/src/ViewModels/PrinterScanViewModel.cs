@@ -130,8 +130,9 @@ public partial class PrinterScanViewModel : BaseDisposableViewModel
             // Handle the result
             if (discoveredPrinter != null)
             {
-                // User found a printer - add it to the list
-                DiscoveredPrinters.Add(discoveredPrinter);
+                // User found a printer - add it to the list (OnPrinterFound has listed it already)
+                if (!DiscoveredPrinters.Contains(discoveredPrinter))
+                    DiscoveredPrinters.Add(discoveredPrinter);
                 ScanProgress = $"Scan complete. Found printer at {discoveredPrinter.IpAddress}.";
 
                 // Optionally ask if they want to print a test page now
@@ -238,8 +239,8 @@ public partial class PrinterScanViewModel : BaseDisposableViewModel
         {
             try
             {
-                // Only the IP address is stored, together with the network-printer flag and the
-                // local timestamp.
+                // The address and port printing reads are stored, together with the network-printer
+                // flag and the local timestamp.
                 await SaveSelectedPrinterToSettingsAsync(printer);
                 await _dialogService.ShowAlertAsync(
                     $"Receipt printer has been set to {printer.IpAddress}. Don't forget to save your settings!",
@@ -292,12 +293,12 @@ public partial class PrinterScanViewModel : BaseDisposableViewModel
 
     private async Task SaveSelectedPrinterToSettingsAsync(DiscoveredPrinter printer)
     {
-        var printerSetting = new PrinterSetting
-        {
-            ReceiptPrinterIpAddress = printer.IpAddress,
-            UseNetworkPrinter = true,
-            LastUpdated = DateTime.Now
-        };
+        // The store's printer setting keeps its type and language; the address and port are the ones printing reads.
+        var printerSetting = await _settingService.GetPrinterSettingsAsync();
+        printerSetting.IpAddress = printer.IpAddress;
+        printerSetting.Port = printer.Port;
+        printerSetting.UseNetworkPrinter = true;
+        printerSetting.LastUpdated = DateTime.Now;
 
         await _settingService.SavePrinterSettingAsync(printerSetting);
     }
