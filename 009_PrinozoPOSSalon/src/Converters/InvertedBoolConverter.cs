@@ -1,17 +1,6 @@
-using System.Globalization;
-
 namespace Prinozo.POS.Salon.Converters;
 
-/// <summary>Turns a bool into its opposite (second name the pages use).</summary>
-public class InvertedBoolConverter : IValueConverter
+/// <summary>The second name the pages use for <see cref="InverseBoolConverter"/>.</summary>
+public class InvertedBoolConverter : InverseBoolConverter
 {
-    public object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
-    {
-        return value is bool b ? !b : value;
-    }
-
-    public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)
-    {
-        return value is bool b ? !b : value;
-    }
 }
