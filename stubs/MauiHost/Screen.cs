@@ -45,6 +45,8 @@ public class Screen
     {
         SynchronizationContext.SetSynchronizationContext(Loop);
         PopupExtensions.OpenPopups.Clear(); // a new app shows no popups yet
+        foreach (var scanHosts in new[] { "PrinterScanHosts", "PaxScanHosts" }) // this machine is the only network here
+            if (!Preferences.ContainsKey(scanHosts)) Preferences.Set(scanHosts, "127.0.0.1");
         CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US"); // the kiosk's locale
         Loop.Error += ex => Errors.Add(ex.ToString());
         DispatcherProvider.SetCurrent(Loop);
