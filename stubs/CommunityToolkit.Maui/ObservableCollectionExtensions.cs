@@ -1,9 +1,7 @@
-// Stand-in for CommunityToolkit.Maui's ToObservableCollection extension (not served).
-using System.Collections.ObjectModel;
-
+// Stand-in for CommunityToolkit.Maui's ObservableCollectionExtensions (not served): no member is called; the class
+// gives the salon's `using CommunityToolkit.Maui.Core.Extensions` its namespace.
 namespace CommunityToolkit.Maui.Core.Extensions;
 
 public static class ObservableCollectionExtensions
 {
-    public static ObservableCollection<T> ToObservableCollection<T>(this IEnumerable<T> items) => new(items);
 }
