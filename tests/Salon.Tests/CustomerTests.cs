@@ -94,7 +94,7 @@ public sealed class CustomerTests : IDisposable
 
         Do("tap Export CSV", "tap OK");
         var lines = File.ReadAllLines(Assert.Single(Exported("non_visit_customers_*.csv")));
-        Assert.Equal("Name,Phone,Last Visit,Visits,Points", lines[0]);
+        Assert.Equal("Name,Phone,Birthday,Last Visit,Visits,Points", lines[0]);
         Assert.StartsWith("\"Cora Evans\",5552223333,", lines[1]);
     }
 

@@ -100,14 +100,17 @@ public partial class CrmCustomersViewModel : ObservableObject
     }
 
     [RelayCommand]
-    private async Task ExportToCsv()
+    private Task ExportToCsv() => WriteCsvAsync(Customers, "customers", _dialogService);
+
+    /// <summary>Writes the customers to a CSV file in the app's data folder (the non-visit report's export too).</summary>
+    internal static async Task WriteCsvAsync(ICollection<CustomerReportDto> customers, string name, IDialogService dialogService)
     {
         var csv = new StringBuilder("Name,Phone,Birthday,Last Visit,Visits,Points\n");
-        foreach (var c in Customers)
+        foreach (var c in customers)
             csv.AppendLine($"\"{c.FullName?.Replace("\"", "\"\"")}\",{c.Phone},{c.BirthInfo},{c.LastVisit:yyyy-MM-dd},{c.TotalVisits},{c.CurrentRewardPoints}");
-        var path = Path.Combine(FileSystem.Current.AppDataDirectory, $"customers_{DateTime.Now:yyyyMMdd_HHmmss}.csv");
+        var path = Path.Combine(FileSystem.Current.AppDataDirectory, $"{name}_{DateTime.Now:yyyyMMdd_HHmmss}.csv");
         await File.WriteAllTextAsync(path, csv.ToString());
-        await _dialogService.ShowAlertAsync($"Saved {Customers.Count} customers to {path}", "Export");
+        await dialogService.ShowAlertAsync($"Saved {customers.Count} customers to {path}", "Export");
     }
 
     [RelayCommand]

@@ -1,5 +1,3 @@
-using System.Text;
-
 namespace Prinozo.POS.Salon.ViewModels;
 
 /// <summary>
@@ -125,15 +123,7 @@ public partial class NonVisitCustomerReportViewModel : ObservableObject
 
     /// <summary>Writes the shown customers to a CSV file in the app's data folder.</summary>
     [RelayCommand]
-    private async Task ExportCsvAsync()
-    {
-        var csv = new StringBuilder("Name,Phone,Last Visit,Visits,Points\n");
-        foreach (var c in Customers)
-            csv.AppendLine($"\"{c.FullName?.Replace("\"", "\"\"")}\",{c.Phone},{c.LastVisit:yyyy-MM-dd},{c.TotalVisits},{c.CurrentRewardPoints}");
-        var path = Path.Combine(FileSystem.Current.AppDataDirectory, $"non_visit_customers_{DateTime.Now:yyyyMMdd_HHmmss}.csv");
-        await File.WriteAllTextAsync(path, csv.ToString());
-        await _dialogService.ShowAlertAsync($"Saved {Customers.Count} customers to {path}", "Export");
-    }
+    private Task ExportCsvAsync() => CrmCustomersViewModel.WriteCsvAsync(Customers, "non_visit_customers", _dialogService);
 
     [RelayCommand]
     private Task ViewCustomerDetailsAsync(CustomerReportDto? customer)
