@@ -22,15 +22,15 @@ public interface IPdfExportService
     /// <returns>Success status and file path</returns>
     Task<string> ExportSalesAnalyticsToPdfAsync(SalesAnalyticsReport report);
 
+    /// <summary>Writes the customers as a table; returns the file name.</summary>
+    Task<string> ExportCustomerListToPdfAsync(IEnumerable<CustomerReportDto> customers);
+
     /// <summary>
     /// Save PDF bytes to device downloads folder
     /// </summary>
     /// <param name="pdfData">PDF data as byte array</param>
     /// <param name="fileName">Desired filename</param>
     /// <returns>Success status</returns>
-    /// <summary>Writes the customers as a table; returns the file name.</summary>
-    Task<string> ExportCustomerListToPdfAsync(IEnumerable<CustomerReportDto> customers);
-
     Task<bool> SavePdfToDownloadsAsync(byte[] pdfData, string fileName);
 
     /// <summary>
