@@ -1,6 +1,7 @@
-namespace Prinozo.DataModels.Dto;
-
-public class AddOnGroupDto
+namespace Prinozo.DataModels.Dto
 {
+    public class AddOnGroupDto
+    {
 
+    }
 }

@@ -1,6 +1,7 @@
-namespace Prinozo.DataModels.Dto;
-
-public class AddOnItemDto
+namespace Prinozo.DataModels.Dto
 {
+    public class AddOnItemDto
+    {
 
+    }
 }

@@ -1,8 +1,9 @@
-namespace Prinozo.DataModels.Dto;
-
-public class CategoryDto
+namespace Prinozo.DataModels.Dto
 {
-    public int Id { get; set; }
-    public string Name { get; set; }
-    public List<ProductDto> Products { get; set; } = new();
+    public class CategoryDto
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public List<ProductDto> Products { get; set; } = new();
+    }
 }

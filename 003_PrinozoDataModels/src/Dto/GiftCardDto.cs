@@ -1,8 +1,9 @@
-namespace Prinozo.DataModels.Dto;
-
-public class GiftCardDto
+namespace Prinozo.DataModels.Dto
 {
-    public string CardNumber { get; set; }
-    public decimal CurrentBalance { get; set; }
-    public int Id { get; set; }
+    public class GiftCardDto
+    {
+        public string CardNumber { get; set; }
+        public decimal CurrentBalance { get; set; }
+        public int Id { get; set; }
+    }
 }

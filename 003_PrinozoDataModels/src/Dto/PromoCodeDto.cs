@@ -1,6 +1,7 @@
-namespace Prinozo.DataModels.Dto;
-
-public class PromoCodeDto
+namespace Prinozo.DataModels.Dto
 {
+    public class PromoCodeDto
+    {
 
+    }
 }

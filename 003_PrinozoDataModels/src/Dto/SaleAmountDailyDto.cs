@@ -1,8 +1,9 @@
-namespace Prinozo.DataModels.Dto;
-
-public class SaleAmountDailyDto
+namespace Prinozo.DataModels.Dto
 {
-    public DateTime Date { get; set; }
-    public decimal GrandTotal { get; set; }
-    public int OrderCount { get; set; }
+    public class SaleAmountDailyDto
+    {
+        public DateTime Date { get; set; }
+        public decimal GrandTotal { get; set; }
+        public int OrderCount { get; set; }
+    }
 }

@@ -1,9 +1,10 @@
-namespace Prinozo.DataModels.Dto;
-
-public class ShiftDto
+namespace Prinozo.DataModels.Dto
 {
-    public int Id { get; set; }
-    public int UserId { get; set; }
-    public DateTime SignInTime { get; set; }
-    public DateTime? SignOutTime { get; set; }
+    public class ShiftDto
+    {
+        public int Id { get; set; }
+        public int UserId { get; set; }
+        public DateTime SignInTime { get; set; }
+        public DateTime? SignOutTime { get; set; }
+    }
 }

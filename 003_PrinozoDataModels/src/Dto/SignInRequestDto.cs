@@ -1,6 +1,7 @@
-namespace Prinozo.DataModels.Dto;
-
-public class SignInRequestDto
+namespace Prinozo.DataModels.Dto
 {
+    public class SignInRequestDto
+    {
 
+    }
 }

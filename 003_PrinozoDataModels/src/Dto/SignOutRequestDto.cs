@@ -1,6 +1,7 @@
-namespace Prinozo.DataModels.Dto;
-
-public class SignOutRequestDto
+namespace Prinozo.DataModels.Dto
 {
+    public class SignOutRequestDto
+    {
 
+    }
 }

@@ -1,7 +1,8 @@
-namespace Prinozo.DataModels.Dto;
-
-public class TipAllocationDto
+namespace Prinozo.DataModels.Dto
 {
-    public string TechUserName { get; set; }
-    public decimal Amount { get; set; }
+    public class TipAllocationDto
+    {
+        public string TechUserName { get; set; }
+        public decimal Amount { get; set; }
+    }
 }

@@ -1,9 +1,10 @@
-namespace Prinozo.DataModels.Dto;
-
-public class UserRevenueDto
+namespace Prinozo.DataModels.Dto
 {
-    public double CommissionRate { get; set; }
-    public string UserName { get; set; }
-    public decimal TotalPayout { get; set; }
-    public double TotalWorkingHours { get; set; }
+    public class UserRevenueDto
+    {
+        public double CommissionRate { get; set; }
+        public string UserName { get; set; }
+        public decimal TotalPayout { get; set; }
+        public double TotalWorkingHours { get; set; }
+    }
 }
