@@ -48,7 +48,7 @@ public static class CheckInRoutes
             {
                 var appointments = store["appointments"]
                     .Where(a => Digits(a?["customerPhone"]) == Digits(phoneNumber) && LocalDate(a?["time"]) == date.Date)
-                    .Select(a => a!.DeepClone()).ToArray();
+                    .Select(a => WallClock(a!.DeepClone(), "time", "startTime", "endTime")).ToArray();
                 return Results.Json(new JsonObject
                 {
                     ["hasAppointment"] = appointments.Length > 0,
@@ -137,6 +137,14 @@ public static class CheckInRoutes
     /// <summary>Stored times are UTC; the date asked for is the kiosk's local business day.</summary>
     private static DateTime? LocalDate(JsonNode? time) =>
         DateTimeOffset.TryParse(time?.ToString(), out var value) ? value.LocalDateTime.Date : null;
+
+    /// <summary>The kiosk shows an appointment's times as they come, so they go out as the shop's wall-clock time.</summary>
+    private static JsonNode WallClock(JsonNode item, params string[] fields)
+    {
+        foreach (var field in fields)
+            if (DateTimeOffset.TryParse(item[field]?.ToString(), out var value)) item[field] = value.LocalDateTime.ToString("yyyy-MM-ddTHH:mm:ss");
+        return item;
+    }
 
     /// <summary>
     /// Seed times written "today HH:mm" (local) are placed on the day the stand-in starts, so the

@@ -14,18 +14,30 @@ public class JobTests
     [Fact]
     public void C1_KnownCustomerWithAppointmentChecksInWithIt()
     {
-        using var kiosk = new Kiosk();
-        kiosk.Dial("5551234567");
-        kiosk.Do("tap Verify");
-        Assert.IsType<AppointmentConfirmPopup>(Assert.Single(PopupExtensions.OpenPopups));
+        var zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "America/New_York"); // kiosk and backend in a zone other than UTC
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            using var kiosk = new Kiosk();
+            kiosk.Dial("5551234567");
+            kiosk.Do("tap Verify");
+            Assert.IsType<AppointmentConfirmPopup>(Assert.Single(PopupExtensions.OpenPopups));
+            Assert.Contains("at 3:00 PM", kiosk.Screen.Render()); // the seed's "today 15:00"
 
-        kiosk.Do("tap Use Appointment Services");
+            kiosk.Do("tap Use Appointment Services");
 
-        kiosk.Page<PassCardQRPage>();
-        var signIn = Assert.Single(kiosk.SignInsToday());
-        Assert.True(signIn.IsAppointment);
-        Assert.Equal(1, signIn.AppointmentId);
-        Assert.Equal("Gel Manicure, Classic Pedicure", signIn.Request);
+            kiosk.Page<PassCardQRPage>();
+            var signIn = Assert.Single(kiosk.SignInsToday());
+            Assert.True(signIn.IsAppointment);
+            Assert.Equal(1, signIn.AppointmentId);
+            Assert.Equal("Gel Manicure, Classic Pedicure", signIn.Request);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
     }
 
     [Fact]
