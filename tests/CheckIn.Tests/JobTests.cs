@@ -65,9 +65,16 @@ public class JobTests
         using var kiosk = new Kiosk();
         kiosk.Dial("5559876543");
         kiosk.Do("tap Verify");
-        kiosk.Page<ServiceSelectionPage>();
+        var page = kiosk.Page<ServiceSelectionPage>();
+        var card = (View)page.GetVisualTreeDescendants().OfType<CollectionView>().ElementAt(1).ItemTemplate.CreateContent();
+        card.BindingContext = ((ServiceSelectionViewModel)page.BindingContext).FilteredServices[1];
+        var unselected = card.BackgroundColor;
 
-        kiosk.Do("pick 2 2", "tap Clear All", "pick 1 2", "pick 2 1", "tap Finish Check-In");
+        kiosk.Do("pick 2 2");
+        Assert.NotEqual(unselected, card.BackgroundColor); // a card already built follows the selection
+        kiosk.Do("tap Clear All");
+        Assert.Equal(unselected, card.BackgroundColor);
+        kiosk.Do("pick 1 2", "pick 2 1", "tap Finish Check-In");
 
         kiosk.Page<PassCardQRPage>();
         Assert.Equal("Classic Pedicure", Assert.Single(kiosk.SignInsToday()).Request);

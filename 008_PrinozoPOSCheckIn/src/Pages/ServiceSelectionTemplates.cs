@@ -69,8 +69,11 @@ namespace Prinozo.POS.CheckIn.Pages
                 StrokeShape = new RoundRectangle { CornerRadius = new CornerRadius(10) },
                 Content = new VerticalStackLayout { Spacing = 4, Children = { name, detail } }
             };
-            card.SetBinding(VisualElement.BackgroundColorProperty, new Binding(".",
-                converter: (IValueConverter)root.Resources["IsItemInCollectionConverter"], converterParameter: selected));
+            card.SetBinding(VisualElement.BackgroundColorProperty, new MultiBinding // the collection's Count is told of every Toggle and Clear All
+            {
+                Bindings = { new Binding("."), new Binding("Count", source: selected) },
+                Converter = (IMultiValueConverter)root.Resources["IsItemInCollectionConverter"], ConverterParameter = selected
+            });
 
             var tap = new TapGestureRecognizer();
             tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext." + toggleCommand, source: root));
