@@ -57,6 +57,22 @@ public class RuleTests
     }
 
     [Fact]
+    public void PreviousStepsBackACategoryAndLeavesFromTheFirst()
+    {
+        using var kiosk = new Kiosk("CheckInSelectionMode=category");
+        kiosk.Dial("5559876543");
+        kiosk.Do("tap Verify");
+        var selection = (ServiceSelectionViewModel)kiosk.Page<ServiceSelectionPage>().BindingContext;
+        selection.SelectedCategory = selection.Categories[1];
+
+        kiosk.Do("tap Previous");
+        Assert.Same(selection.Categories[0], selection.SelectedCategory);
+        kiosk.Page<ServiceSelectionPage>();
+        kiosk.Do("tap Previous");
+        kiosk.Page<CustomerSignInPage>();
+    }
+
+    [Fact]
     public void ConvertersGiveWhatThePagesShow()
     {
         var culture = CultureInfo.InvariantCulture;

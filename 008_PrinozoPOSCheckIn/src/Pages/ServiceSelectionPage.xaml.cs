@@ -375,6 +375,23 @@ namespace Prinozo.POS.CheckIn.Pages
             categorySelectionTitle.SetAppThemeColor(Label.TextColorProperty, FindColor("Black"), FindColor("White"));
             categorySelectionGrid.Children.Add(categorySelectionTitle);
 
+            // Category-only mode, where OnPreviousClicked acts: beside the title
+            var previousButton = new Button
+            {
+                Text = "Previous",
+                BackgroundColor = Colors.Transparent,
+                FontSize = 14,
+                CornerRadius = 8,
+                BorderWidth = 1,
+                Padding = new Thickness(15, 8),
+                HorizontalOptions = LayoutOptions.End
+            };
+            Grid.SetRow(previousButton, 0);
+            previousButton.SetValue(Button.TextColorProperty, FindStaticResource("Theme"));
+            previousButton.SetValue(Button.BorderColorProperty, FindStaticResource("Theme"));
+            previousButton.Clicked += OnPreviousClicked;
+            categorySelectionGrid.Children.Add(previousButton);
+
             var categorySelectionScroll = new ScrollView
             {
                 VerticalScrollBarVisibility = ScrollBarVisibility.Default,
