@@ -221,6 +221,9 @@ namespace RFID
                     MessageBox.Show("Error: " + e.Message);
                     MainForm.readFailed = true;
                     Console.WriteLine("Error: An error occured while performing this operation", e);
+                    // A failed run closes the form as a finished timed scan does, so the run ends.
+                    if (!mFixedReader.Shutdown)
+                        mFixedReader.mMainForm.Shutdown();
                 }
 
                 //shut down reader and form

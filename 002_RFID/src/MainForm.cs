@@ -161,8 +161,8 @@ namespace RFID
             }
             // Set before closing, so that the reader's wait loop and ProcessData exit.
             mReader.Shutdown = true;
-            // When a timed scan ends, the fixed reader calls this from its worker thread, so Close
-            // is marshalled to the UI thread.
+            // When a timed scan ends or a run fails, the fixed reader calls this from its worker
+            // thread, so Close is marshalled to the UI thread.
             if (this.InvokeRequired)
             {
                 this.Invoke((MethodInvoker)(() => Close()));

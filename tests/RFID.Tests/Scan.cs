@@ -96,7 +96,7 @@ namespace RFID.Tests
             return wand;
         }
 
-        static List<Form> OpenForms()
+        public static List<Form> OpenForms()
         {
             try { return Application.OpenForms.Cast<Form>().ToList(); }
             catch (InvalidOperationException) { return new List<Form>(); }
