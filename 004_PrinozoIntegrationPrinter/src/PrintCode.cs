@@ -154,7 +154,7 @@ namespace Prinozo.Integration.Printer
             byte barlen = (byte)codeData.ToCharArray().Length;
             string barlength = Encoding.Latin1.GetString(new byte[] { barlen }, 0, 1);
 
-            string finalBarCode = header + heightcommand + widthcommand + HRICommand + barlength + codeData;
+            string finalBarCode = heightcommand + widthcommand + HRICommand + header + barlength + codeData;
             return finalBarCode;
         }
 

@@ -73,6 +73,14 @@ public class JobTests
         Assert.Contains("1B24AA00", bytes);
         Assert.Contains("1D286B8500315030" + Convert.ToHexString(new string('Q', 130).Select(c => (byte)c).ToArray()), bytes);
         Assert.Equal(new byte[] { 0x1B, 0x70, 0, 50, 50 }, await File.ReadAllBytesAsync(files()[1]));
+
+        // A non-Epson printer's barcode: the height, width and HRI set-up, then GS k, the length and the data.
+        print.Initialize("en", PrinterType.Star);
+        var barcode = new PrintData();
+        barcode.lines.Add(new PrintLine { text = "CLONE-42", type = "barcode" });
+        Assert.Equal(1, await print.PrintAsync(barcode, "127.0.0.1", printer.Port));
+        for (var i = 0; i < 50 && files().Length < 3; i++) await Task.Delay(100);
+        Assert.Contains("1D68281D77021D48021D6B4908" + Convert.ToHexString("CLONE-42"u8), Convert.ToHexString(await File.ReadAllBytesAsync(files()[2])));
     }
 
     [Fact]
