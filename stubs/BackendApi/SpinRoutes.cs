@@ -2,6 +2,8 @@
 // <response> built from it by TransType, and keeps the transactions of the open batch (collection "spinTransactions").
 // Sale and Return are approved with the request's amounts; TipAdjust (by TransNum), Void and Status (by RefId) find a
 // stored transaction or answer ResultCode 1; Report gives the batch totals and Settle totals and closes the batch.
+// With no TransType, <printer> text is printed on the console and <UserChoice> (choices split by commas) is answered
+// with the first choice, as a person at the terminal picks one.
 using System.Globalization;
 using System.Text.Json.Nodes;
 using System.Xml.Linq;
@@ -55,6 +57,12 @@ public static class SpinRoutes
                             $"TrnsCnt={open.Count},SaleAmt={Total("Sale"):0.00},ReturnAmt={Total("Return"):0.00},VoidAmt={batch.Where(t => (bool)t["voided"]!).Sum(t => (decimal)t["amount"]!):0.00}")));
                         if (Field("TransType") == "Settle") _batchNum++;
                         return Answer(reply, 0, "APPROVED", Field("TransType") == "Settle" ? "Batch closed" : "Batch summary");
+                    case null when Field("printer") != null:
+                        Console.WriteLine($"[SPin terminal prints] {Field("printer")}");
+                        return Answer(reply, 0, "APPROVED", "Printed");
+                    case null when Field("UserChoice") != null:
+                        reply.Add(new XElement("UserChoice", Field("UserChoice")!.Split(',')[0].Trim()));
+                        return Answer(reply, 0, "APPROVED", "User input");
                     default:
                         return Answer(reply, 1, "ERROR", $"Unknown TransType {Field("TransType")}");
                 }

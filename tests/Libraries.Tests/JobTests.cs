@@ -102,6 +102,9 @@ public class JobTests
         Assert.Equal(30.00m, tip.TotalAmt);
         var voided = await spin.VoidTransactionAsync(new Sale.request("key", "1", sale.RefId, 25.00m, transType: "Void"));
         Assert.True(voided.Voided);
+        var input = await spin.DisplayUserInputAsync(new Status.request("key", "1") { UserChoice = "Cash,Card" });
+        Assert.Equal((0, "Cash"), (input.ResultCode, input.UserChoice));
+        Assert.Equal(0, (await spin.PrintTextAsync(new Status.request("key", "1", "Thank you"))).ResultCode);
         var settle = await spin.SettleBatchAsync(new Status.request("key", "1", "Settle", "Close"));
         Assert.Equal(0, settle.ResultCode);
         settle.ParseTransReportData();
