@@ -120,9 +120,11 @@ public class OrderPaymentTests
         using var shop = new Shop();
         var order = shop.NewOrder();
 
-        shop.Do("type Amount = 20", "tap Cash", "tap OK", "type Amount = 95", "type Tip = 5", "tap Credit card", "tap Charge card");
+        shop.Do("type Amount = 2000", "tap Cash", "tap OK", "type Amount = 9500", "type Tip = 500", "tap Credit card", "tap Charge card");
         Assert.Contains("Approved $100.00 (VISA 1111", shop.Shown);
         shop.Do("tap OK");
+        Assert.Contains("Would you like to print a customer receipt?", shop.Shown);   // the card sale completed the order
+        shop.Do("tap Cancel");
 
         order = shop.Order(order.Id);
         Assert.Equal((0m, 5m, "Paid"), (order.BalanceDue, order.Tips, order.Status));
@@ -134,20 +136,23 @@ public class OrderPaymentTests
     }
 
     [Fact]
-    public void S10_card_on_a_valor_terminal_and_the_customer_receipt()
+    public void S10_promo_and_card_on_a_valor_terminal_complete_the_order_with_the_customer_receipt()
     {
         using var shop = new Shop();
         shop.Setting("PaymentSetting", new PaymentSetting { TerminalType = "ValorPay", IpAddress = "127.0.0.1", Port = shop.Valor.Port, RegisterId = "V1" });
         var order = shop.NewOrder();
 
-        shop.Do("type Amount = 100", "tap Credit card", "tap Charge card", "tap OK", "tap Cash", "tap OK");
+        shop.Do("tap Promo code", "type Enter promo code = FIVEOFF", "tap Apply", "tap Credit card", "tap Charge card", "tap OK", "tap OK");
 
         Assert.IsType<OrderPage>(shop.Screen.CurrentPage);
-        Assert.Equal(new[] { "CreditCard 100 1", "Cash 15 " }, shop.Order(order.Id).Payments.Select(p => $"{p.PaymentMethod} {p.AuthorizedAmount:0} {p.TransNum}"));
+        order = shop.Order(order.Id);
+        Assert.Equal((0m, "Paid"), (order.BalanceDue, order.Status));
+        Assert.Equal(new[] { "CreditCard 110 1", "PromoCode 5 " }, order.Payments.Select(p => $"{p.PaymentMethod} {p.AuthorizedAmount:0} {p.TransNum}"));
+        Assert.False(Shop.Off(() => shop.Service<IPromoCodeService>().ValidatePromoCodeAsync("FIVEOFF", 80)).IsValid);   // redeemed
         var receipt = shop.Jobs()[^1];
         Assert.Contains("Demo Salon", receipt);
         Assert.Contains("Payment Method: CreditCard", receipt);
-        Assert.Contains("Payment Method: Cash", receipt);
+        Assert.Contains("Payment Method: PromoCode", receipt);
     }
 
     [Fact]
@@ -241,7 +246,7 @@ public class OrderPaymentTests
         shop.Setting("PermissionSetting", new PermissionSetting { PassCodes = { ["Manager"] = "2468" } });
         var order = shop.NewOrder();
 
-        shop.Do("type Amount = 15", "tap Discount", "type 1111");
+        shop.Do("type Amount = 1500", "tap Discount", "type 1111");
         Assert.Contains("Invalid authorization code", shop.Shown);
         shop.Do("tap OK");
         Assert.Empty(shop.Order(order.Id).Payments);

@@ -232,13 +232,13 @@ public partial class PaymentViewModel : ObservableObject
 
     partial void OnPaymentAmountInputChanged(string value)
     {
-        // Handle manual input if needed
+        UpdatePaymentFromInput();
         OnPropertyChanged(nameof(PaymentAmountDisplay));
     }
 
     partial void OnTipAmountInputChanged(string value)
     {
-        // Handle manual input if needed
+        UpdateTipFromInput();
         OnPropertyChanged(nameof(TipAmountDisplay));
     }
 
@@ -501,7 +501,7 @@ public partial class PaymentViewModel : ObservableObject
     /// triggered completion. A balance of one cent or less counts as fully paid. The screen
     /// navigates back only when the order is fully paid.
     /// </summary>
-    private async Task HandlePaymentCompletionAsync(string successMessage)
+    internal async Task HandlePaymentCompletionAsync(string successMessage)
     {
         // Apply promo code discount if a promo is active
         if (IsPromoApplied && !string.IsNullOrEmpty(AppliedPromoCode) && PromoDiscount > 0)
@@ -740,8 +740,8 @@ public partial class PaymentViewModel : ObservableObject
                     IsPromoApplied = true;
                     PromoValidationResponse = promoResult.ValidationResponse;
                     
-                    // Update the payment amount to the discounted amount
-                    PaymentAmount = FinalBalanceDue;
+                    // Update the payment amount to the discounted amount (the entry's cents set it)
+                    PaymentAmountInput = ((int)(FinalBalanceDue * 100)).ToString();
                     OnPropertyChanged(nameof(OrderTotalWithDiscount));
                     OnPropertyChanged(nameof(FinalBalanceDue));
                     
@@ -779,7 +779,7 @@ public partial class PaymentViewModel : ObservableObject
             PromoValidationResponse = null;
             
             // Reset payment amount to original balance due
-            PaymentAmount = Order?.BalanceDue ?? 0;
+            PaymentAmountInput = ((int)((Order?.BalanceDue ?? 0) * 100)).ToString();
             
             // Update UI
             OnPropertyChanged(nameof(OrderTotalWithDiscount));
