@@ -1,6 +1,6 @@
 // Stand-ins for the shop's devices (not the real hardware): a receipt printer, a Valor payment terminal and a PAX
 // payment terminal, each a TCP listener on 127.0.0.1 on the port given.
-// Start: dotnet run --project stubs/Devices -- --printer 9100 --out printed --valor 9200 --pax 10009
+// Start: dotnet run --project stubs/Devices -- --printer 9100 --out printed --valor 9200 --pax 10009 [--pax-serial SN]
 namespace Devices;
 
 public static class Program
@@ -13,7 +13,7 @@ public static class Program
         if (Arg("--valor") is { } valorPort)
             new ValorTerminal(int.Parse(valorPort)).Start();
         if (Arg("--pax") is { } paxPort)
-            new PaxTerminal(int.Parse(paxPort)).Start();
+            new PaxTerminal(int.Parse(paxPort), Arg("--pax-serial") ?? "PAX0000001").Start();
         await Task.Delay(Timeout.Infinite);
     }
 }

@@ -174,13 +174,16 @@ public class OrderPaymentTests
     public void S12_pax_scan_saves_the_chosen_terminal()
     {
         var port = Shop.FreePort();
-        new PaxTerminal(port).Start();
+        new PaxTerminal(port, "PX7-4711").Start();
         using var shop = new Shop("PaxScanHosts=127.0.0.1", $"PaxScanPort={port}");
 
-        shop.Do("go //PaxScanPage", "tap Start Scan", "tap Yes, Scan", "wait 3", "tap Use This Terminal", "tap Use", "tap Yes", "tap OK");
+        shop.Do("go //PaxScanPage", "tap Start Scan", "tap Yes, Scan", "wait 1");
+        Assert.Contains("--- alert: PAX Terminal Found: 127.0.0.1 ---", shop.Shown);
+        Assert.Contains("127.0.0.1 | S/N PX7-4711", shop.Shown);
+        shop.Do("tap Use This Terminal", "tap Use", "tap Yes", "tap OK");
 
         var saved = Shop.Off(() => shop.Service<ISettingService>().GetPaymentSettingsAsync());
-        Assert.Equal(("PAX", "127.0.0.1"), (saved.TerminalType, saved.IpAddress));
+        Assert.Equal(("PAX", "127.0.0.1", "PX7-4711"), (saved.TerminalType, saved.IpAddress, saved.RegisterId));
     }
 
     [Fact]

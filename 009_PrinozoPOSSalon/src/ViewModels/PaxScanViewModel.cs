@@ -241,10 +241,10 @@ public partial class PaxScanViewModel : BaseDisposableViewModel
 
             // Ask user if they want to use this terminal
             var result = await _dialogService.ShowConfirmationAsync(
-                $"PAX Terminal Found: {e.Terminal.IpAddress}",
+                title: $"PAX Terminal Found: {e.Terminal.IpAddress}", message:
                 $"Serial Number: {e.Terminal.SerialNumber}\nThis terminal is working (serial number retrieved successfully).\n\nWould you like to use this terminal?",
-                "Use This Terminal",
-                "Continue Scanning");
+                Ok: "Use This Terminal",
+                Cancel: "Continue Scanning");
             
             if (result)
             {
