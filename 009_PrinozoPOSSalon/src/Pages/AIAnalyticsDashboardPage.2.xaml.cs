@@ -448,10 +448,9 @@ public partial class AIAnalyticsDashboardPage : ContentPage
     /// <summary>
     /// Two side-by-side panels, each 400 units high, for TopServices and DecliningServices. The
     /// fixed height keeps each CollectionView inside a bounded box within the page ScrollView, so a
-    /// long list scrolls inside its own panel. Neither list sets an ItemTemplate. Each item is
-    /// therefore shown with the platform's default presentation, which is normally the item's
-    /// ToString() text. Only the right panel has a Margin of 8, so the two panels differ slightly
-    /// in size.
+    /// long list scrolls inside its own panel. Both lists show each service's name and revenue with
+    /// the sales analytics page's service row. Only the right panel has a Margin of 8, so the two
+    /// panels differ slightly in size.
     /// </summary>
     private View BuildChartsGrid() => new Grid
     {
@@ -466,10 +465,12 @@ public partial class AIAnalyticsDashboardPage : ContentPage
         new Border { HeightRequest = 400, BackgroundColor = Colors.White, Padding = 0, StrokeShape = new RoundRectangle { CornerRadius = 8 } }.Column(0).Children(
             new CollectionView().Bind(ItemsView.ItemsSourceProperty,
                           getter: static (AIAnalyticsDashboardViewModel vm) => vm.TopServices)
+                .ItemTemplate(new DataTemplate(new SalesAnalyticsPage.ServiceRevenueRowTemplate().LoadDataTemplate))
         ),
         new Border { HeightRequest = 400, BackgroundColor = Colors.White, Padding = 0, Margin = 8, StrokeShape = new RoundRectangle { CornerRadius = 8 } }.Column(1).Children(
             new CollectionView().Bind(ItemsView.ItemsSourceProperty,
                           getter: static (AIAnalyticsDashboardViewModel vm) => vm.DecliningServices)
+                .ItemTemplate(new DataTemplate(new SalesAnalyticsPage.ServiceRevenueRowTemplate().LoadDataTemplate))
         )
     );
 

@@ -135,7 +135,7 @@ namespace Prinozo.POS.Salon.Pages
             var customerSegmentsView = new CollectionView { ItemTemplate = SegmentTemplate };
             customerSegmentsView.SetBinding(ItemsView.ItemsSourceProperty, nameof(SalesAnalyticsViewModel.CustomerSegments));
 
-            var churnRiskCustomersView = new CollectionView();
+            var churnRiskCustomersView = new CollectionView { ItemTemplate = ChurnRiskCustomersList.ItemTemplate };
             churnRiskCustomersView.SetBinding(ItemsView.ItemsSourceProperty, nameof(SalesAnalyticsViewModel.ChurnRiskCustomers));
 
             // Insights

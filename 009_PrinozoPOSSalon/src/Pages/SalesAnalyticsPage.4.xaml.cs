@@ -6,7 +6,7 @@ using Microsoft.Maui.Graphics;
 namespace Prinozo.POS.Salon.Pages;
 
 public partial class SalesAnalyticsPage : ContentPage {
-    private sealed class ServiceRevenueRowTemplate {
+    internal sealed class ServiceRevenueRowTemplate {
         /// <summary>
         /// Each call builds a fresh row, so rows never share views.
         /// </summary>
