@@ -2,7 +2,6 @@
 // ValorResponse built from it. It keeps the transactions of the open batch: a sale or return is approved with the
 // request's amounts and a new transaction number; a tip adjust or void of a number it doesn't hold (or already voided)
 // is declined; a settle totals and closes the batch.
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
@@ -10,53 +9,39 @@ using System.Text.Json.Nodes;
 
 namespace Devices;
 
-public class ValorTerminal(int port)
+public class ValorTerminal(int port) : TcpDevice(port)
 {
     private record Transaction(string Type, int Amount, int Tip, bool Voided = false);
 
-    private readonly TcpListener _listener = new(IPAddress.Loopback, port);
     private readonly Dictionary<string, Transaction> _batch = new();
     private int _lastTranNo;
     private int _batchNo = 1;
 
-    public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
-
     public ValorTerminal Start()
     {
-        _listener.Start();
+        Listen();
         Console.WriteLine($"valor: listening on 127.0.0.1:{Port}");
-        _ = AcceptAsync();
         return this;
     }
 
-    private async Task AcceptAsync()
+    protected override async Task ServeAsync(TcpClient client)
     {
-        while (true)
+        var stream = client.GetStream();
+        var received = new List<byte>();
+        var buffer = new byte[1024];
+        JsonObject? request = null;
+        while (request == null)
         {
-            var client = await _listener.AcceptTcpClientAsync();
-            _ = Task.Run(async () =>
-            {
-                using (client)
-                {
-                    var stream = client.GetStream();
-                    var received = new List<byte>();
-                    var buffer = new byte[1024];
-                    JsonObject? request = null;
-                    while (request == null)
-                    {
-                        var count = await stream.ReadAsync(buffer);
-                        if (count == 0) return;
-                        received.AddRange(buffer.Take(count));
-                        try { request = JsonNode.Parse(received.ToArray())!.AsObject(); }
-                        catch (JsonException) { }
-                    }
-                    JsonObject reply;
-                    lock (_batch) reply = Answer(request);
-                    Console.WriteLine($"valor: {request.ToJsonString()} -> {reply.ToJsonString()}");
-                    await stream.WriteAsync(Encoding.UTF8.GetBytes(reply.ToJsonString()));
-                }
-            });
+            var count = await stream.ReadAsync(buffer);
+            if (count == 0) return;
+            received.AddRange(buffer.Take(count));
+            try { request = JsonNode.Parse(received.ToArray())!.AsObject(); }
+            catch (JsonException) { }
         }
+        JsonObject reply;
+        lock (_batch) reply = Answer(request);
+        Console.WriteLine($"valor: {request.ToJsonString()} -> {reply.ToJsonString()}");
+        await stream.WriteAsync(Encoding.UTF8.GetBytes(reply.ToJsonString()));
     }
 
     private static int Cents(JsonObject request, string name) =>
