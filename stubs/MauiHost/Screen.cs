@@ -259,7 +259,7 @@ public class Screen
         switch (verb)
         {
             case "tap":
-                var at = rest.LastIndexOf(" @"); // "tap TEXT @N": the button or swipe item of list item N
+                var at = rest.LastIndexOf(" @"); // "tap TEXT @N": the button, swipe item or tappable view of list item N
                 var itemNo = at > 0 && int.TryParse(rest[(at + 2)..], out var n) ? n : 0;
                 if (itemNo > 0) rest = rest[..at];
                 var items = Visible<ItemsView>(Front).SelectMany(l => (l.ItemsSource?.Cast<object>() ?? []).Select(i => Realize(l.ItemTemplate, l, i)).OfType<View>())
@@ -284,7 +284,7 @@ public class Screen
                     radio.IsChecked = true;
                     return null;
                 }
-                if (button == null && Tappable(rest) is { } tappable) // a tappable view showing the text, e.g. a column header or a card
+                if (button == null && (itemNo > 0 ? items.Select(i => Tappable(rest, i)).FirstOrDefault() : Tappable(rest)) is { } tappable) // a tappable view showing the text, e.g. a column header or a card
                 {
                     Tap(tappable.Item1, tappable.Item2);
                     return null;
@@ -377,8 +377,8 @@ public class Screen
     }
 
     /// <summary>A view with a tap gesture that shows a label with the text (e.g. an appointment card).</summary>
-    private (View, TapGestureRecognizer)? Tappable(string text) =>
-        Visible<View>(Front).Where(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
+    private (View, TapGestureRecognizer)? Tappable(string text, Element? within = null) =>
+        Visible<View>(within ?? Front).Where(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
                 && Visible<Label>(v).Any(l => string.Equals(l.Text, text, StringComparison.OrdinalIgnoreCase)))
             .Select(v => ((View, TapGestureRecognizer)?)(v, v.GestureRecognizers.OfType<TapGestureRecognizer>().First())).LastOrDefault();
 

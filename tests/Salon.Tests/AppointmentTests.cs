@@ -57,6 +57,11 @@ public sealed class AppointmentTests : IDisposable
         Assert.Equal(new[] { "Cleo Diaz", "Ann Carter" }, Model<AppointmentViewModel>().Appointments.Select(a => a.CustomerName));
         Do("pick 5 1", "tap Confirmed"); // list 5: the appointments, after the four filter pickers
         Assert.Equal("Confirmed", Appointment(2).Status);
+        Do("tap REDIG. @2", "tap Completed"); // the tapped row, not the selected one
+        Assert.Equal("Completed", Appointment(1).Status);
+
+        Do("type Kund = Ann Carter", "tap Filtrera");
+        Assert.Equal(new[] { "Ann Carter" }, Model<AppointmentViewModel>().Appointments.Select(a => a.CustomerName));
     }
 
     [Fact]
@@ -69,6 +74,12 @@ public sealed class AppointmentTests : IDisposable
         Assert.Equal((1, 2), (cleo.Column, cleo.TotalColumns)); // Ben Carter's column of two
         Do("tap Cleo Diaz (Ben Carter)", "tap Cancelled");
         Assert.Equal("Cancelled", Appointment(2).Status);
+
+        Do("tap Ny månadsvy"); // this month in whole weeks from Monday
+        var month = Model<AppointmentViewModel>().MonthDays;
+        Assert.Equal((DayOfWeek.Monday, 0), (month[0].Date.DayOfWeek, month.Count % 7));
+        Assert.Equal(DateTime.DaysInMonth(DateTime.Today.Year, DateTime.Today.Month), month.Count(d => d.IsCurrentMonth));
+        Assert.Contains("10:00 Cleo Diaz", month.Single(d => d.IsToday).Appointments);
     }
 
     [Fact]

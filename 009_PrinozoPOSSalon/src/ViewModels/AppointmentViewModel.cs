@@ -4,7 +4,7 @@ namespace Prinozo.POS.Salon.ViewModels;
 /// The appointment list: appointments of a date range (today, this week, next week, this month),
 /// filtered by status, team (staff member) and customer; an appointment's status can be changed.
 /// The calendar: the chosen day's appointments in staff columns from 8 AM, one staff member's own
-/// column (staff view), and the day's week; it reloads itself while shown.
+/// column (staff view), the day's week and, in the month view, its month; it reloads itself while shown.
 /// </summary>
 public partial class AppointmentViewModel : ObservableObject
 {
@@ -23,6 +23,7 @@ public partial class AppointmentViewModel : ObservableObject
     [ObservableProperty] private bool isBusy;
     [ObservableProperty] private DateTime selectedDate = DateTime.Today;
     [ObservableProperty] private bool isStaffView;
+    [ObservableProperty] private bool isMonthView;
     private List<AppointmentDto> _day = new();
     private IDispatcherTimer? _refreshTimer;
 
@@ -34,6 +35,7 @@ public partial class AppointmentViewModel : ObservableObject
     public ObservableCollection<AppointmentLayout> AppointmentLayouts { get; } = new();
     public ObservableCollection<StaffAppointmentLayout> StaffAppointments { get; } = new();
     public ObservableCollection<CalendarDay> WeekDays { get; } = new();
+    public ObservableCollection<CalendarDay> MonthDays { get; } = new();
     public List<AppointmentSlot> TimeSlots { get; } = Enumerable.Range(8, 15)
         .Select(hour => new AppointmentSlot { HourDisplay = DateTime.Today.AddHours(hour).ToString("h tt") }).ToList();
 
@@ -89,9 +91,11 @@ public partial class AppointmentViewModel : ObservableObject
             if (LandingTeams.Count == 0)
                 foreach (var staff in (await _appointmentService.GetStaffMembersAsync()).Where(s => s.IsActive))
                     LandingTeams.Add(new Team { Id = staff.Id, Name = staff.FullName });
+            var customer = SelectedCustomer?.FullName; // clearing the picker's list clears its choice
             LandingCustomers.Clear();
             foreach (var name in _loaded.Select(a => a.CustomerName).Where(n => !string.IsNullOrEmpty(n)).Distinct())
                 LandingCustomers.Add(new LandingCustomer { FullName = name!, Phone = _loaded.First(a => a.CustomerName == name).CustomerPhone });
+            SelectedCustomer = LandingCustomers.FirstOrDefault(c => c.FullName == customer);
             ApplyFilters();
         }
         catch (Exception ex)
@@ -153,21 +157,36 @@ public partial class AppointmentViewModel : ObservableObject
                 });
             }
             RefreshStaffView();
-            WeekDays.Clear();
-            var monday = StartOfWeek(SelectedDate);
-            for (var date = monday; date < monday.AddDays(7); date = date.AddDays(1))
-                WeekDays.Add(new CalendarDay
-                {
-                    Date = date,
-                    IsCurrentMonth = date.Month == SelectedDate.Month,
-                    Appointments = (await _appointmentService.GetAppointmentsByDateAsync(date))
-                        .OrderBy(a => a.StartTime).Select(a => $"{a.StartTime:HH:mm} {a.CustomerName}").ToList()
-                });
+            await ShowDaysAsync(WeekDays, StartOfWeek(SelectedDate), 7);
+            var first = new DateTime(SelectedDate.Year, SelectedDate.Month, 1);
+            await ShowDaysAsync(MonthDays, StartOfWeek(first), IsMonthView ? ((first.AddMonths(1) - StartOfWeek(first)).Days + 6) / 7 * 7 : 0);
         }
         catch (Exception ex)
         {
             await _dialogService.ShowAlertAsync(ex.Message, "Appointments");
         }
+    }
+
+    /// <summary>Day cells from <paramref name="from"/>, each with its appointments; days of other months than the chosen date's are dimmed.</summary>
+    private async Task ShowDaysAsync(ObservableCollection<CalendarDay> days, DateTime from, int count)
+    {
+        days.Clear();
+        for (var date = from; date < from.AddDays(count); date = date.AddDays(1))
+            days.Add(new CalendarDay
+            {
+                Date = date,
+                IsCurrentMonth = date.Month == SelectedDate.Month,
+                Appointments = (await _appointmentService.GetAppointmentsByDateAsync(date))
+                    .OrderBy(a => a.StartTime).Select(a => $"{a.StartTime:HH:mm} {a.CustomerName}").ToList()
+            });
+    }
+
+    /// <summary>Shows or hides the month view: the chosen date's month in whole weeks from Monday.</summary>
+    [RelayCommand]
+    private Task NewMonthlyView()
+    {
+        IsMonthView = !IsMonthView;
+        return LoadCalendarCommand.ExecuteAsync(null);
     }
 
     public Task OnDateSelectedAsync(DateTime? date)
