@@ -26,7 +26,9 @@ public partial class AppShell : Shell
     protected override void OnNavigated(ShellNavigatedEventArgs args)
     {
         base.OnNavigated(args);
-        // Added over the page's root grid, so the page's own views (and their two-way bindings) stay where they are.
+        // Added over the page's root grid (a root ScrollView is first put in one), so the page's own views stay as they are.
+        if (CurrentPage is ContentPage { Content: ScrollView scroll } scrolled)
+            scrolled.Content = new Grid { Children = { scroll } };
         if (CurrentPage is ContentPage { Content: Grid grid } page and not SupportChatPage && !grid.Children.OfType<SupportChatWidget>().Any())
         {
             var widget = ViewModelLocator.Get<SupportChatWidget>();

@@ -6,6 +6,7 @@ using Microsoft.Extensions.Logging;
 using Prinozo.Mobile.Shared;
 using Prinozo.POS.Salon.Controls;
 using Prinozo.POS.Salon.Models;
+using Prinozo.POS.Salon.Pages;
 using Prinozo.POS.Salon.Services;
 using Prinozo.POS.Salon.ViewModels;
 using Xunit;
@@ -52,9 +53,13 @@ public sealed class SupportChatTests : IDisposable
         Assert.Contains("About \"How do I book an appointment?\"", chat.Messages[1].Content);
         Assert.Equal("Appointments", chat.Messages[1].Category);
 
-        Do("tap Go to Appointments", "tap Edit Appointment", "tap 👍");
+        Do("tap Go to Appointments");
         Assert.Equal("Navigating to //AppointmentPage...", chat.Messages[2].Content);
-        Assert.Equal("How do I edit an existing appointment?", chat.Messages[3].Content);
+        Assert.IsType<AppointmentPage>(_screen.CurrentPage);
+
+        Do("go //SupportChatPage", "type Type your question here = How do I book an appointment?", "tap ↑", "tap Edit Appointment", "tap 👍");
+        chat = Chat(_screen.CurrentPage);
+        Assert.Equal("How do I edit an existing appointment?", chat.Messages[2].Content);
         Assert.Equal("Thank you for your feedback! It helps me improve.", chat.Messages[^1].Content);
 
         Do("type Type your question here = payment terminal", "tap 🔍", "tap Payment Terminal Configuration");
@@ -83,6 +88,12 @@ public sealed class SupportChatTests : IDisposable
         Assert.True(chat.IsChatVisible);
         Assert.Equal("How do I navigate the system?", chat.Messages[1].Content);
         Assert.Contains("How do reward points work?", chat.Messages[^1].Content);
+
+        Do("go //AppointmentPage"); // a page whose root is a ScrollView
+        var tips = Chat(Assert.Single(((Grid)((ContentPage)_screen.CurrentPage).Content).Children.OfType<SupportChatWidget>()));
+        _screen.Loop.RunFor(TimeSpan.FromSeconds(1));
+        Do("tap 🤖");
+        Assert.Equal("How do I schedule an appointment?", tips.ProactiveSuggestions[0].Title);
         Assert.Empty(_screen.Errors);
     }
 

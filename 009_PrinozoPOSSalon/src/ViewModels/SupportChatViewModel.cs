@@ -757,8 +757,9 @@ public partial class SupportChatViewModel : ObservableObject
                 Timestamp = DateTime.Now,
                 MessageType = ChatMessageType.System
             };
-            // Only a chat message is posted; no page change happens here.
+            // The chat says where it goes, then the shell goes to the action's route.
             Messages.Add(navMessage);
+            await Shell.Current.GoToAsync(pageRoute);
         }
         catch (Exception ex)
         {
