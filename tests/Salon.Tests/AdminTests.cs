@@ -121,6 +121,14 @@ public sealed class AdminTests : IDisposable
 
         Assert.True(figures.Gen2Collections > collections);
         Assert.Contains(_screen.Reports, r => r.Contains("Memory periodic"));
+
+        var handlers = figures.ActiveSubscriptionsCount;
+        var scan = Service<PrinterScanViewModel>(); // attaches ScanProgress, PrinterFound, SubnetScanRequest
+        Do("tap Refresh");
+        Assert.Equal(handlers + 3, figures.ActiveSubscriptionsCount);
+        scan.Dispose();
+        Do("tap Refresh");
+        Assert.Equal(handlers, figures.ActiveSubscriptionsCount);
     }
 
     [Fact]

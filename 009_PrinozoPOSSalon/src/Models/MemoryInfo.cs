@@ -11,4 +11,5 @@ public class MemoryInfo
     public int Gen1Collections { get; set; }
     public int Gen2Collections { get; set; }
     public int ActiveViewModels { get; set; }
+    public int ActiveSubscriptions { get; set; }
 }

@@ -13,6 +13,7 @@ public partial class MemoryDiagnosticsViewModel : ObservableObject
     [ObservableProperty] private int gen1Collections;
     [ObservableProperty] private int gen2Collections;
     [ObservableProperty] private int activeViewModelsCount;
+    [ObservableProperty] private int activeSubscriptionsCount;
 
     public MemoryDiagnosticsViewModel(IMemoryMonitoringService memoryMonitoringService)
     {
@@ -32,6 +33,7 @@ public partial class MemoryDiagnosticsViewModel : ObservableObject
         Gen1Collections = info.Gen1Collections;
         Gen2Collections = info.Gen2Collections;
         ActiveViewModelsCount = info.ActiveViewModels;
+        ActiveSubscriptionsCount = info.ActiveSubscriptions;
     }
 
     [RelayCommand]
