@@ -1,6 +1,6 @@
 // Stand-in for the backend's appointment book (api/Appointment/...), on the stored collection "appointments"
 // (AppointmentDto as camelCase JSON, times in UTC). A day asked for is the client's day in the zone its
-// X-Timezone header names. Seed times written "tomorrow HH:mm" (local) are placed on the day after it starts.
+// X-Timezone header names.
 using System.Text.Json.Nodes;
 
 namespace BackendApi;
@@ -10,11 +10,6 @@ public static class AppointmentRoutes
     public static void MapAppointmentRoutes(this WebApplication app)
     {
         var store = app.Services.GetRequiredService<Store>();
-        lock (store)
-            foreach (var item in store["appointments"].OfType<JsonObject>())
-                foreach (var field in new[] { "time", "startTime", "endTime" })
-                    if (((string?)item[field])?.StartsWith("tomorrow ") == true)
-                        item[field] = DateTime.Today.AddDays(1).Add(TimeSpan.Parse(((string)item[field]!)[9..])).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
 
         var api = app.MapGroup("/api/Appointment");
 
@@ -40,28 +35,6 @@ public static class AppointmentRoutes
             appointment = (JsonObject)Camel(appointment);
             appointment["status"] ??= "Pending";
             lock (store) return Results.Json(store.Add("appointments", appointment).DeepClone());
-        });
-
-        api.MapPut("/Update", (int id, JsonObject changes) =>
-        {
-            lock (store)
-            {
-                if (Find(store, id) is not { } appointment) return Results.NotFound();
-                foreach (var (name, value) in ((JsonObject)Camel(changes)).ToList())
-                    if (name != "id")
-                        appointment[name] = value?.DeepClone();
-                return Results.Json(appointment.DeepClone());
-            }
-        });
-
-        api.MapDelete("/Delete", (int id) =>
-        {
-            lock (store)
-            {
-                if (Find(store, id) is not { } appointment) return Results.NotFound();
-                store["appointments"].Remove(appointment);
-                return Results.Ok();
-            }
         });
 
         api.MapPut("/UpdateStatus", (int id, string status) =>

@@ -10,7 +10,6 @@ public static class CheckInRoutes
     public static void MapCheckInRoutes(this WebApplication app)
     {
         var store = app.Services.GetRequiredService<Store>();
-        lock (store) PlaceOnToday(store["appointments"], "time", "startTime", "endTime");
 
         var api = app.MapGroup("/api");
 
@@ -66,25 +65,9 @@ public static class CheckInRoutes
             lock (store) return Results.Json(store.Add("customerSignIns", signIn).DeepClone());
         });
 
-        api.MapGet("/CustomerSignIn/GetByDate", (DateTime date) =>
-        {
-            lock (store) return Results.Json(SignInsOn(store, date, null));
-        });
-
         api.MapGet("/CustomerSignIn/GetAllByStatus", (string status, DateTime date) =>
         {
             lock (store) return Results.Json(SignInsOn(store, date, status));
-        });
-
-        api.MapPut("/CustomerSignIn/UpdateStatus", (int id, string status) =>
-        {
-            lock (store)
-            {
-                var signIn = store["customerSignIns"].FirstOrDefault(s => (int?)s?["id"] == id);
-                if (signIn == null) return Results.NotFound();
-                signIn["status"] = status;
-                return Results.Json(signIn.DeepClone());
-            }
         });
 
         api.MapGet("/CheckIn/GetServiceCategories", () =>
@@ -97,8 +80,8 @@ public static class CheckInRoutes
             lock (store) return Results.Json(new JsonObject { ["videoUrl"] = store["checkInSettings"].FirstOrDefault()?["videoUrl"]?.DeepClone() });
         });
 
-        // The pass card's link points back here; a sign-in with an email address also gets the link
-        // by email (kept in "checkInEmails", as no mail is sent from this machine).
+        // The pass card's link names this server's pass card page (no app code opens it, so it is not served here);
+        // a sign-in with an email address also gets the link by email (kept in "checkInEmails", as no mail is sent from this machine).
         api.MapPost("/CheckIn/CreatePassCard", (int signInId, HttpRequest request) =>
         {
             lock (store)
@@ -112,41 +95,18 @@ public static class CheckInRoutes
                 return Results.Json(new JsonObject { ["url"] = url, ["emailSent"] = !string.IsNullOrWhiteSpace(email) });
             }
         });
-
-        api.MapGet("/CheckIn/PassCard", (int signInId) =>
-        {
-            lock (store)
-            {
-                var signIn = store["customerSignIns"].FirstOrDefault(s => (int?)s?["id"] == signInId);
-                return signIn == null
-                    ? Results.NotFound()
-                    : Results.Text($"Pass card #{signInId}\n{signIn["firstName"]} {signIn["lastName"]}\n{signIn["phone"]}\nChecked in {signIn["time"]}\n");
-            }
-        });
     }
 
-    private static JsonArray SignInsOn(Store store, DateTime date, string? status) =>
+    private static JsonArray SignInsOn(Store store, DateTime date, string status) =>
         new(store["customerSignIns"]
-            .Where(s => LocalDate(s?["time"]) == date.Date && (status == null || string.Equals((string?)s?["status"], status, StringComparison.OrdinalIgnoreCase)))
+            .Where(s => LocalDate(s?["time"]) == date.Date && string.Equals((string?)s?["status"], status, StringComparison.OrdinalIgnoreCase))
             .Select(s => s!.DeepClone()).ToArray());
 
-    private static string Digits(JsonNode? value) => Digits(value?.ToString());
+    internal static string Digits(JsonNode? value) => Digits(value?.ToString());
 
-    private static string Digits(string? value) => new((value ?? string.Empty).Where(char.IsDigit).ToArray());
+    internal static string Digits(string? value) => new((value ?? string.Empty).Where(char.IsDigit).ToArray());
 
     /// <summary>Stored times are UTC; the date asked for is the kiosk's local business day.</summary>
-    private static DateTime? LocalDate(JsonNode? time) =>
+    internal static DateTime? LocalDate(JsonNode? time) =>
         DateTimeOffset.TryParse(time?.ToString(), out var value) ? value.LocalDateTime.Date : null;
-
-    /// <summary>
-    /// Seed times written "today HH:mm" (local) are placed on the day the stand-in starts, so the
-    /// seeded appointments are always today's.
-    /// </summary>
-    private static void PlaceOnToday(JsonArray items, params string[] fields)
-    {
-        foreach (var item in items.OfType<JsonObject>())
-            foreach (var field in fields)
-                if (((string?)item[field])?.StartsWith("today ") == true)
-                    item[field] = DateTime.Today.Add(TimeSpan.Parse(((string)item[field]!)[6..])).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
-    }
 }

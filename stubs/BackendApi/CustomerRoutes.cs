@@ -2,6 +2,7 @@
 // collections "customers", "customerSignIns" and "orders" (a visit is a day with a sign-in or an order).
 using System.Globalization;
 using System.Text.Json.Nodes;
+using static BackendApi.CheckInRoutes;
 
 namespace BackendApi;
 
@@ -10,11 +11,6 @@ public static class CustomerRoutes
     public static void MapCustomerRoutes(this WebApplication app)
     {
         var store = app.Services.GetRequiredService<Store>();
-        lock (store)
-        {
-            PlaceDaysAgo(store["customerSignIns"]);
-            PlaceDaysAgo(store["orders"]);
-        }
 
         var api = app.MapGroup("/api/customer");
 
@@ -130,19 +126,4 @@ public static class CustomerRoutes
 
     private static decimal Number(JsonNode? node) =>
         decimal.TryParse(node?.ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out var number) ? number : 0;
-
-    private static string Digits(JsonNode? node) => Digits(node?.ToString());
-
-    private static string Digits(string? text) => new((text ?? "").Where(char.IsDigit).ToArray());
-
-    /// <summary>Seed times written "today-N HH:mm" are placed N days before the day it starts.</summary>
-    private static void PlaceDaysAgo(JsonArray items)
-    {
-        foreach (var item in items.OfType<JsonObject>())
-            if (((string?)item["time"])?.StartsWith("today-") == true)
-            {
-                var parts = ((string)item["time"]!)[6..].Split(' ');
-                item["time"] = DateTime.Today.AddDays(-int.Parse(parts[0])).Add(TimeSpan.Parse(parts[1])).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
-            }
-    }
 }

@@ -55,32 +55,6 @@ public static class OrderRoutes
                 return Results.Ok();
             }
         });
-        api.MapGet("/Payment/GetById", (int id) => { lock (store) return Payments().FirstOrDefault(p => (int?)p.Payment["id"] == id).Payment is { } p ? Results.Json(p) : Results.NotFound(); });
-        api.MapGet("/Payment/GetByOrderId", (int orderId) => { lock (store) return Results.Json(Order(orderId)?["payments"] ?? new JsonArray()); });
-        api.MapGet("/Payment/GetByDateRange", (DateTime startDate, DateTime endDate) =>
-        {
-            lock (store)
-                return Results.Json(new JsonArray(Payments().Select(p => p.Payment)
-                    .Where(p => (DateTime?)p["time"] is { } t && t.Date >= startDate.Date && t.Date <= endDate.Date)
-                    .Select(p => p.DeepClone()).ToArray()));
-        });
-        // Tips of a payment spread over the order's items: each allocation's amount is shared by its technician's items.
-        api.MapPut("/Payment/AllocateTips", (int paymentId, JsonArray allocations) =>
-        {
-            lock (store)
-            {
-                if (Payments().FirstOrDefault(p => (int?)p.Payment["id"] == paymentId).Order is not { } order) return Results.NotFound();
-                foreach (var allocation in allocations.OfType<JsonObject>())
-                {
-                    var items = order["saleOrderItems"]!.AsArray().OfType<JsonObject>()
-                        .Where(i => (string?)i["techUserName"] == (string?)allocation["techUserName"]).ToList();
-                    var amount = (decimal?)allocation["amount"] ?? 0;
-                    for (var i = 0; i < items.Count; i++)
-                        items[i]["tip"] = Math.Round(amount / items.Count, 2) + (i == 0 ? amount - Math.Round(amount / items.Count, 2) * items.Count : 0);
-                }
-                return Results.Ok();
-            }
-        });
 
         api.MapGet("/GiftCard/GetByCode", (string code) => { lock (store) return Find("orderGiftCards", g => (string?)g["cardNumber"] == code) is { } g ? Results.Json(g) : Results.NotFound(); });
         api.MapPost("/GiftCard/AddTransaction", (int id, JsonObject transaction) =>
@@ -111,12 +85,7 @@ public static class OrderRoutes
                 return Results.Json(promo);
             }
         });
-        api.MapGet("/PromoCode/GetByCustomer", (int customerId) =>
-        {
-            lock (store) return Results.Json(new JsonArray(store["orderPromoCodes"].OfType<JsonObject>().Where(p => (int?)p["customerId"] == customerId).Select(p => p.DeepClone()).ToArray()));
-        });
 
-        api.MapGet("/Setting/GetAll", () => { lock (store) return Results.Json(store["orderSettings"]); });
         api.MapGet("/Setting/GetByName", (string name) => { lock (store) return Find("orderSettings", s => (string?)s["name"] == name) is { } s ? Results.Json(s) : Results.NotFound(); });
         api.MapPut("/Setting/Save", (JsonObject setting) =>
         {

@@ -1,9 +1,9 @@
 // Stand-in for the backend's report routes the salon's analytics use, computed from the stored "orders" (SaleOrderDto
 // as camelCase JSON with its saleOrderItems and payments): orders in a date range, sale totals per day and staff
 // revenue (payout = each item's subtotal times the staff member's "commissionRate" (1 when not stored) plus its tip;
-// hours = the menu durations of the services they did). Seed times written "today-N HH:mm" (local) are placed N days
-// before the day the stand-in starts.
+// hours = the menu durations of the services they did).
 using System.Text.Json.Nodes;
+using static BackendApi.CheckInRoutes;
 
 namespace BackendApi;
 
@@ -12,13 +12,6 @@ public static class ReportRoutes
     public static void MapReportRoutes(this WebApplication app)
     {
         var store = app.Services.GetRequiredService<Store>();
-        lock (store)
-            foreach (var order in store["orders"].OfType<JsonObject>())
-            {
-                PlaceDaysBack(order);
-                foreach (var payment in (order["payments"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
-                    PlaceDaysBack(payment);
-            }
 
         var api = app.MapGroup("/api");
 
@@ -73,16 +66,4 @@ public static class ReportRoutes
             .Where(o => string.IsNullOrEmpty(status) || status == "All" || (string?)o["status"] == status)
             .OrderBy(o => DateTimeOffset.Parse(o["time"]!.ToString()))
             .ToList();
-
-    private static DateTime? LocalDate(JsonNode? time) =>
-        DateTimeOffset.TryParse(time?.ToString(), out var value) ? value.LocalDateTime.Date : null;
-
-    private static void PlaceDaysBack(JsonObject item)
-    {
-        var text = (string?)item["time"];
-        if (text?.StartsWith("today-") != true)
-            return;
-        var parts = text[6..].Split(' ');
-        item["time"] = DateTime.Today.AddDays(-int.Parse(parts[0])).Add(TimeSpan.Parse(parts[1])).ToString("yyyy-MM-ddTHH:mm:ss");
-    }
 }

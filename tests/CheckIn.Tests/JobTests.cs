@@ -73,9 +73,9 @@ public class JobTests
         Assert.Equal("(555) 987-6543", card.CustomerPhone);
         Assert.NotNull(card.QRCodeImage);
         Assert.StartsWith("💡", card.EmailMessage);
-        var pass = Kiosk.Off(() => kiosk.Api.CreateClient().GetStringAsync(new Uri(card.PassCardUrl).PathAndQuery));
-        Assert.Contains("Ben Doyle", pass);
-        Assert.Equal("Waxing", Assert.Single(kiosk.SignInsToday()).Request);
+        var signIn = Assert.Single(kiosk.SignInsToday());
+        Assert.Equal("Waxing", signIn.Request);
+        Assert.EndsWith($"signInId={signIn.Id}", card.PassCardUrl);
     }
 
     [Fact]

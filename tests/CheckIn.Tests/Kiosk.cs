@@ -7,6 +7,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Prinozo.DataModels.Dto;
 using Prinozo.POS.CheckIn;
+using Prinozo.POS.CheckIn.Services;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -49,7 +50,7 @@ public sealed class Kiosk : IDisposable
     /// <summary>Waits for a call made off the kiosk's UI thread (the test thread is that thread).</summary>
     public static T Off<T>(Func<Task<T>> call) => Task.Run(call).GetAwaiter().GetResult();
 
-    public List<CustomerSignInDto> SignInsToday() => Backend<List<CustomerSignInDto>>($"api/CustomerSignIn/GetByDate?date={DateTime.Now:yyyy-MM-dd}");
+    public List<CustomerSignInDto> SignInsToday() => Off(() => Screen.Services.GetRequiredService<ICustomerService>().GetSignInsByStatusAndDateAsync("Pending", DateTime.Today));
 
     public void Dispose() => Api.Dispose();
 

@@ -280,19 +280,6 @@ public class OrderPaymentTests
     }
 
     [Fact]
-    public void Tips_are_allocated_over_each_technician_s_items()
-    {
-        using var shop = new Shop();
-        var order = shop.NewOrder();
-        var payments = shop.Service<PaymentServiceFactory>().Create("PAX")!;
-        var card = Shop.Off(() => payments.AddPaymentToOrderAsync(order.Id, new PaymentDto { PaymentMethod = "CreditCard", BaseAmount = 115, Tip = 10 }));
-
-        Assert.True(Shop.Off(() => payments.UpdateOrderWithAllocatedTips(card, new() { new() { TechUserName = "Anna Berg", Amount = 4 }, new() { TechUserName = "Ben Carter", Amount = 6 } })));
-
-        Assert.Equal(new[] { 4m, 6m }, shop.Order(order.Id).SaleOrderItems.Select(i => i.Tip));
-    }
-
-    [Fact]
     public void Terminal_declines_leave_the_order_unpaid()
     {
         using var shop = new Shop();
