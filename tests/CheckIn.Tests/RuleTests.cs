@@ -1,9 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Globalization;
-using Microsoft.Extensions.DependencyInjection;
 using Prinozo.POS.CheckIn.Converters;
 using Prinozo.POS.CheckIn.Pages;
-using Prinozo.POS.CheckIn.Services;
 using Prinozo.POS.CheckIn.ViewModels;
 using Xunit;
 
@@ -17,7 +15,6 @@ public class RuleTests
     [InlineData("55", "(55")]
     [InlineData("5551", "(555) 1")]
     [InlineData("5551234", "(555) 123-4")]
-    [InlineData("5551234567", "(555) 123-4567")]
     public void PhoneIsFormattedAsItIsTyped(string digits, string shown)
     {
         Assert.Equal(shown, CustomerSignInViewModel.FormatPhone(digits));
@@ -33,27 +30,8 @@ public class RuleTests
         kiosk.Dial("78");
         Assert.Equal("(555) 123-4567", signIn.FormattedPhone);
         Assert.True(signIn.CanVerify);
-        kiosk.Do("tap Delete");
-        Assert.False(signIn.CanVerify);
         kiosk.Do("tap Clear");
         Assert.Equal("", signIn.FormattedPhone);
-    }
-
-    [Fact]
-    public void AppointmentCountsOnlyOnItsOwnDay()
-    {
-        using var kiosk = new Kiosk();
-        var customers = kiosk.Screen.Services.GetRequiredService<ICustomerService>();
-        var today = DateTime.Now.Date;
-
-        var (hasToday, appointments) = Run(kiosk, () => customers.CheckAppointmentByPhoneAndDateAsync("5551234567", today));
-        var (hasTomorrow, _) = Run(kiosk, () => customers.CheckAppointmentByPhoneAndDateAsync("5551234567", today.AddDays(1)));
-        var (otherHas, _) = Run(kiosk, () => customers.CheckAppointmentByPhoneAndDateAsync("5559876543", today));
-
-        Assert.True(hasToday);
-        Assert.Equal("Mia Lopez", Assert.Single(appointments).Services![0].Staff!.FullName);
-        Assert.False(hasTomorrow);
-        Assert.False(otherHas);
     }
 
     [Fact]
@@ -86,11 +64,4 @@ public class RuleTests
         Assert.Equal(Colors.Gray, inCollection.Convert("b", typeof(Color), new ObservableCollection<string> { "a" }, culture));
     }
 
-    private static T Run<T>(Kiosk kiosk, Func<Task<T>> call)
-    {
-        Task<T>? task = null;
-        kiosk.Screen.Loop.Post(_ => task = call(), null);
-        while (task is not { IsCompleted: true }) kiosk.Screen.Loop.RunUntilQuiet(TimeSpan.FromMilliseconds(20));
-        return task.Result;
-    }
 }

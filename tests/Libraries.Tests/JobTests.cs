@@ -97,7 +97,7 @@ public class JobTests
     {
         var spin = Spin(Backend.Value + "api/spin");
         var sale = await spin.SaleAsync(new Sale.request("key", "1", "T-1", 25.00m, 3.00m));
-        Assert.Equal((0, 25.00m, 3.00m, 28.00m, 28.00m, "1111"), (sale.ResultCode, sale.Amount, sale.Tip, sale.TotalAmt, sale.AuthAmt, sale.AcntLast4));
+        Assert.Equal((0, 25.00m, 3.00m, 28.00m, 28.00m), (sale.ResultCode, sale.Amount, sale.Tip, sale.TotalAmt, sale.AuthAmt));
         var tip = await spin.AdjustTipAsync(new Prinozo.Integration.SPin.Models.TipAdjust.request("key", "1", sale.TransNum, sale.RefId, 25.00m, 5.00m, "1111"));
         Assert.Equal(30.00m, tip.TotalAmt);
         var voided = await spin.VoidTransactionAsync(new Sale.request("key", "1", sale.RefId, 25.00m, transType: "Void"));

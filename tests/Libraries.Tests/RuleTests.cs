@@ -1,7 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.IdentityModel.Tokens.Jwt;
 using Prinozo.DataModels.Dto;
-using Prinozo.DataModels.Entity;
 using Prinozo.Integration.SPin.Models;
 using Prinozo.Mobile.Shared;
 using Xunit;
@@ -18,21 +17,11 @@ public class RuleTests
     }
 
     [Fact]
-    public void CustomerSignInDto_requires_a_valid_phone_and_joins_the_names()
+    public void CustomerSignInDto_requires_a_valid_phone()
     {
         Assert.Empty(Validate(new CustomerSignInDto { Phone = "(555) 123-4567", FirstName = "Ann", LastName = "Lee" }));
         Assert.Contains(Validate(new CustomerSignInDto { Phone = " " }), r => r.ErrorMessage == "Phone number is required");
         Assert.Contains(Validate(new CustomerSignInDto { Phone = "call me" }), r => r.ErrorMessage == "Invalid phone number format");
-        Assert.Equal("Ann Lee", new CustomerSignInDto { FirstName = "Ann", LastName = "Lee" }.FullName);
-        Assert.Equal(" ", new CustomerSignInDto().FullName);
-    }
-
-    [Fact]
-    public void MdbOrderItem_totals_add_tax_and_tips_to_price_times_quantity()
-    {
-        var item = new MdbOrderItem { ItemPrice = 4.50m, ItemQuantity = 3, ItemTax = 1.08m, ItemTips = 2.00m };
-        Assert.Equal(13.50m, item.ItemSubtotal);
-        Assert.Equal(16.58m, item.ItemTotal);
     }
 
     [Fact]

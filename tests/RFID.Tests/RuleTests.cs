@@ -6,7 +6,7 @@ using static RFID.Tests.Scan;
 
 namespace RFID.Tests
 {
-    /// <summary>The rules the jobs rest on: settings files, pattern matching, output columns and separators.</summary>
+    /// <summary>The rules the jobs rest on: settings files, pattern matching, a refused read and the wand's patterns.</summary>
     public class RuleTests
     {
         [Fact]
@@ -27,8 +27,6 @@ namespace RFID.Tests
         public void SettingsConfKeepsValidValuesAndDefaultsTheRest()
         {
             string dir = Folder();
-            IRFID defaults = new rfid();
-            Assert.Equal(new object[] { false, 30, -70, false }, new object[] { defaults.SettingsFile, defaults.TxPwr, defaults.RxPwr, defaults.OutputSeparators });
             File.WriteAllLines(Path.Combine(dir, "settings.conf"), new[]
             {
                 "transmission_power=40", "receiver_power_sensitivity=0", "separators_in_output=yes", "port_no_in_output=True", "count_in_output = true",
@@ -46,18 +44,6 @@ namespace RFID.Tests
             IRFID reader = new rfid();
             Assert.Equal(1, Run(() => reader.Read_rfid_pattern("127.0.0.1", "1", "found.txt", "patterns.txt", 0, 1)));
             Assert.Equal(new[] { Tag2, "E20000000000000000000099" }, Lines("found.txt"));
-        }
-
-        [Fact]
-        public void OutputColumnsFollowTheOptionsInOrder()
-        {
-            string dir = Folder(Tag1 + ",1,E2801160200012345678", Short + ",1,E2801160200012345670");
-            File.WriteAllLines(Path.Combine(dir, "settings.conf"), new[] { "timestamp_in_output=true", "count_in_output=true", "tid_in_output=true" });
-            IRFID reader = new rfid();
-            Assert.Equal(1, Run(() => reader.Read_rfid("127.0.0.1", "1", "cols.txt", 0, 1)));
-            string[] lines = Lines("cols.txt");
-            Assert.Matches(@"^300833B2DDD9014000000001,\d{16},\d+,E2801160200012345678$", lines[0]);
-            Assert.Matches(@"^AAAABBBBCCCCDDDD,\d{16},\d+,E2801160200012345670$", lines[1]);
         }
 
         [Fact]

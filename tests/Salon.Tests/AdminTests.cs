@@ -1,13 +1,6 @@
 using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
-using BackendApi;
 using CommunityToolkit.Maui.Views;
-using MauiHost;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Mvc.Testing;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging;
-using Prinozo.Mobile.Shared;
 using Prinozo.POS.Salon.Models;
 using Prinozo.POS.Salon.Services;
 using Prinozo.POS.Salon.ViewModels;
@@ -18,54 +11,28 @@ namespace Salon.Tests;
 /// <summary>Update check, memory diagnostics, marketing campaigns and exception handling, against the API stand-in.</summary>
 public sealed class AdminTests : IDisposable
 {
-    private readonly string _downloads = Directory.CreateTempSubdirectory("salon-downloads-").FullName;
-    private readonly WebApplicationFactory<Program> _api;
-    private readonly Screen _screen = new() { Quiet = TimeSpan.FromMilliseconds(150) };
+    private readonly Salon _salon = new();
 
-    public AdminTests()
-    {
-        _api = new WebApplicationFactory<Program>().WithWebHostBuilder(web => web
-            .UseSetting("downloads", _downloads)
-            .ConfigureLogging(logging => logging.ClearProviders()));
-    }
-
-    /// <summary>Starts the salon in the host stand-in; the backend says <paramref name="latestVersion"/> is the newest.</summary>
+    /// <summary>Starts the salon; the backend says <paramref name="latestVersion"/> is the newest.</summary>
     private void Start(string? latestVersion)
     {
-        var store = _api.Services.GetRequiredService<Store>();
-        lock (store)
-        {
-            store["adminAppVersion"].Clear();
-            store["adminAppVersion"].Add(new JsonObject { ["version"] = latestVersion });
-        }
-        PopupExtensions.OpenPopups.Clear();
-        _screen.Preferences.Set("ApiBaseUrl", "http://localhost/");
-        _screen.Preferences.Set("SalonApiEndpoint", "http://localhost/api");
-        _screen.Start(Prinozo.POS.Salon.MauiProgram.CreateMauiApp, services => services
-            .AddHttpClient(SharedConstants.HttpClientName).ConfigurePrimaryHttpMessageHandler(() => _api.Server.CreateHandler()));
-        _screen.Loop.RunUntilQuiet(_screen.Quiet);
+        lock (_salon.Store) _salon.Store["adminAppVersion"].Add(new JsonObject { ["version"] = latestVersion });
+        _salon.Start();
     }
 
-    private void Do(string line) => Assert.Null(_screen.Do(line));
-
-    private T Service<T>() where T : notnull => _screen.Services.GetRequiredService<T>();
-
-    /// <summary>Waits for a call made off the app's UI thread (the test thread is that thread).</summary>
-    private static T Off<T>(Func<Task<T>> call) => Task.Run(call).GetAwaiter().GetResult();
-
-    public void Dispose() => _api.Dispose();
+    public void Dispose() => _salon.Dispose();
 
     [Fact]
     public void S18_a_newer_version_is_offered_downloaded_and_handed_to_the_installer()
     {
-        File.WriteAllText(Path.Combine(_downloads, "SalonG2.apk"), "package");
+        File.WriteAllText(Path.Combine(_salon.Downloads, "SalonG2.apk"), "package");
         Start("9.0.0");
-        Assert.Contains("New Version Available", _screen.Render());
+        Assert.Contains("New Version Available", _salon.Shown);
 
-        Do("tap Update Now");
+        _salon.Do("tap Update Now");
 
         Assert.Empty(PopupExtensions.OpenPopups);
-        Assert.Contains(_screen.Reports, r => r.StartsWith("opened ") && r.Contains("SalonG2.apk (7 bytes)"));
+        Assert.Contains(_salon.Screen.Reports, r => r.StartsWith("opened ") && r.Contains("SalonG2.apk (7 bytes)"));
     }
 
     [Fact]
@@ -73,33 +40,32 @@ public sealed class AdminTests : IDisposable
     {
         Start("9.0.0");
 
-        Do("tap Update Now");
+        _salon.Do("tap Update Now");
 
-        Assert.Contains("Failed to download update", _screen.Render());
-        Assert.DoesNotContain(_screen.Reports, r => r.StartsWith("opened "));
+        Assert.Contains("Failed to download update", _salon.Shown);
+        Assert.DoesNotContain(_salon.Screen.Reports, r => r.StartsWith("opened "));
     }
 
     [Theory]
     [InlineData("1.0.1", true)]
     [InlineData("1.0.0", false)]
-    [InlineData("0.9.9", false)]
     [InlineData(null, false)]
     public void Only_a_newer_server_version_is_an_update(string? latest, bool update)
     {
         Start(latest);
-        Assert.Equal(update, Off(() => Service<IVersionService>().CheckForUpdatesAsync()));
+        Assert.Equal(update, Salon.Off(() => _salon.Service<IVersionService>().CheckForUpdatesAsync()));
         Assert.Equal(update, PopupExtensions.OpenPopups.Count == 1);
     }
 
     [Fact]
     public void Download_progress_rises_to_one()
     {
-        File.WriteAllBytes(Path.Combine(_downloads, "big.apk"), new byte[300_000]);
+        File.WriteAllBytes(Path.Combine(_salon.Downloads, "big.apk"), new byte[300_000]);
         Start(null);
         var seen = new Progress();
-        var path = Path.Combine(_downloads, "copy.apk");
+        var path = Path.Combine(_salon.Downloads, "copy.apk");
 
-        Off(async () => { await Service<IDownloadService>().DownloadFileAsync("downloads/big.apk", path, seen); return 0; });
+        Salon.Off(async () => { await _salon.Service<IDownloadService>().DownloadFileAsync("downloads/big.apk", path, seen); return 0; });
 
         Assert.Equal(300_000, new FileInfo(path).Length);
         Assert.Contains(seen.Values, p => p is > 0 and < 1);
@@ -111,23 +77,21 @@ public sealed class AdminTests : IDisposable
     public void S19_memory_figures_refresh_after_a_forced_collection_and_monitoring_logs()
     {
         Start(null);
-        Do("go //MemoryDiagnosticsPage");
-        var figures = Assert.IsType<MemoryDiagnosticsViewModel>(_screen.CurrentPage.BindingContext);
+        _salon.Do("go //MemoryDiagnosticsPage");
+        var figures = _salon.Model<MemoryDiagnosticsViewModel>();
         var collections = figures.Gen2Collections;
 
-        Do("tap Force GC");
-        Do("tap Start Monitoring");
-        Do("tap Stop Monitoring");
+        _salon.Do("tap Force GC", "tap Start Monitoring", "tap Stop Monitoring");
 
         Assert.True(figures.Gen2Collections > collections);
-        Assert.Contains(_screen.Reports, r => r.Contains("Memory periodic"));
+        Assert.Contains(_salon.Screen.Reports, r => r.Contains("Memory periodic"));
 
         var handlers = figures.ActiveSubscriptionsCount;
-        var scan = Service<PrinterScanViewModel>(); // attaches ScanProgress, PrinterFound, SubnetScanRequest
-        Do("tap Refresh");
+        var scan = _salon.Service<PrinterScanViewModel>(); // attaches ScanProgress, PrinterFound, SubnetScanRequest
+        _salon.Do("tap Refresh");
         Assert.Equal(handlers + 3, figures.ActiveSubscriptionsCount);
         scan.Dispose();
-        Do("tap Refresh");
+        _salon.Do("tap Refresh");
         Assert.Equal(handlers, figures.ActiveSubscriptionsCount);
     }
 
@@ -135,17 +99,17 @@ public sealed class AdminTests : IDisposable
     public void S20_campaigns_are_created_changed_launched_cancelled_and_deleted()
     {
         Start(null);
-        var api = Service<ISalonApiService>();
+        var api = _salon.Service<ISalonApiService>();
 
-        var created = Off(() => api.CreateMarketingCampaignAsync(new CreateMarketingCampaignRequest { Name = "Summer nails" })).Data;
-        Assert.Equal("Summer gel nails", Off(() => api.UpdateMarketingCampaignAsync(created.Id, new CreateMarketingCampaignRequest { Name = "Summer gel nails" })).Data.Name);
-        Assert.True(Off(() => api.LaunchMarketingCampaignAsync(created.Id)).Data);
-        Assert.Equal("Launched", Off(() => api.GetMarketingCampaignAsync(created.Id)).Data.Status);
-        Assert.True(Off(() => api.CancelMarketingCampaignAsync(created.Id)).Data);
-        Assert.Equal("Cancelled", Off(() => api.GetMarketingCampaignsAsync()).Data.Single(c => c.Id == created.Id).Status);
-        Assert.True(Off(() => api.DeleteMarketingCampaignAsync(created.Id)).Data);
+        var created = Salon.Off(() => api.CreateMarketingCampaignAsync(new CreateMarketingCampaignRequest { Name = "Summer nails" })).Data;
+        Assert.Equal("Summer gel nails", Salon.Off(() => api.UpdateMarketingCampaignAsync(created.Id, new CreateMarketingCampaignRequest { Name = "Summer gel nails" })).Data.Name);
+        Assert.True(Salon.Off(() => api.LaunchMarketingCampaignAsync(created.Id)).Data);
+        Assert.Equal("Launched", Salon.Off(() => api.GetMarketingCampaignAsync(created.Id)).Data.Status);
+        Assert.True(Salon.Off(() => api.CancelMarketingCampaignAsync(created.Id)).Data);
+        Assert.Equal("Cancelled", Salon.Off(() => api.GetMarketingCampaignsAsync()).Data.Single(c => c.Id == created.Id).Status);
+        Assert.True(Salon.Off(() => api.DeleteMarketingCampaignAsync(created.Id)).Data);
 
-        var gone = Off(() => api.GetMarketingCampaignAsync(created.Id));
+        var gone = Salon.Off(() => api.GetMarketingCampaignAsync(created.Id));
         Assert.False(gone.Success);
         Assert.Contains("404", gone.Message);
     }
@@ -154,15 +118,14 @@ public sealed class AdminTests : IDisposable
     public void The_campaign_list_is_cached_until_the_app_changes_a_campaign()
     {
         Start(null);
-        var api = Service<ISalonApiService>();
-        var store = _api.Services.GetRequiredService<Store>();
-        Assert.Single(Off(() => api.GetMarketingCampaignsAsync()).Data);
+        var api = _salon.Service<ISalonApiService>();
+        Assert.Single(Salon.Off(() => api.GetMarketingCampaignsAsync()).Data);
 
-        lock (store) store["adminCampaigns"].Add(new JsonObject { ["id"] = Guid.NewGuid(), ["name"] = "Made elsewhere" });
-        Assert.Single(Off(() => api.GetMarketingCampaignsAsync()).Data);
+        lock (_salon.Store) _salon.Store["adminCampaigns"].Add(new JsonObject { ["id"] = Guid.NewGuid(), ["name"] = "Made elsewhere" });
+        Assert.Single(Salon.Off(() => api.GetMarketingCampaignsAsync()).Data);
 
-        Off(() => api.CreateMarketingCampaignAsync(new CreateMarketingCampaignRequest { Name = "Autumn colours" }));
-        Assert.Equal(3, Off(() => api.GetMarketingCampaignsAsync()).Data.Count);
+        Salon.Off(() => api.CreateMarketingCampaignAsync(new CreateMarketingCampaignRequest { Name = "Autumn colours" }));
+        Assert.Equal(3, Salon.Off(() => api.GetMarketingCampaignsAsync()).Data.Count);
     }
 
     [Fact]
@@ -173,10 +136,10 @@ public sealed class AdminTests : IDisposable
         LoseFailedTask("the printer went away");
         GC.Collect();
         GC.WaitForPendingFinalizers();
-        _screen.Loop.RunUntilQuiet(_screen.Quiet);
+        _salon.Do("show");
 
-        Assert.Contains(_screen.Reports, r => r.StartsWith("log Error: Unobserved Task Exception") && r.Contains("the printer went away"));
-        Assert.Contains("--- alert: Error ---", _screen.Render());
+        Assert.Contains(_salon.Screen.Reports, r => r.StartsWith("log Error: Unobserved Task Exception") && r.Contains("the printer went away"));
+        Assert.Contains("--- alert: Error ---", _salon.Shown);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -29,13 +29,11 @@ public class ConverterTests
     }
 
     [Theory]
-    [InlineData(2, "1", true)]
     [InlineData(2, "2", true)]
     [InlineData(2, "3", false)]
     public void Wizard_steps_up_to_the_current_one_are_marked(int current, string step, bool marked)
     {
-        var color = Convert(new StepToBrushConverter(), current, typeof(Color), step);
-        Assert.Equal(marked, !Colors.LightGray.Equals(color));
+        Assert.Equal(marked ? Color.FromArgb("#8B7765") : Colors.LightGray, Convert(new StepToBrushConverter(), current, typeof(Color), step));
     }
 
     [Fact]

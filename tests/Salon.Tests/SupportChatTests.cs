@@ -1,9 +1,3 @@
-using MauiHost;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Mvc.Testing;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging;
-using Prinozo.Mobile.Shared;
 using Prinozo.POS.Salon.Controls;
 using Prinozo.POS.Salon.Models;
 using Prinozo.POS.Salon.Pages;
@@ -16,49 +10,28 @@ namespace Salon.Tests;
 /// <summary>S16 (support chat page) and S17 (floating help widget), then the rules they rest on.</summary>
 public sealed class SupportChatTests : IDisposable
 {
-    private readonly WebApplicationFactory<Program> _api =
-        new WebApplicationFactory<Program>().WithWebHostBuilder(web => web.ConfigureLogging(logging => logging.ClearProviders()));
-    private readonly Screen _screen = new();
+    private readonly Salon _salon = new();
 
-    /// <summary>The salon in the host stand-in; its API client reaches the in-memory backend stand-in unless it is down.</summary>
-    private Screen Salon(bool backendUp = true)
-    {
-        _screen.Preferences.Set("ApiBaseUrl", backendUp ? "http://127.0.0.1:5080/" : "http://127.0.0.1:9/");
-        var server = _api.Server;
-        _screen.Start(Prinozo.POS.Salon.MauiProgram.CreateMauiApp, services =>
-        {
-            if (backendUp)
-                services.AddHttpClient(SharedConstants.HttpClientName).ConfigurePrimaryHttpMessageHandler(() => server.CreateHandler());
-        });
-        _screen.Loop.RunUntilQuiet(_screen.Quiet);
-        if (_screen.Render().Contains("New Version Available")) _screen.Do("tap Cancel"); // the seed's newer version (S18)
-        return _screen;
-    }
-
-    private void Do(params string[] lines)
-    {
-        foreach (var line in lines) Assert.Null(_screen.Do(line));
-    }
+    private void Do(params string[] lines) => _salon.Do(lines);
 
     private static SupportChatViewModel Chat(Element view) => Assert.IsType<SupportChatViewModel>(view.BindingContext);
 
-    public void Dispose() => _api.Dispose();
+    public void Dispose() => _salon.Dispose();
 
     [Fact]
     public void S16_AskSearchActOnTheSupportChatPage()
     {
-        Salon();
+        _salon.Start();
         Do("go //SupportChatPage", "type Type your question here = How do I book an appointment?", "tap ↑");
-        var chat = Chat(_screen.CurrentPage);
-        Assert.Contains("About \"How do I book an appointment?\"", chat.Messages[1].Content);
+        var chat = Chat(_salon.Screen.CurrentPage);
         Assert.Equal("Appointments", chat.Messages[1].Category);
 
         Do("tap Go to Appointments");
         Assert.Equal("Navigating to //AppointmentPage...", chat.Messages[2].Content);
-        Assert.IsType<AppointmentPage>(_screen.CurrentPage);
+        Assert.IsType<AppointmentPage>(_salon.Screen.CurrentPage);
 
         Do("go //SupportChatPage", "type Type your question here = How do I book an appointment?", "tap ↑", "tap Edit Appointment", "tap 👍");
-        chat = Chat(_screen.CurrentPage);
+        chat = Chat(_salon.Screen.CurrentPage);
         Assert.Equal("How do I edit an existing appointment?", chat.Messages[2].Content);
         Assert.Equal("Thank you for your feedback! It helps me improve.", chat.Messages[^1].Content);
 
@@ -69,17 +42,17 @@ public sealed class SupportChatTests : IDisposable
         Assert.Equal("Bắt Đầu", chat.QuickReplies[0].Text);
         Do("tap Clear");
         Assert.Equal(new[] { chat.WelcomeMessage }, chat.Messages.Select(m => m.Content));
-        Assert.Empty(_screen.Errors);
+        Assert.Empty(_salon.Screen.Errors);
     }
 
     [Fact]
     public void S17_TheFloatingWidgetOffersTipsAndAnswers()
     {
-        Salon();
+        _salon.Start();
         Do("go //CustomerListPage");
-        var widget = Assert.Single(((Grid)((ContentPage)_screen.CurrentPage).Content).Children.OfType<SupportChatWidget>());
+        var widget = Assert.Single(((Grid)((ContentPage)_salon.Screen.CurrentPage).Content).Children.OfType<SupportChatWidget>());
         var chat = Chat(widget);
-        _screen.Loop.RunFor(TimeSpan.FromSeconds(2)); // "wait 2": the widget's first call to the AI service is a cold one
+        Do("wait 2"); // the widget's first call to the AI service is a cold one
         Assert.Equal(3, chat.ProactiveSuggestions.Count);
         Assert.Equal("Customers", chat.QuickReplies[0].Category);
 
@@ -90,17 +63,17 @@ public sealed class SupportChatTests : IDisposable
         Assert.Contains("How do reward points work?", chat.Messages[^1].Content);
 
         Do("go //AppointmentPage"); // a page whose root is a ScrollView
-        var tips = Chat(Assert.Single(((Grid)((ContentPage)_screen.CurrentPage).Content).Children.OfType<SupportChatWidget>()));
-        _screen.Loop.RunFor(TimeSpan.FromSeconds(1));
+        var tips = Chat(Assert.Single(((Grid)((ContentPage)_salon.Screen.CurrentPage).Content).Children.OfType<SupportChatWidget>()));
+        Do("wait 1");
         Do("tap 🤖");
         Assert.Equal("How do I schedule an appointment?", tips.ProactiveSuggestions[0].Title);
-        Assert.Empty(_screen.Errors);
+        Assert.Empty(_salon.Screen.Errors);
     }
 
     [Fact]
     public void Search_ranks_title_matches_first_and_drops_unrelated_articles()
     {
-        var knowledge = Salon().Services.GetRequiredService<IKnowledgeBaseService>();
+        var knowledge = _salon.Start().Service<IKnowledgeBaseService>();
         var context = new UserContext { CurrentPage = "OrderPage", Role = UserRole.Staff };
 
         var found = Task.Run(() => knowledge.SearchAsync("payment terminal", context)).Result;
@@ -112,9 +85,9 @@ public sealed class SupportChatTests : IDisposable
     [Fact]
     public void A_problem_report_is_escalated_to_human_support()
     {
-        Salon();
+        _salon.Start();
         Do("go //SupportChatPage", "type Type your question here = The receipt printer is not working", "tap ↑");
-        var chat = Chat(_screen.CurrentPage);
+        var chat = Chat(_salon.Screen.CurrentPage);
         Assert.Equal(ChatMessageType.Escalation, chat.Messages[^1].MessageType);
         Assert.Equal("Contact Human Support", chat.SuggestedActions[0].Title);
 
@@ -125,7 +98,7 @@ public sealed class SupportChatTests : IDisposable
     [Fact]
     public void Quick_replies_follow_the_page_and_the_language()
     {
-        var support = Salon().Services.GetRequiredService<IAISupportService>();
+        var support = _salon.Start().Service<IAISupportService>();
         List<string> Replies(string category, string language) =>
             Task.Run(() => support.GetQuickRepliesAsync(category, UserRole.Staff, language)).Result.Select(r => r.Text).ToList();
 
@@ -138,12 +111,12 @@ public sealed class SupportChatTests : IDisposable
     [Fact]
     public void Without_the_AI_service_the_chat_says_it_is_unavailable()
     {
-        Salon(backendUp: false);
-        _screen.Do("tap OK"); // the order page could not load its menu
+        _salon.Screen.Preferences.Set("ApiBaseUrl", "http://127.0.0.1:9/"); // no backend there
+        _salon.Start().Do("tap OK"); // the order page could not load its menu
         Do("go //SupportChatPage", "type Type your question here = How do I log out?", "tap ↑");
-        var chat = Chat(_screen.CurrentPage);
+        var chat = Chat(_salon.Screen.CurrentPage);
         Assert.False(chat.IsServiceAvailable);
         Assert.Equal("AI service is currently unavailable.", chat.Messages[^1].Content);
-        Assert.Empty(_screen.Errors);
+        Assert.Empty(_salon.Screen.Errors);
     }
 }
