@@ -7,7 +7,11 @@ public class PhoneNumberConverter : IValueConverter
 {
     public object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
     {
-        var text = value?.ToString() ?? string.Empty;
+        return Format(value?.ToString() ?? string.Empty);
+    }
+
+    public static string Format(string text)
+    {
         var digits = new string(text.Where(char.IsDigit).ToArray());
         return digits.Length == 10 ? $"({digits[..3]}) {digits[3..6]}-{digits[6..]}" : text;
     }

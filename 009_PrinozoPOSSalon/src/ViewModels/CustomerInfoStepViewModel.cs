@@ -91,10 +91,5 @@ public partial class CustomerInfoStepViewModel : ObservableObject
 
     /// <summary>Shows a 10-digit number as (555) 123-4567.</summary>
     [RelayCommand]
-    private void FormatPhoneNumber()
-    {
-        var digits = new string((CustomerPhone ?? string.Empty).Where(char.IsDigit).ToArray());
-        if (digits.Length == 10)
-            CustomerPhone = $"({digits[..3]}) {digits[3..6]}-{digits[6..]}";
-    }
+    private void FormatPhoneNumber() => CustomerPhone = Converters.PhoneNumberConverter.Format(CustomerPhone ?? string.Empty);
 }
