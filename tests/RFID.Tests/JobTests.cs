@@ -76,16 +76,23 @@ namespace RFID.Tests
             Assert.Equal(new[] { "3008-33B2-DDD9-0140-0000-0001,1", "3008-33B2-DDD9-0140-0000-0002,1", Short + ",1" }, Lines("com.txt"));
             Assert.Equal(1, Run(() => reader.Read_rfid_check_pattern("127.0.0.1", "1", "one.txt", "XXXXXXXXXXXXXXXXXXXXXXX2", 0, 1)));
             Assert.Equal(new[] { "3008-33B2-DDD9-0140-0000-0002,1" }, Lines("one.txt"));
-            // A reader that can't connect: -1, and the call's window has closed itself (else the caller never exits).
+            // A reader that can't connect: -1, a message, no file, and the call's window has closed itself (else the caller never exits).
             Environment.SetEnvironmentVariable("OCTANE_REFUSE", "127.0.0.9");
-            bool closed = false;
-            Assert.Equal(-1, Run(() =>
+            try
             {
-                int result = reader.Read_rfid("127.0.0.9", "1", "none.txt", 0, 1);
-                closed = Until(() => !OpenForms().Any(form => form.GetType().Name == "MainForm"));
-                return result;
-            }));
-            Assert.True(closed, "the window of the failed read stayed open");
+                int answered = MessagesAnswered;
+                bool closed = false;
+                Assert.Equal(-1, Run(() =>
+                {
+                    int result = reader.Read_rfid("127.0.0.9", "1", "none.txt", 0, 1);
+                    closed = Until(() => !OpenForms().Any(form => form.GetType().Name == "MainForm"));
+                    return result;
+                }));
+                Assert.True(closed, "the window of the failed read stayed open");
+                Assert.True(MessagesAnswered > answered);
+                Assert.False(File.Exists("none.txt"));
+            }
+            finally { Environment.SetEnvironmentVariable("OCTANE_REFUSE", null); }
         }
     }
 }

@@ -6,7 +6,7 @@ using static RFID.Tests.Scan;
 
 namespace RFID.Tests
 {
-    /// <summary>The rules the jobs rest on: settings files, pattern matching, a refused read and the wand's patterns.</summary>
+    /// <summary>The rules the jobs rest on: settings files, pattern matching and the wand's patterns.</summary>
     public class RuleTests
     {
         [Fact]
@@ -44,22 +44,6 @@ namespace RFID.Tests
             IRFID reader = new rfid();
             Assert.Equal(1, Run(() => reader.Read_rfid_pattern("127.0.0.1", "1", "found.txt", "patterns.txt", 0, 1)));
             Assert.Equal(new[] { Tag2, "E20000000000000000000099" }, Lines("found.txt"));
-        }
-
-        [Fact]
-        public void ComReadReturnsFailureWhenTheReaderRefuses()
-        {
-            Folder(Tag1);
-            Environment.SetEnvironmentVariable("OCTANE_REFUSE", "127.0.0.2");
-            try
-            {
-                int answered = MessagesAnswered;
-                IRFID reader = new rfid();
-                Assert.Equal(-1, Run(() => reader.Read_rfid("127.0.0.2", "1", "none.txt", 0, 1)));
-                Assert.True(MessagesAnswered > answered);
-                Assert.False(File.Exists("none.txt"));
-            }
-            finally { Environment.SetEnvironmentVariable("OCTANE_REFUSE", null); }
         }
 
         [Fact]
