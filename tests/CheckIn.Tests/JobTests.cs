@@ -129,7 +129,7 @@ public class JobTests
             GC.WaitForPendingFinalizers();
         }
 
-        Assert.Contains(kiosk.Logged, line => line.StartsWith("Error: Unobserved Task Exception") && line.Contains("lost on purpose"));
+        Assert.Contains(kiosk.Screen.Reports, line => line.StartsWith("log Error: Unobserved Task Exception") && line.Contains("lost on purpose"));
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -1,5 +1,4 @@
 using System.Net.Http.Json;
-using CommunityToolkit.Maui.Views;
 using MauiHost;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -22,18 +21,12 @@ public sealed class Kiosk : IDisposable
     public WebApplicationFactory<Program> Api { get; } =
         new WebApplicationFactory<Program>().WithWebHostBuilder(web => web.ConfigureLogging(logging => logging.ClearProviders()));
     public Screen Screen { get; } = new() { Quiet = TimeSpan.FromMilliseconds(150) };
-    public List<string> Logged { get; } = new();
 
     public Kiosk(params string[] preferences)
     {
-        PopupExtensions.OpenPopups.Clear();
         foreach (var setting in preferences.Select(p => p.Split('=')))
             Screen.Preferences.Set(setting[0], setting[1]);
-        Screen.Start(MauiProgram.CreateMauiApp, services =>
-        {
-            services.AddSingleton(Api.CreateClient());
-            services.AddSingleton<ILoggerProvider>(new ListLogger(Logged));
-        });
+        Screen.Start(MauiProgram.CreateMauiApp, services => services.AddSingleton(Api.CreateClient()));
     }
 
     public void Do(params string[] lines)
@@ -53,14 +46,4 @@ public sealed class Kiosk : IDisposable
     public List<CustomerSignInDto> SignInsToday() => Off(() => Screen.Services.GetRequiredService<ICustomerService>().GetSignInsByStatusAndDateAsync("Pending", DateTime.Today));
 
     public void Dispose() => Api.Dispose();
-
-    private sealed class ListLogger(List<string> lines) : ILoggerProvider, ILogger
-    {
-        public ILogger CreateLogger(string categoryName) => this;
-        public IDisposable? BeginScope<TState>(TState state) where TState : notnull => null;
-        public bool IsEnabled(LogLevel logLevel) => true;
-        public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception? exception, Func<TState, Exception?, string> formatter) =>
-            lines.Add($"{logLevel}: {formatter(state, exception)} {exception?.Message}");
-        public void Dispose() { }
-    }
 }
