@@ -52,7 +52,7 @@ namespace RFID
                 // Reports are only queued here. De-duplication and matching happen in ProcessData.
                 foreach (Tag mCurrentTagFromList in args.TagReport.Tags)
                 {
-                    mResultList.Add(mCurrentTagFromList);
+                    lock (mResultList) { mResultList.Add(mCurrentTagFromList); }
                 }
                 base.OnTagsReported(args);
             }
@@ -160,6 +160,7 @@ namespace RFID
 
                     mFixedReader.mStatusMessage = "Stopping Reader.....";
                     Stop();
+                    mProcessingThread.Join();
                     mFixedReader.mStatusMessage = "Writing data to File...";
 
                     //write data to file
@@ -256,7 +257,8 @@ namespace RFID
             {
                 while (!mFixedReader.Shutdown)
                 {
-                    int mCount = mResultList.Count;
+                    int mCount;
+                    lock (mResultList) { mCount = mResultList.Count; }
                     while (mIter < mCount)
                     {
                         bool mTagFound = false;
@@ -273,7 +275,7 @@ namespace RFID
                                 // yields null.
                                 while (CurrentTagFromList == null && idInterationMaxCount < MAX_WHILE_LOOP_ITER)
                                 {
-                                    CurrentTagFromList = mResultList.ElementAt(mIter); idInterationMaxCount++;
+                                    lock (mResultList) { CurrentTagFromList = mResultList.ElementAt(mIter); } idInterationMaxCount++;
                                 }
                                 if (CurrentTagFromList == null)
                                 {
@@ -301,7 +303,7 @@ namespace RFID
                             int idInterationMaxCount = 0;
                             Tag CurrentTagFromList = null; while (CurrentTagFromList == null
                                    && idInterationMaxCount < MAX_WHILE_LOOP_ITER)
-                            { CurrentTagFromList = mResultList.ElementAt(mIter); idInterationMaxCount++; }
+                            { lock (mResultList) { CurrentTagFromList = mResultList.ElementAt(mIter); } idInterationMaxCount++; }
                             if (CurrentTagFromList == null)
 
                             {
