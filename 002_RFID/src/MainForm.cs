@@ -87,10 +87,10 @@ namespace RFID
             Console.WriteLine("Starting .exe");
             System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo();
             // Configure the process using the StartInfo properties.
-            //get working directory of the program
-            startInfo.FileName = System.IO.Directory.GetCurrentDirectory() + "\\" + mWandReaderName;
+            //get install folder of the component
+            startInfo.FileName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), mWandReaderName);
             // The "runas" verb asks for elevation, and it takes effect only with UseShellExecute =
-            // true. The path uses the current directory, not the executable's folder.
+            // true. The path uses the component's install folder, not the current directory.
             startInfo.UseShellExecute = true;
             startInfo.Verb = "runas";
             try
@@ -103,7 +103,7 @@ namespace RFID
             catch
             {
                 // Any start failure, including a declined elevation prompt, shows this message.
-                string message = "Wave Connector Software was not found at expected location.\n\n"+System.IO.Directory.GetCurrentDirectory() + "\\" + mWandReaderName;
+                string message = "Wave Connector Software was not found at expected location.\n\n"+startInfo.FileName;
                 System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.OK;
                 System.Windows.Forms.MessageBoxIcon icon = System.Windows.Forms.MessageBoxIcon.Exclamation;
                 System.Windows.Forms.MessageBox.Show(message, "RFID.dll", buttons, icon);   
