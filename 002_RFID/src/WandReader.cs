@@ -138,6 +138,7 @@ namespace RFID
 
 			
 			Byte[] shutdownReader = System.Text.Encoding.ASCII.GetBytes(STOP_COMMAND);
+			bool failed = false;
 			try {
 				// STOP is exactly SOCKET_COMMAND_LEN bytes long; a longer command would be cut
 				// short by this write.
@@ -146,6 +147,7 @@ namespace RFID
 			}
 			catch(Exception e){
 				rfid.OutputComplete = -1;
+				failed = true;
 				e.ToString();
 			}
 			
@@ -166,7 +168,7 @@ namespace RFID
 						// With separators, rows of 24, 28 or 32 characters split into 4-character
 						// groups; 24 characters give six groups, "1234-5678-...". Shorter rows
 						// stay whole. Any other length keeps only its first four characters.
-						temp = row.Substring(0, 4);
+						temp = row.Length < 4 ? row : row.Substring(0, 4);
 						if (row.Length == 24 || row.Length == 28 || row.Length == 32) {
 							for (int i = 4; i < row.Length; i = i + 4) {
 								temp = temp + "-" + row.Substring(i, 4);
@@ -190,10 +192,11 @@ namespace RFID
 						Console.WriteLine("Error: Cannot write output to file", e);
 						mStatusMessage = "Error: Cannot write output to file";
 						rfid.OutputComplete = -1;
+						failed = true;
 					}
 				}
 				sw.Close();
-				rfid.OutputComplete = 1;
+				rfid.OutputComplete = failed ? -1 : 1;
 			}	
 		}
 		
