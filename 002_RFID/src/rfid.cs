@@ -102,7 +102,7 @@ namespace RFID
 				// second until it leaves 0, then returns it.
 				startReadProccess = new Thread(() => Init(ip, port, outFilePath, cont, loops, null, null));
 				startReadProccess.Start();
-				do {} while (!startReadProccess.IsAlive);
+				do {} while (!startReadProccess.IsAlive && OutputComplete == 0);
 
 				while (OutputComplete == 0) {
 					Console.WriteLine("Back to sleep");
@@ -123,7 +123,7 @@ namespace RFID
 				OutputComplete = 0;
 				startReadProccess = new Thread(() => Init(ip, port, outFilePath, cont, loops, singlePatt, null));
 				startReadProccess.Start();
-				do {} while (!startReadProccess.IsAlive);
+				do {} while (!startReadProccess.IsAlive && OutputComplete == 0);
 				
 				while (OutputComplete == 0) {
 					Console.WriteLine("Back to sleep");
@@ -142,7 +142,7 @@ namespace RFID
 				OutputComplete = 0;
 				startReadProccess = new Thread(() => Init(ip, port, outFilePath, cont, loops, null, pattFile));			
 				startReadProccess.Start();
-				do {} while (!startReadProccess.IsAlive);
+				do {} while (!startReadProccess.IsAlive && OutputComplete == 0);
 
 				while (OutputComplete == 0) {
 					Console.WriteLine("Back to sleep");
@@ -159,14 +159,16 @@ namespace RFID
 		private void Init(string ip, string port, string outFile, int cont, int loops, string singlePatt, string pattFile)
 		{
 			if (!ValidateIP(ip)) {
-				throw new FormatException("The string is not a valid IPAddress");
+				OutputComplete = -1;
+				return;
 			}
 			
 			try {
 				ValidatePort(port);
 			}
 			catch {
-				throw;
+				OutputComplete = -1;
+				return;
 			}
 
 			IsAlive = true;
@@ -361,7 +363,8 @@ namespace RFID
 			assemblyName = assemblyName.Replace(".", "_");
 			if (assemblyName.EndsWith("_resources")) return null;
 			ResourceManager resources = new ResourceManager(GetType().Namespace + ".Properties.Resources", Assembly.GetExecutingAssembly());
-			return Assembly.Load((byte[])resources.GetObject(assemblyName));
+			byte[] bytes = (byte[])resources.GetObject(assemblyName);
+			return bytes == null ? null : Assembly.Load(bytes);
 		}
 
 
