@@ -44,6 +44,8 @@ public class NetworkPrinterConnection : IPrinterConnection
         try
         {
             // A fresh client on every call lets a closed connection be reopened.
+            _networkStream?.Dispose();
+            _tcpClient?.Dispose();
             _tcpClient = new TcpClient();
             using var cts = new CancellationTokenSource(timeoutMs);
             // WaitAsync only stops waiting when the token fires, throwing
