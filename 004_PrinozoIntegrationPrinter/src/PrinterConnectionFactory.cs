@@ -13,7 +13,7 @@ namespace Prinozo.Integration.Printer
         /// </summary>
         public int Port { get; set; } = 9100;
         /// <summary>
-        /// Values are untyped: the USB path reads "BaudRate" only when it is boxed as an int.
+        /// Values are untyped: the USB path reads "BaudRate" when it is boxed as an int or stored as a numeric string.
         /// </summary>
         public Dictionary<string, object> Properties { get; set; } = new();
     }
@@ -60,9 +60,9 @@ namespace Prinozo.Integration.Printer
             // adapter.
             var baudRate = 9600; // Default baud rate
 
-            // A baud rate saved as a string, as PrinterConfigurationService stores it, fails the
-            // int test and falls back to 9600.
-            if (config.Properties.TryGetValue("BaudRate", out var baudRateObj) && baudRateObj is int baudRateInt)
+            // A baud rate saved as a string, as PrinterConfigurationService stores it, is parsed;
+            // a missing or unparsable value falls back to 9600.
+            if (config.Properties.TryGetValue("BaudRate", out var baudRateObj) && (baudRateObj is int baudRateInt || (baudRateObj is string baudRateStr && int.TryParse(baudRateStr, out baudRateInt))))
             {
                 baudRate = baudRateInt;
             }
