@@ -1,6 +1,7 @@
 using Prinozo.Integration.SPin.Exceptions;
 using Prinozo.Integration.SPin.Models.Sale;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
@@ -106,9 +107,9 @@ public class response
                 }
                 else if (prop.PropertyType == typeof(decimal))
                 {
-                    // decimal.TryParse uses the current culture, so the decimal separator depends
-                    // on the host settings.
-                    decimal.TryParse(extDataParsed[prop.Name], out decimal parsedValue);
+                    // decimal.TryParse uses the invariant culture, so the decimal separator is a
+                    // dot whatever the host settings.
+                    decimal.TryParse(extDataParsed[prop.Name], NumberStyles.Number, CultureInfo.InvariantCulture, out decimal parsedValue);
                     prop.SetValue(this, parsedValue);
                 }
                 else if (prop.PropertyType == typeof(bool))
