@@ -19,9 +19,9 @@ namespace Prinozo.Integration.SPin.Models.Sale
             // second 7 becomes "A100-7"; refId must not be null.
             RefId = refId.Contains("-") ? refId : refId + "-" + DateTime.Now.Second.ToString();
             PrintReceipt = print;
-            Amount = amount.ToString("0.00");
-            Tip = tip.ToString("0.00");
-            CashbackAmount = cashback.ToString("0.00");
+            Amount = amount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+            Tip = tip.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+            CashbackAmount = cashback.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public string MerchantId { get; set; }
