@@ -31,16 +31,22 @@ namespace Prinozo.Integration.Valor.Services
                 int waitCount = 0;
                 data = new byte[1024];
                 int bytes;
+                int total = 0;
                 do
                 {
-                    // Only one buffer of 1024 bytes is read per attempt, and a reply longer than
-                    // that is cut off before it is deserialized.
-                    bytes = await stream.ReadAsync(data, 0, data.Length);
+                    // Each read appends to what has already arrived, and the buffer grows when it
+                    // is full, so a reply in several segments is kept whole.
+                    if (total == data.Length)
+                    {
+                        Array.Resize(ref data, data.Length * 2);
+                    }
+                    bytes = await stream.ReadAsync(data, total, data.Length - total);
+                    total += bytes;
                     System.Threading.Thread.Sleep(1000);
                     waitCount++;
                 }
-                while (bytes <= 27 && waitCount < 10);
-                if (bytes <= 27)
+                while ((total <= 27 || stream.DataAvailable) && waitCount < 10);
+                if (total <= 27)
                 {
                     return new ValorResponse
                     {
@@ -51,7 +57,7 @@ namespace Prinozo.Integration.Valor.Services
                 }
                 // The reply is decoded as UTF-8 and must be one complete JSON object, or the parse
                 // exception lands in the catch below.
-                return JsonConvert.DeserializeObject<ValorResponse>(Encoding.UTF8.GetString(data, 0, bytes));
+                return JsonConvert.DeserializeObject<ValorResponse>(Encoding.UTF8.GetString(data, 0, total));
             }
             catch (Exception ex)
             {
@@ -63,6 +69,10 @@ namespace Prinozo.Integration.Valor.Services
                     ERROR_CODE = "EXCEPTION",
                     ERROR_MSG = ex.Message
                 };
+            }
+            finally
+            {
+                tcpClient.Close();
             }
         }
     }
