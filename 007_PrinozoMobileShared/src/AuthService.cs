@@ -313,7 +313,9 @@ public class AuthService : IAuthService
                 return false;
             }
 
-            if (DateTime.TryParse(expiryString, out DateTime expiry))
+            if (DateTime.TryParse(expiryString, System.Globalization.CultureInfo.InvariantCulture,
+                    System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal,
+                    out DateTime expiry))
             {
                 if (expiry <= DateTime.UtcNow)
                 {
