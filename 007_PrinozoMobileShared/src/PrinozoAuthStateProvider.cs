@@ -122,6 +122,7 @@ public class PrinozoAuthStateProvider : AuthenticationStateProvider
     /// </summary>
     private static byte[] ParseBase64WithoutPadding(string base64)
     {
+        base64 = base64.Replace('-', '+').Replace('_', '/');
         switch (base64.Length % 4)
         {
             case 2:
