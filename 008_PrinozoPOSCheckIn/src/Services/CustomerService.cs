@@ -2,6 +2,7 @@ using Prinozo.DataModels.Dto;
 using Microsoft.Extensions.Logging;
 using Microsoft.Maui.Storage;
 using Newtonsoft.Json;
+using System.Globalization;
 using System.Net.Http.Json;
 using System.Text;
 
@@ -503,8 +504,9 @@ public class CustomerService : ICustomerService
         try
         {
             string storeName = _preferences.Get<string>("CurrentStoreName", string.Empty);
-            // Phone search cache entries are not cleared here, so cached searches can show stale
-            // customer data for up to two hours.
+            // Phone search cache entries for the customer's old and new phone are cleared after a
+            // successful update.
+            var previousPhone = (await GetCustomerByIdAsync(customer.Id))?.Phone;
             var url = $"{storeName}/api/customer/update?id={customer.Id}";
             var response = await _httpClient.PutAsJsonAsync(url, customer);
 
@@ -515,6 +517,9 @@ public class CustomerService : ICustomerService
                 // The cache is only written after the server accepts the change. It stores the
                 // object that was sent, not a copy read back from the server.
                 await _cacheService.SetAsync(cacheKey, customer, TimeSpan.FromMinutes(15));
+
+                await InvalidatePhoneSearchCacheAsync(customer.Phone);
+                await InvalidatePhoneSearchCacheAsync(previousPhone);
 
                 _logger.LogInformation("Successfully updated customer with ID {CustomerId}", customer.Id);
                 return true;
@@ -554,9 +559,9 @@ public class CustomerService : ICustomerService
 
             // Use the dedicated endpoint for updating reward points
             string storeName = _preferences.Get<string>("CurrentStoreName", string.Empty);
-            // The points are formatted with the current culture. In cultures that use a decimal
-            // comma, this gives a value like "12,5" in the query.
-            var url = $"{storeName}/api/customer/UpdateRewardPoints?id={customerId}&rewardpoints={points}";
+            // The points are formatted with the invariant culture so the query always uses a
+            // decimal point.
+            var url = $"{storeName}/api/customer/UpdateRewardPoints?id={customerId}&rewardpoints={points.ToString(CultureInfo.InvariantCulture)}";
             var response = await _httpClient.PutAsync(url, null);
 
             if (response.IsSuccessStatusCode)
@@ -648,13 +653,13 @@ public class CustomerService : ICustomerService
             if (string.IsNullOrEmpty(phone)) return;
 
             // Only dashes, parentheses and spaces are stripped; other separators stay in the
-            // string, so the prefixes built below would not line up with a digits-only search key.
+            // string, so the patterns built below would not line up with a digits-only search key.
             var phoneDigits = phone.Replace("-", "").Replace("(", "").Replace(")", "").Replace(" ", "");
 
-            // Clear cache for the search patterns made of the leading digits (3 or more)
+            // Clear cache for the search patterns made of the trailing digits (3 or more)
             for (int i = 3; i <= phoneDigits.Length; i++)
             {
-                var searchPattern = phoneDigits.Substring(0, i);
+                var searchPattern = phoneDigits.Substring(phoneDigits.Length - i);
                 var cacheKey = $"customer_phone_search_v2_{searchPattern}";
                 await _cacheService.RemoveAsync(cacheKey);
             }
