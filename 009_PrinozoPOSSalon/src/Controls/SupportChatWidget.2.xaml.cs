@@ -43,6 +43,7 @@ public partial class SupportChatWidget : ContentView
 
         var root = new Grid();
         root.SetBinding(VisualElement.InputTransparentProperty, new Binding("IsChatVisible", converter: inverseBoolConverter));
+        root.CascadeInputTransparent = false;
 
         // Floating button
         var floatingButton = new Frame
