@@ -36,6 +36,7 @@ public partial class AppointmentPage : ContentPage
         _appointmentPanel = this.FindByName<AppointmentPanel>("AppointmentPanel");
         if (_appointmentPanel != null)
         {
+            _appointmentPanel.AppointmentTapped -= OnAppointmentTapped;
             _appointmentPanel.AppointmentTapped += OnAppointmentTapped;
             System.Console.WriteLine("Successfully connected to AppointmentPanel");
         }
@@ -49,6 +50,7 @@ public partial class AppointmentPage : ContentPage
         if (staffPanel != null)
         {
             staffPanel.Resources["AppointmentTemplate"] = CreateAppointmentCardTemplate();
+            staffPanel.AppointmentTapped -= OnAppointmentTapped;
             staffPanel.AppointmentTapped += OnAppointmentTapped;
             System.Console.WriteLine("Successfully connected to StaffAppointmentsPanel");
         }
@@ -56,6 +58,7 @@ public partial class AppointmentPage : ContentPage
         var weekPanel = this.FindByName<WeekDayAppointmentsPanel>("WeekDayAppointmentsPanel");
         if (weekPanel != null)
         {
+            weekPanel.AppointmentTapped -= OnAppointmentTapped;
             weekPanel.AppointmentTapped += OnAppointmentTapped;
             System.Console.WriteLine("Successfully connected to WeekDayAppointmentsPanel");
         }
