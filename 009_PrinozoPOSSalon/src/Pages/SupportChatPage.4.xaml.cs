@@ -92,8 +92,8 @@ public partial class SupportChatPage : ContentPage
         await ViewModel.SendMessageAsync(message);
 
         // 尋找系統回覆中包含 TAP 的訊息，並與原始訊息配對
-        var lastSystemMessage = ViewModel.Messages.LastOrDefault(m => !m.IsOwn && m.Content.Contains("[TAP]"));
-        // The newest "[TAP]" reply anywhere in the list is used, not only one that answers this
+        var lastSystemMessage = Enumerable.Reverse(ViewModel.Messages).TakeWhile(m => !m.IsOwn).FirstOrDefault(m => m.Content.Contains("[TAP]"));
+        // Only a "[TAP]" reply that comes after the last own message is used, so it answers this
         // send.
         if (lastSystemMessage != null)
         {
@@ -121,7 +121,7 @@ public partial class SupportChatPage : ContentPage
         }
         else
         {
-            // A send with no "[TAP]" reply in the list drops any pending feedback.
+            // A send with no "[TAP]" reply after it drops any pending feedback.
             ViewModel.CurrentTap = null;
         }
 
