@@ -30,6 +30,10 @@ public partial class SupportChatPage : ContentPage
     protected override async void OnAppearing()
     {
         base.OnAppearing();
+
+        // Subscribe for auto-scrolling; removing first keeps a single handler attached
+        _viewModel.Messages.CollectionChanged -= OnMessagesCollectionChanged;
+        _viewModel.Messages.CollectionChanged += OnMessagesCollectionChanged;
         
         try
         {
