@@ -90,7 +90,7 @@ public class AIOptimizationService
         preferences.WantsSkincare = ContainsKeywords(lowerRequest, "facial", "skincare", "cleanse", "exfoliate");
 
         // Time preferences
-        preferences.PrefersMorning = ContainsKeywords(lowerRequest, "morning", "am", "early");
+        preferences.PrefersMorning = ContainsKeywords(lowerRequest, "morning", "early") || System.Text.RegularExpressions.Regex.IsMatch(lowerRequest, @"\d\s*am\b");
         preferences.PrefersAfternoon = ContainsKeywords(lowerRequest, "afternoon", "lunch", "midday");
         preferences.PrefersLatestPossible = ContainsKeywords(lowerRequest, "evening", "pm", "late", "after work");
         preferences.WantsEarliestPossible = ContainsKeywords(lowerRequest, "earliest", "soonest", "asap", "right away");
@@ -223,6 +223,8 @@ public class AIOptimizationService
         CustomerPreferences preferences)
     {
         var recommendations = new List<StaffRecommendation>();
+        var requestedTechnicianOnStaff = preferences.HasSpecificTechnicianRequest &&
+            availableStaff.Any(s => s.IsActive && IsNameMatch(s.FullName, preferences.RequestedTechnicianName));
 
         foreach (var staff in availableStaff.Where(s => s.IsActive))
         {
@@ -246,7 +248,7 @@ public class AIOptimizationService
             recommendation.AvailabilityScore = availabilityScore;
 
             // Check if this is the customer's requested technician
-            if (preferences.HasSpecificTechnicianRequest)
+            if (requestedTechnicianOnStaff)
             {
                 if (IsNameMatch(staff.FullName, preferences.RequestedTechnicianName))
                 {
@@ -259,9 +261,9 @@ public class AIOptimizationService
                 else
                 {
                     recommendation.Recommendation = "Not requested technician";
-                    // The else-if chain below is skipped when a technician is named, so the
-                    // "Highly Available" and "Limited Availability" labels appear only without a
-                    // request.
+                    // The else-if chain below is skipped when the named technician is on staff,
+                    // so the "Highly Available" and "Limited Availability" labels appear only
+                    // without such a request.
                     recommendation.AvailabilityScore -= 100; // Lower priority for non-requested staff
                 }
             }
@@ -520,10 +522,10 @@ public class AIOptimizationService
         // Pattern: "10am-12pm" or "10-12pm" or "10am to 12pm"
         var timePatterns = new[]
         {
-            @"(\d{1,2})\s*-\s*(\d{1,2})\s*(am|pm)",                    // 10am-12pm, 2-4pm
+            @"(\d{1,2})\s*(?<sm>am|pm)?\s*-\s*(\d{1,2})\s*(am|pm)",    // 10am-12pm, 2-4pm
             @"between\s+(\d{1,2})\s*-\s*(\d{1,2})",                    // between 10-12
             @"from\s+(\d{1,2})\s+to\s+(\d{1,2})",                      // from 10 to 12
-            @"(\d{1,2})\s*to\s*(\d{1,2})\s*(am|pm)",                   // 10 to 12pm
+            @"(\d{1,2})\s*(?<sm>am|pm)?\s*to\s*(\d{1,2})\s*(am|pm)",   // 10 to 12pm
             @"at\s+(\d{1,2})\s*(am|pm)",                               // at 10am
             @"(\d{1,2}):(\d{2})\s*(am|pm)"                             // 10:30am
         };
@@ -565,12 +567,13 @@ public class AIOptimizationService
                     // The "between" and "from ... to" patterns have no meridiem group, so their
                     // hours stay as written: "from 2 to 4" means 02:00 to 04:00.
                     var meridiem = match.Groups.Count > 3 ? match.Groups[3].Value : "";
+                    var startMeridiem = match.Groups["sm"].Success ? match.Groups["sm"].Value : meridiem;
 
                     // Apply meridiem to range
-                    if (meridiem == "pm" && startHour != 12) startHour += 12;
                     if (meridiem == "pm" && endHour != 12) endHour += 12;
-                    else if (meridiem == "am" && startHour == 12) startHour = 0;
                     else if (meridiem == "am" && endHour == 12) endHour = 0;
+                    if (startMeridiem == "pm" && startHour != 12 && (match.Groups["sm"].Success || startHour + 12 <= endHour)) startHour += 12;
+                    else if (startMeridiem == "am" && startHour == 12) startHour = 0;
 
                     // An hour above 23 from a matched digit pair makes the TimeSpan longer than a
                     // day rather than failing, and such a window matches no business-hours slot.
