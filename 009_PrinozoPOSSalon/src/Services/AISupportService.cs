@@ -1,6 +1,7 @@
 using Microsoft.Extensions.Logging;
 using Prinozo.POS.Salon.Models;
 using System.Diagnostics;
+using System.Text.RegularExpressions;
 
 namespace Prinozo.POS.Salon.Services
 {
@@ -746,10 +747,11 @@ Tính năng Hệ thống:
             };
 
             var lowerQuery = query.ToLower();
-            // Matching is by plain substring. "port" also matches "report", "support" and
-            // "important", and "payment" or "account" match ordinary sales questions. When any
-            // keyword matches, the portal redirection warning is added to the prompt.
-            return settingsKeywords.Any(keyword => lowerQuery.Contains(keyword.ToLower()));
+            // Each keyword must start at a word boundary, so "port" does not match "report",
+            // "support" or "important". "payment" or "account" still match ordinary sales
+            // questions. When any keyword matches, the portal redirection warning is added to
+            // the prompt.
+            return settingsKeywords.Any(keyword => Regex.IsMatch(lowerQuery, @"\b" + Regex.Escape(keyword.ToLower())));
         }
 
         private async Task<List<SupportAction>> GenerateSuggestedActionsAsync(string query, UserContext context, string aiResponse)
