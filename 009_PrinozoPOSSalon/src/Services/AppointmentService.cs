@@ -319,6 +319,12 @@ namespace Prinozo.POS.Salon.Services
                 async () => await GetStaffMembersFromApiAsync(),
                 TimeSpan.FromHours(4)); // 4 hours cache
                 
+            // An empty result is not kept, so the next call asks the service again
+            if (staffList == null || staffList.Count == 0)
+            {
+                await _cacheService.RemoveAsync(cacheKey);
+            }
+                
             return staffList ?? new List<StaffDto>();
         }
         
