@@ -265,10 +265,13 @@ namespace Prinozo.POS.Salon.Services
                     reminder.Appointment.Status);
 
                 // Double-check appointment is still confirmed
-                if (reminder.Appointment.Status != "Confirmed")
+                await _authService.EnsureValidTokenAsync();
+                var currentAppointments = await _appointmentService.GetAppointmentsByDateAsync(reminder.Appointment.StartTime!.Value.Date);
+                var currentStatus = currentAppointments?.FirstOrDefault(a => a.Id == reminder.Appointment.Id)?.Status;
+                if (currentStatus != "Confirmed")
                 {
                     _logger.LogWarning("⚠️ Skipping reminder for appointment {AppointmentId} - status changed from 'Confirmed' to '{Status}'",
-                        reminder.Appointment.Id, reminder.Appointment.Status);
+                        reminder.Appointment.Id, currentStatus);
                     return;
                 }
 
