@@ -36,6 +36,7 @@ public class KnowledgeBaseService : IKnowledgeBaseService
             var faqPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PRINOZO_AI_TRAINING_FAQ.md");
 
             var loadTasks = new List<Task<bool>>();
+            var initialArticleCount = _articles.Count;
 
             if (File.Exists(userManualPath))
             {
@@ -49,7 +50,7 @@ public class KnowledgeBaseService : IKnowledgeBaseService
 
             // Initialization is "all or nothing". If either file fails to load, or neither exists,
             // the built-in articles are added. Any articles already parsed from the successful
-            // file are kept as well, and contextual help is then never set up.
+            // file are removed first, and contextual help is set up in either case.
             if (loadTasks.Any())
             {
                 // Both loaders append to the same non-thread-safe List, so concurrent completions
@@ -66,7 +67,9 @@ public class KnowledgeBaseService : IKnowledgeBaseService
             }
 
             // Fallback to basic knowledge base if files not found
+            _articles.RemoveRange(initialArticleCount, _articles.Count - initialArticleCount);
             await InitializeBasicKnowledgeAsync();
+            await InitializeContextualHelpAsync();
             _logger.LogInformation("Knowledge base initialized with basic content");
             return true;
         }
