@@ -68,9 +68,10 @@ public class MonthlyCacheService : IMonthlyCacheService
             foreach (var segment in queryPlan.CacheableSegments)
             {
                 var cachedMonth = await LoadMonthlySalesCacheAsync(segment.Year, segment.Month);
-                // A missing file, an unreadable file and a file with no days all count as a miss,
-                // and that month is fetched from the server again.
-                if (cachedMonth != null && cachedMonth.DailyData.Any())
+                // A missing file, an unreadable file, a file with no days and a status filter
+                // other than "All" all count as a miss, and that month is fetched from the server
+                // again.
+                if (statusFilter == "All" && cachedMonth != null && cachedMonth.DailyData.Any())
                 {
                     // Filter cached data to the segment's specific date range
                     var segmentData = cachedMonth.DailyData
@@ -97,8 +98,8 @@ public class MonthlyCacheService : IMonthlyCacheService
                 _logger.LogInformation("🌐 Loading {Count} segments from API: {Segments}", 
                     segmentsToLoadFromApi.Count, string.Join(", ", segmentsToLoadFromApi.Select(s => s.MonthKey)));
                 
-                // A failing segment is logged and skipped inside LoadApiSegments. The query then
-                // returns without that segment's days, and the fallback below is not used.
+                // A failing segment is logged and rethrown inside LoadApiSegments, so the
+                // fallback below loads the whole range.
                 await LoadApiSegments(segmentsToLoadFromApi, allSalesData, statusFilter);
             }
 
@@ -173,8 +174,8 @@ public class MonthlyCacheService : IMonthlyCacheService
                 _logger.LogInformation("🌐 Loading {Count} segments from API: {Segments}", 
                     segmentsToLoadFromApi.Count, string.Join(", ", segmentsToLoadFromApi.Select(s => s.MonthKey)));
                 
-                // Each segment is fetched on its own. A failure leaves only that segment's orders
-                // out of the result.
+                // Each segment is fetched on its own. A failure is logged and rethrown, so the
+                // fallback below loads the whole range.
                 foreach (var segment in segmentsToLoadFromApi)
                 {
                     try
@@ -186,7 +187,7 @@ public class MonthlyCacheService : IMonthlyCacheService
                             orders.Count, segment.StartDate, segment.EndDate);
                         
                         // Cache complete months for future use
-                        if (segment.IsCompleteMonth && IsMonthComplete(segment.Year, segment.Month))
+                        if (statusFilter == "All" && segment.IsCompleteMonth && IsMonthComplete(segment.Year, segment.Month))
                         {
                             await CacheCompleteMonthOrders(segment.Year, segment.Month, orders);
                         }
@@ -194,6 +195,7 @@ public class MonthlyCacheService : IMonthlyCacheService
                     catch (Exception ex)
                     {
                         _logger.LogWarning(ex, "Failed to load orders for segment {StartDate} to {EndDate}", segment.StartDate, segment.EndDate);
+                        throw;
                     }
                 }
             }
@@ -594,7 +596,7 @@ public class MonthlyCacheService : IMonthlyCacheService
                     segmentData.Count, segment.StartDate, segment.EndDate);
                 
                 // Cache complete months for future use
-                if (segment.IsCompleteMonth && IsMonthComplete(segment.Year, segment.Month))
+                if (statusFilter == "All" && segment.IsCompleteMonth && IsMonthComplete(segment.Year, segment.Month))
                 {
                     await CacheCompleteMonthSales(segment.Year, segment.Month, segmentData);
                 }
@@ -602,6 +604,7 @@ public class MonthlyCacheService : IMonthlyCacheService
             catch (Exception ex)
             {
                 _logger.LogWarning(ex, "Failed to load sales data for segment {StartDate} to {EndDate}", segment.StartDate, segment.EndDate);
+                throw;
             }
         }
     }
