@@ -158,9 +158,8 @@ namespace Prinozo.POS.Salon.Services
                     return new MarketingApiResponse<bool> { Success = false, Message = $"HTTP {(int)response.StatusCode}: {content}", Data = false };
 
                 _cache.Remove($"{CachePrefix}Marketing_Campaigns");
-                var result = JsonSerializer.Deserialize<MarketingApiResponse<bool>>(content, _jsonOptions);
-                // An empty body makes Deserialize throw and is reported as a failure; only a JSON
-                // null body reaches this success fallback.
+                var result = string.IsNullOrWhiteSpace(content) ? null : JsonSerializer.Deserialize<MarketingApiResponse<bool>>(content, _jsonOptions);
+                // An empty body or a JSON null body reaches this success fallback.
                 return result ?? new MarketingApiResponse<bool> { Success = true, Message = "Deleted", Data = true };
             }
             catch (Exception ex)
