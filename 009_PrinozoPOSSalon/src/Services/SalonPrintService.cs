@@ -23,14 +23,16 @@ namespace Prinozo.POS.Salon.Services
         private readonly IAppointmentService _appointmentService;
         private BusinessInfo _businessInfo;
         private ReceiptSetting _receiptSetting;
+        private Task _settingTask;
         public SalonPrintService(IPrintService printService, ISettingService settingService, IAppointmentService appointmentService)
         {
             _printService = printService;
             _settingService = settingService;
             // The task is not awaited, so the constructor returns before the business info, the
-            // receipt settings or printer initialization have finished loading. Any print call
-            // made right after construction can still see null settings.
-            GetSettingAsync();
+            // receipt settings or printer initialization have finished loading. Print calls await
+            // this stored task before they read the settings. The load runs on the thread pool, so
+            // its continuations never wait for the constructing (UI) thread.
+            _settingTask = Task.Run(GetSettingAsync);
             _appointmentService = appointmentService;
         }
         /// <summary>
@@ -61,19 +63,19 @@ namespace Prinozo.POS.Salon.Services
         }
         /// <summary>
         /// Returns the centered business name, address, city line and phone, followed by one blank
-        /// line. If the settings are still null, it loads them first, covering the case where the
-        /// constructor's load has not finished. If they are still null after that, only the blank
-        /// line is returned.
+        /// line. It first waits for the settings load, starting it again if it failed or left the
+        /// business info null. If that is still null after that, only the blank line is returned.
         /// </summary>
         async Task<List<PrintLine>> BusinessHeader()
         {
-            // Only _businessInfo is checked here. The methods below read _receiptSetting.ReviewUrl
-            // after this call has run, so they depend on both settings being loaded together in
-            // GetSettingAsync.
-            if (_businessInfo == null)
+            // The shared load task is awaited here, so the methods below read
+            // _receiptSetting.ReviewUrl only after GetSettingAsync has loaded both settings.
+            if (_settingTask.IsFaulted || (_settingTask.IsCompleted && _businessInfo == null))
             {
-                await GetSettingAsync();
+                Console.WriteLine($"Error loading settings: {_settingTask.Exception?.GetBaseException().Message}");
+                _settingTask = GetSettingAsync();
             }
+            await _settingTask;
 
             var lines = new List<PrintLine>();
 
@@ -1008,10 +1010,18 @@ namespace Prinozo.POS.Salon.Services
             {
                 // The task is returned without being awaited, so these catch blocks only see
                 // exceptions thrown before PrintAsync returns its task. A later timeout or failure
-                // comes out of t.Result as an AggregateException when the returned task is
-                // awaited, instead of becoming false.
+                // is logged in the continuation and becomes false.
                 return _printService.PrintAsync(data, printerIp, port, timeoutMs)
-                    .ContinueWith(t => t.Result > 0);
+                    .ContinueWith(t =>
+                    {
+                        if (t.Status == TaskStatus.RanToCompletion)
+                            return t.Result > 0;
+                        var error = t.Exception?.GetBaseException();
+                        Console.WriteLine(error is TimeoutException
+                            ? $"Printer connection timeout: {error.Message}"
+                            : $"Error printing batch settlement report: {error?.Message}");
+                        return false;
+                    });
             }
             catch (TimeoutException ex)
             {
