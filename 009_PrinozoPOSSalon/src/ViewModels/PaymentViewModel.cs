@@ -385,7 +385,7 @@ public partial class PaymentViewModel : ObservableObject
             // Ask for confirmation to accept the balance due amount
             bool confirm = await _dialogService.ShowConfirmationAsync(
                 $"Points value (${paymentAmount:N2}) exceeds balance due (${Order.BalanceDue:N2}). " +
-                $"Only ${Order.BalanceDue:N2} worth of points will be used.",
+                $"Only ${Math.Floor(Order.BalanceDue / 5) * 5:N2} worth of points will be used.",
                 "Confirm Redemption", "OK", "Cancel");
 
             if (!confirm)
@@ -396,6 +396,8 @@ public partial class PaymentViewModel : ObservableObject
             // The points are recalculated from the capped amount as a multiple of 500 at or below
             // the balance in points.
             pointsToRedeem = Math.Floor(paymentAmount * 100 / 500) * 500; // Recalculate points to redeem
+            // The amount paid matches the value of the points actually redeemed.
+            paymentAmount = pointsToRedeem / 100;
         }
 
         await ProcessRewardPointsPaymentAsync(pointsToRedeem, paymentAmount);
@@ -437,7 +439,19 @@ public partial class PaymentViewModel : ObservableObject
                 Notes = $"{pointsToRedeem:N0} points redeemed"
             };
 
-            int result = await _paymentService.AddPaymentToOrderAsync(Order.Id, payment);
+            int result = 0;
+            try
+            {
+                result = await _paymentService.AddPaymentToOrderAsync(Order.Id, payment);
+            }
+            finally
+            {
+                // Points taken off above are put back when no payment was recorded for them.
+                if (result <= 0)
+                {
+                    await _customerService.UpdateRewardPointsAsync(Order.CustomerId, CustomerRewardPoints);
+                }
+            }
 
             if (result > 0)
             {
@@ -681,6 +695,10 @@ public partial class PaymentViewModel : ObservableObject
                 catch (TimeoutException)
                 {
                     await _dialogService.ShowAlertAsync("Payment success! Printer connection timeout. Unable to print receipt.", "Printer Timeout");
+                }
+                catch (Exception printEx)
+                {
+                    await _dialogService.ShowAlertAsync($"Payment success! Error printing receipt: {printEx.Message}", "Printing Error");
                 }
                 
                 // Refresh order
@@ -1034,7 +1052,18 @@ public partial class PaymentViewModel : ObservableObject
         IsBusy = true;
         Message = "Checking gift card...";
 
-        GiftCardDto? giftCard = await _giftCardService.GetByCodeAsync(cardNumber);
+        GiftCardDto? giftCard;
+        try
+        {
+            giftCard = await _giftCardService.GetByCodeAsync(cardNumber);
+        }
+        catch (Exception ex)
+        {
+            IsBusy = false;
+            Message = string.Empty;
+            await _dialogService.ShowAlertAsync($"Error checking gift card: {ex.Message}", "Error");
+            return;
+        }
         if (giftCard == null)
         {
             IsBusy = false;
@@ -1044,7 +1073,7 @@ public partial class PaymentViewModel : ObservableObject
 
         // When the card cannot cover the balance, its entire balance is used as the base amount,
         // with no tip.
-        if(giftCard.CurrentBalance < Order.BalanceDue)
+        if(giftCard.CurrentBalance < FinalBalanceDue)
         {
             IsBusy = false;
             Message = $"Gift card {giftCard.CardNumber} has insufficient balance ({giftCard.CurrentBalance:c})";
@@ -1065,7 +1094,7 @@ public partial class PaymentViewModel : ObservableObject
             Message = $"Current Gift Card {giftCard.CardNumber} balance is {giftCard.CurrentBalance:c}";
             // Allow customer to enter amount to be redeemed from the present gift card
             string? amountString = await _dialogService.ShowInputAsync($"Gift card {giftCard.CardNumber} balance is {giftCard.CurrentBalance:c}", "Enter amount to redeem",
-                (Order.BalanceDue + TipAmount).ToString(), "OK", "Cancel");
+                (FinalBalanceDue + TipAmount).ToString(), "OK", "Cancel");
             
             if (string.IsNullOrEmpty(amountString))
                 return;
@@ -1077,19 +1106,19 @@ public partial class PaymentViewModel : ObservableObject
                 return;
             }
             
-            // Check if the redeem amount exceeds the order balance due
-            if (redeemAmount > Order.BalanceDue)
+            // Check if the redeem amount exceeds the balance due (less a pending promo discount)
+            if (redeemAmount > FinalBalanceDue)
             {
                 IsBusy = false;
-                decimal paidAmount = Order.BalanceDue;
+                decimal paidAmount = FinalBalanceDue;
                 // Any excess over the balance due becomes tip. For example, with 40.00 due and
                 // 45.00 entered, the payment is 40.00 base plus 5.00 tip.
-                decimal tipAmount = redeemAmount - Order.BalanceDue;
+                decimal tipAmount = redeemAmount - FinalBalanceDue;
                 
-                Message = $"Amount {redeemAmount:c} is greater than balance due {Order.BalanceDue:c}.\nDo you want to use {paidAmount:c} for balance and {tipAmount:c} for tip?";
+                Message = $"Amount {redeemAmount:c} is greater than balance due {FinalBalanceDue:c}.\nDo you want to use {paidAmount:c} for balance and {tipAmount:c} for tip?";
                 
                 if (!await _dialogService.ShowConfirmationAsync(
-                    $"Amount {redeemAmount:c} is greater than balance due {Order.BalanceDue:c}.\nDo you want to use {paidAmount:c} for balance and {tipAmount:c} for tip?",
+                    $"Amount {redeemAmount:c} is greater than balance due {FinalBalanceDue:c}.\nDo you want to use {paidAmount:c} for balance and {tipAmount:c} for tip?",
                     "Do you want to proceed ?", "OK", "Cancel"))
                     return;
                 
