@@ -92,7 +92,7 @@ public partial class PrinterScanViewModel : BaseDisposableViewModel
     [RelayCommand]
     private Task StopScanAsync() => CancelScanAsync();
 
-    [RelayCommand]
+    [RelayCommand(AllowConcurrentExecutions = true)]
     private async Task ScanAsync()
     {
         // The same command starts and cancels. While a scan runs, the button reads "Cancel Scan"
