@@ -213,8 +213,8 @@ namespace RFID
                         }
                     }
                     mOutputFile.Close();
-                    // Set only after the file is closed.
-                    rfid.OutputComplete = 1;
+                    // Set only after the file is closed; a failed line makes it -1.
+                    rfid.OutputComplete = MainForm.readFailed ? -1 : 1;
                     ClearSettings();
                 }
                 catch (Exception e)
