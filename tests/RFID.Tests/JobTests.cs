@@ -76,6 +76,10 @@ namespace RFID.Tests
             Assert.Equal(new[] { "3008-33B2-DDD9-0140-0000-0001,1", "3008-33B2-DDD9-0140-0000-0002,1", Short + ",1" }, Lines("com.txt"));
             Assert.Equal(1, Run(() => reader.Read_rfid_check_pattern("127.0.0.1", "1", "one.txt", "XXXXXXXXXXXXXXXXXXXXXXX2", 0, 1)));
             Assert.Equal(new[] { "3008-33B2-DDD9-0140-0000-0002,1" }, Lines("one.txt"));
+            // A port out of range or a host name instead of an address: -1 and no file.
+            Assert.Equal(-1, Run(() => reader.Read_rfid("127.0.0.1", "6", "bad.txt", 0, 1)));
+            Assert.Equal(-1, Run(() => reader.Read_rfid_pattern("localhost", "1", "bad.txt", "patterns.txt", 0, 1)));
+            Assert.False(File.Exists("bad.txt"));
             // A reader that can't connect: -1, a message, no file, and the call's window has closed itself (else the caller never exits).
             Environment.SetEnvironmentVariable("OCTANE_REFUSE", "127.0.0.9");
             try
