@@ -155,7 +155,7 @@ public class response
                 }
                 else if (prop.PropertyType == typeof(decimal))
                 {
-                    decimal.TryParse(transReportDataParsed[prop.Name], out decimal parsedValue);
+                    decimal.TryParse(transReportDataParsed[prop.Name], NumberStyles.Number, CultureInfo.InvariantCulture, out decimal parsedValue);
                     prop.SetValue(this, parsedValue);
                 }
                 else if (prop.PropertyType == typeof(bool))
@@ -201,7 +201,7 @@ public class response
                 }
                 else if (prop.PropertyType == typeof(decimal))
                 {
-                    decimal.TryParse(emvDataParsed[prop.Name], out decimal parsedValue);
+                    decimal.TryParse(emvDataParsed[prop.Name], NumberStyles.Number, CultureInfo.InvariantCulture, out decimal parsedValue);
                     prop.SetValue(this, parsedValue);
                 }
                 else if (prop.PropertyType == typeof(bool))
