@@ -15,8 +15,8 @@ namespace Prinozo.Integration.SPin.Models.TipAdjust
             RefId = refId;
             TransNum = transNum;
             // Example: 12.5m becomes "12.50"; the format rounds values with more than two places.
-            Amount = amount.ToString("0.00");
-            Tip = tip.ToString("0.00");
+            Amount = amount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+            Tip = tip.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
             AcntLast4 = acntLast4;
         }
 
