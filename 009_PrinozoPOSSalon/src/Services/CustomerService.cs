@@ -495,6 +495,9 @@ public class CustomerService : ICustomerService
         {
 
             string? storeName = _preferences.Get<string>("CurrentStoreName", string.Empty);
+            // Phone searches cached under the customer's old or new phone are cleared after a
+            // successful update.
+            string previousPhone = (await GetCustomerByIdAsync(customer.Id))?.Phone ?? string.Empty;
             string url = $"{storeName}/api/customer/update?id={customer.Id}";
             var response = await _httpClient.PutAsJsonAsync(url, customer);
             
@@ -505,6 +508,8 @@ public class CustomerService : ICustomerService
                 // Caches the customer object as sent, not as returned by the server, under the
                 // same key the points and notes updates use.
                 await _cacheService.SetAsync(cacheKey, customer, TimeSpan.FromMinutes(15));
+                await InvalidatePhoneSearchCacheAsync(customer.Phone ?? string.Empty);
+                await InvalidatePhoneSearchCacheAsync(previousPhone);
                 
                 _logger.LogInformation("Successfully updated customer with ID {CustomerId}", customer.Id);
                 return true;
