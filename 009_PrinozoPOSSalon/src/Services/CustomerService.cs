@@ -573,9 +573,9 @@ public class CustomerService : ICustomerService
             customer.CurrentRewardPoints = points;
 
             string? storeName = _preferences.Get<string>("CurrentStoreName", string.Empty);
-            // The decimal is formatted with the current culture. Where the decimal separator is a
-            // comma, 12.5 is sent as "12,5".
-            string url = $"{storeName}/api/customer/UpdateRewardPoints?id={customerId}&rewardpoints={points}";
+            // The decimal is formatted with the invariant culture, so the query always uses a
+            // decimal point.
+            string url = $"{storeName}/api/customer/UpdateRewardPoints?id={customerId}&rewardpoints={points.ToString(System.Globalization.CultureInfo.InvariantCulture)}";
             var response = await _httpClient.PutAsync(url, null);
             if (response.IsSuccessStatusCode)
             {
