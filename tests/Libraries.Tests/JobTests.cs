@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -112,6 +113,28 @@ public class JobTests
     }
 
     [Fact]
+    public async Task L2_spin_amounts_keep_their_value_where_the_culture_writes_a_decimal_comma()
+    {
+        var spin = Spin(Backend.Value + "api/spin");
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var sale = await spin.SaleAsync(new Sale.request("key", "1", "T-3", 25.50m, 3.00m));
+            Assert.Equal((25.50m, 28.50m), (sale.Amount, sale.TotalAmt));
+            var tip = await spin.AdjustTipAsync(new Prinozo.Integration.SPin.Models.TipAdjust.request("key", "1", sale.TransNum, sale.RefId, 25.50m, 4.50m, "1111"));
+            Assert.Equal(30.00m, tip.TotalAmt);
+            var report = await spin.BatchSummaryAsync(new Status.request("key", "1", "Report", "Summary"));
+            report.ParseTransReportData();
+            Assert.Equal(30.00m, report.SaleAmt);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public async Task L2_an_unreachable_spin_endpoint_throws_SpinApiException()
     {
         await Assert.ThrowsAsync<SpinApiException>(() =>
@@ -132,6 +155,24 @@ public class JobTests
         var settle = await valor.SettleBatchAsync(new SettlementRequest(), "127.0.0.1", terminal.Port);
         Assert.Equal((0, 1, -500), (settle.STATE, settle.TOTAL_TRAN_COUNT, settle.TOTAL_AMOUNT));
         Assert.Equal(1, (await valor.VoidTransactionAsync(new VoidRequest(sale.TRAN_NO), "127.0.0.1", terminal.Port)).STATE);
+    }
+
+    [Fact]
+    public async Task L3_a_valor_reply_that_arrives_in_two_segments_is_read_whole()
+    {
+        var terminal = new TcpListener(IPAddress.Loopback, 0);
+        terminal.Start();
+        _ = Task.Run(async () =>
+        {
+            using var client = await terminal.AcceptTcpClientAsync();
+            var stream = client.GetStream();
+            await stream.ReadAsync(new byte[1024]);
+            await stream.WriteAsync("{\"STATE\":0,"u8.ToArray());
+            await Task.Delay(200);
+            await stream.WriteAsync("\"MSG\":\"BATCH SETTLED\",\"TOTAL_TRAN_COUNT\":0}"u8.ToArray());
+        });
+        var settle = await new ValorService().SettleBatchAsync(new SettlementRequest(), "127.0.0.1", ((IPEndPoint)terminal.LocalEndpoint).Port);
+        Assert.Equal((0, "BATCH SETTLED"), (settle.STATE, settle.MSG));
     }
 
     [Fact]
