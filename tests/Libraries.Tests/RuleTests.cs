@@ -1,5 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.IdentityModel.Tokens.Jwt;
+using System.Security.Claims;
 using Prinozo.DataModels.Dto;
 using Prinozo.Integration.SPin.Models;
 using Prinozo.Mobile.Shared;
@@ -44,5 +45,12 @@ public class RuleTests
         Assert.True(tokens.IsTokenValid(Jwt(DateTime.UtcNow.AddMinutes(5))));
         Assert.False(tokens.IsTokenValid(Jwt(DateTime.UtcNow.AddMinutes(-5))));
         Assert.False(tokens.IsTokenValid("not-a-token"));
+    }
+
+    [Fact]
+    public void AuthState_reads_the_claims_of_a_base64url_payload()
+    {
+        var jwt = new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(claims: [new Claim("name", "Zoë")]));
+        Assert.Equal("Zoë", PrinozoAuthStateProvider.ParseClaimsFromJwt(jwt).Single(c => c.Type == "name").Value);
     }
 }
