@@ -180,7 +180,7 @@ namespace Prinozo.POS.Salon.Services
                     return new MarketingApiResponse<bool> { Success = false, Message = $"HTTP {(int)response.StatusCode}: {content}", Data = false };
 
                 _cache.Remove($"{CachePrefix}Marketing_Campaigns");
-                var result = JsonSerializer.Deserialize<MarketingApiResponse<bool>>(content, _jsonOptions);
+                var result = string.IsNullOrWhiteSpace(content) ? null : JsonSerializer.Deserialize<MarketingApiResponse<bool>>(content, _jsonOptions);
                 return result ?? new MarketingApiResponse<bool> { Success = true, Message = "Launched", Data = true };
             }
             catch (Exception ex)
@@ -202,7 +202,7 @@ namespace Prinozo.POS.Salon.Services
                     return new MarketingApiResponse<bool> { Success = false, Message = $"HTTP {(int)response.StatusCode}: {content}", Data = false };
 
                 _cache.Remove($"{CachePrefix}Marketing_Campaigns");
-                var result = JsonSerializer.Deserialize<MarketingApiResponse<bool>>(content, _jsonOptions);
+                var result = string.IsNullOrWhiteSpace(content) ? null : JsonSerializer.Deserialize<MarketingApiResponse<bool>>(content, _jsonOptions);
                 return result ?? new MarketingApiResponse<bool> { Success = true, Message = "Cancelled", Data = true };
             }
             catch (Exception ex)
