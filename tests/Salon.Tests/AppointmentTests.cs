@@ -90,6 +90,27 @@ public sealed class AppointmentTests : IDisposable
         Assert.Equal(("Reminded", "Pending"), (Appointment(confirmed).Status, Appointment(pending).Status));
     }
 
+    /// <summary>Cancelled at another till after the reminder was scheduled: the reminder reads the status again and is not sent.</summary>
+    [Fact]
+    public void A_reminder_is_not_sent_for_an_appointment_cancelled_since()
+    {
+        var start = DateTime.UtcNow.AddDays(1).AddSeconds(6);
+        var id = Api(async c => (await (await c.PostAsJsonAsync("api/Appointment/Add", new
+            { customerName = "Joy Kent", customerPhone = "5557771234", status = "Confirmed", time = start, startTime = start, endTime = start.AddMinutes(30) })).Content
+            .ReadFromJsonAsync<JsonObject>())!["id"]!.GetValue<int>());
+        var login = Api(async c => await (await c.PostAsJsonAsync("api/authenticate/login", new { username = "admin", password = "admin123" })).Content.ReadFromJsonAsync<JsonObject>());
+        _salon.Screen.SecureStorage.SetAsync("access_token", (string)login!["token"]!);
+        _salon.Screen.Preferences.Set("tokenExpiry", DateTime.UtcNow.AddHours(1).ToString("O"));
+        _salon.Screen.Preferences.Set("SmsReminderMinBuffer", 0);
+        _salon.Start().Do("wait 1");
+
+        Api(c => c.PutAsync($"api/Appointment/UpdateStatus?id={id}&status=Cancelled", null)).EnsureSuccessStatusCode();
+        Api(async _ => { await _salon.Service<IAppointmentService>().InvalidateAppointmentCacheAsync(Tomorrow); return 0; }); // as the calendar's refresh does
+        Do("wait 7");
+
+        Assert.DoesNotContain(SmsService.Sent, m => m.Phone == "+15557771234");
+    }
+
     [Fact]
     public void S5_OptimisationSuggestsForTheRequestAndCopiesIt()
     {
