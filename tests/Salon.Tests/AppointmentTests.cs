@@ -124,6 +124,17 @@ public sealed class AppointmentTests : IDisposable
     }
 
     [Fact]
+    public void A_time_range_with_am_or_pm_on_both_ends_puts_its_slots_first()
+    {
+        _salon.Start();
+        Do("go //AIAppointmentOptimizationPage", "type please enter customer request here = Haircut 4pm-6pm",
+            "tap 🔍 Get AI Optimization Suggestions");
+
+        Assert.Equal(new[] { 16, 16.5, 17 }.Select(h => DateTime.Today.AddHours(h).ToString("h:mm tt")),
+            _salon.Model<AIAppointmentOptimizationViewModel>().RecommendedTimeSlots.Take(3));
+    }
+
+    [Fact]
     public void TimesConvertBetweenUtcAndTheClientsZone()
     {
         _salon.Screen.Preferences.Set("ClientTimeZoneId", "America/New_York");
