@@ -1008,10 +1008,10 @@ namespace Prinozo.POS.Salon.Services
             data.lines.Add(new PrintLine { text = batchReport });
             try
             {
-                // The task is returned without being awaited, so these catch blocks only see
-                // exceptions thrown before PrintAsync returns its task. A later timeout or failure
-                // is logged in the continuation and becomes false.
-                return _printService.PrintAsync(data, printerIp, port, timeoutMs)
+                // The print starts once the settings load has finished (the printer type and
+                // language come from it). The task is returned without being awaited, so a
+                // timeout or failure is logged in the continuation and becomes false.
+                return _settingTask.ContinueWith(_ => _printService.PrintAsync(data, printerIp, port, timeoutMs)).Unwrap()
                     .ContinueWith(t =>
                     {
                         if (t.Status == TaskStatus.RanToCompletion)
