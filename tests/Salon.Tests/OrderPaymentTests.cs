@@ -269,6 +269,21 @@ public sealed class OrderPaymentTests : IDisposable
     }
 
     [Fact]
+    public void Gift_card_pays_the_balance_left_after_the_promo_discount()
+    {
+        _shop.Start();
+        var order = NewOrder();
+
+        _shop.Do("type Amount = 6200", "tap Cash", "tap OK", "tap Promo code", "type Enter promo code = FIVEOFF", "tap Apply");
+        Assert.Contains("Balance due: $48.00", _shop.Shown);
+        _shop.Do("tap Gift card", "type GC1001", "tap OK", "tap Cancel");   // card GC1001 holds 50.00; the amount offered is taken
+
+        order = Order(order.Id);
+        Assert.Equal(new[] { "Cash 62.00", "GiftCard 48.00", "PromoCode 5.00" }, order.Payments.Select(p => $"{p.PaymentMethod} {p.BaseAmount:0.00}"));
+        Assert.Equal(0m, order.BalanceDue);
+    }
+
+    [Fact]
     public void Terminal_declines_leave_the_order_unpaid()
     {
         _shop.Start();
