@@ -458,8 +458,8 @@ public partial class PaymentViewModel : ObservableObject
                 // Print receipt using SalonPrintService
                 try
                 {
-                    // Only a timeout is absorbed here. Any other print failure falls to the outer
-                    // catch, which skips the order refresh and the completion step below.
+                    // A print failure of any kind is reported here, so the order refresh and the
+                    // completion step below still run.
                     var printSuccess = await _printService.PrintNonCreditCardPaymentAsync(
                         Order, payment,
                         printerSetting.IpAddress, printerSetting.Port, 5000);
@@ -476,6 +476,10 @@ public partial class PaymentViewModel : ObservableObject
                 catch (TimeoutException)
                 {
                     await _dialogService.ShowAlertAsync("Payment success! Printer connection timeout. Unable to print receipt.", "Printer Timeout");
+                }
+                catch (Exception printEx)
+                {
+                    await _dialogService.ShowAlertAsync($"Payment success! Error printing receipt: {printEx.Message}", "Printing Error");
                 }
 
                 // Update reward points in UI
@@ -1001,6 +1005,10 @@ public partial class PaymentViewModel : ObservableObject
                         {
                             await _dialogService.ShowAlertAsync("Payment success! Printer connection timeout. Unable to print receipt.", "Printer Timeout");
                         }
+                        catch (Exception printEx)
+                        {
+                            await _dialogService.ShowAlertAsync($"Payment success! Error printing receipt: {printEx.Message}", "Printing Error");
+                        }
                         
                         // Refresh order
                         var updatedOrder = await _orderService.GetOrderByIdAsync(Order.Id);
@@ -1210,6 +1218,10 @@ public partial class PaymentViewModel : ObservableObject
                 catch (TimeoutException)
                 {
                     await _dialogService.ShowAlertAsync("Payment success! Printer connection timeout. Unable to print receipt.", "Printer Timeout");
+                }
+                catch (Exception printEx)
+                {
+                    await _dialogService.ShowAlertAsync($"Payment success! Error printing receipt: {printEx.Message}", "Printing Error");
                 }
                 
                 // Refresh order
