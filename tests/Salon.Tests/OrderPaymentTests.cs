@@ -240,6 +240,21 @@ public sealed class OrderPaymentTests : IDisposable
     }
 
     [Fact]
+    public void Points_above_the_balance_pay_only_the_value_of_the_points_taken()
+    {
+        _shop.Start();
+        var order = NewOrder();
+        for (var i = 0; i < 50 && !_shop.Model<PaymentViewModel>().IsRewardPointsAvailable; i++) _shop.Do("wait 0.1");
+
+        _shop.Do("type Amount = 10766", "tap Cash", "tap OK", "tap Reward points", "type 1000");   // 7.34 left; 1,000 points are worth 10.00
+        Assert.Contains("Only $5.00 worth of points will be used.", _shop.Shown);
+        _shop.Do("tap OK", "tap OK");
+
+        Assert.Equal(2.34m, Order(order.Id).BalanceDue);   // 500 points taken, worth 5.00
+        Assert.Equal(750m, Salon.Off(() => _shop.Service<ICustomerService>().GetCustomerByIdAsync(3))!.CurrentRewardPoints);
+    }
+
+    [Fact]
     public void Discount_needs_the_manager_passcode_when_one_is_set()
     {
         _shop.Start();
