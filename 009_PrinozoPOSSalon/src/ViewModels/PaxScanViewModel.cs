@@ -72,7 +72,7 @@ public partial class PaxScanViewModel : BaseDisposableViewModel
         _paxDiscoveryService.SubnetScanRequest += OnSubnetScanRequest;
     }
 
-    [RelayCommand]
+    [RelayCommand(AllowConcurrentExecutions = true)]
     private async Task ScanAsync()
     {
         // The same command serves as Start and Cancel, depending on the scan state.
