@@ -5,8 +5,8 @@ using Prinozo.POS.Salon.ViewModels;
 namespace Prinozo.POS.Salon.Pages;
 
 /// <summary>
-/// The item templates the code-built layout (.2) names: the user's and the escalation bubbles, common
-/// questions and suggested actions; the assistant bubble (.cs) and quick replies (.5) come from their pieces.
+/// The item templates the code-built layout (.Layout) names: the user's and the escalation bubbles, common
+/// questions and suggested actions; the assistant bubble (.AssistantMessageTemplate) and quick replies (.QuickReplyTemplate) come from their pieces.
 /// </summary>
 public partial class SupportChatPage
 {
