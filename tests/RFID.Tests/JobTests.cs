@@ -8,7 +8,7 @@ using static RFID.Tests.Scan;
 
 namespace RFID.Tests
 {
-    /// <summary>One test per job R1-R6 of shared/JOBS.md, through Main or the COM class's Read_* methods.</summary>
+    /// <summary>One test per job R1-R6, through Main or the COM class's Read_* methods.</summary>
     public class JobTests
     {
         [Fact]
