@@ -37,7 +37,7 @@ public static class MauiProgram
         builder.Services.AddSingleton<AppShell>();
         builder.Services.AddSingleton<ShellViewModel>();
 
-        // Shared sign-in (007) and printing (004)
+        // Shared sign-in (Prinozo.Mobile.Shared) and printing (Prinozo.Integration.Printer)
         builder.Services.AddSingleton<IAuthService, AuthService>();
         builder.Services.AddSingleton<ITokenService, TokenService>();
         builder.Services.AddSingleton<IPrintService, PrintService>();
