@@ -26,8 +26,7 @@ screen.Start(createApp);
 var lines = new System.Collections.Concurrent.BlockingCollection<string>();
 new Thread(() => { while (Console.ReadLine() is { } line) lines.Add(line); lines.CompleteAdding(); }) { IsBackground = true }.Start();
 
-var shown = screen.Render();
-Console.Write(shown);
+Console.Write(screen.Render());
 while (true)
 {
     string? line = null;
@@ -45,6 +44,6 @@ while (true)
         foreach (var report in screen.Reports) Console.WriteLine($"# {report}");
         screen.Reports.Clear();
     }
-    Console.Write(shown = screen.Render());
+    Console.Write(screen.Render());
 }
 return 0;
