@@ -6,7 +6,7 @@ namespace Prinozo.POS.Salon.Services;
 
 /// <summary>
 /// Card payments on a Valor terminal (terminal type "ValorPay") at the PaymentSetting's IpAddress and Port, through
-/// 006's IValorService; the terminal's answer is given back in the shape the app reads (SPin's response).
+/// Prinozo.Integration.Valor's IValorService; the terminal's answer is given back in the shape the app reads (SPin's response).
 /// </summary>
 public class ValorPaymentService : PaymentService
 {
