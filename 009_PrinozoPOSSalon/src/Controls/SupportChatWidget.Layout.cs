@@ -340,7 +340,7 @@ public partial class SupportChatWidget : ContentView
         return button;
     }
 
-    private static object CreateUserMessageView() => new _BindingInfo().LoadDataTemplate();
+    private static object CreateUserMessageView() => new UserMessageTemplate().LoadDataTemplate();
 
     private static object CreateAIMessageView() => new IncomingMessageTemplate().LoadDataTemplate();
 

@@ -8,7 +8,7 @@ namespace Prinozo.POS.Salon.Controls
 {
     public partial class SupportChatWidget : ContentView
     {
-        private sealed partial class _BindingInfo
+        private sealed partial class UserMessageTemplate
         {
             internal object LoadDataTemplate()
             {
