@@ -299,6 +299,18 @@ public sealed class OrderPaymentTests : IDisposable
     }
 
     [Fact]
+    public void A_gift_card_debit_goes_back_on_the_card_when_the_order_takes_no_payment()
+    {
+        _shop.Start();
+        NewOrder();
+        lock (_shop.Store) _shop.Store["orders"].Clear();   // closed at another till meanwhile: Payment/Add answers 404
+
+        _shop.Do("tap Gift card", "type GC1001", "tap OK", "tap OK");   // card GC1001 holds 50.00 of the 115.00 due
+
+        lock (_shop.Store) Assert.Equal(50m, (decimal)_shop.Store["orderGiftCards"].OfType<System.Text.Json.Nodes.JsonObject>().Single(g => (string?)g["cardNumber"] == "GC1001")["currentBalance"]!);
+    }
+
+    [Fact]
     public void Terminal_declines_leave_the_order_unpaid()
     {
         _shop.Start();

@@ -1195,7 +1195,20 @@ public partial class PaymentViewModel : ObservableObject
                 GiftCardAccount = giftCard.CardNumber
             };
 
-            int result = await _paymentService.AddPaymentToOrderAsync(Order.Id, payment);
+            int result = 0;
+            try
+            {
+                result = await _paymentService.AddPaymentToOrderAsync(Order.Id, payment);
+            }
+            finally
+            {
+                // The amount taken off the card above is put back when no payment was recorded for it.
+                if (result <= 0)
+                {
+                    giftCardTransaction.Amount = baseAmount + tipAmount;
+                    await _giftCardService.AddTransactionAsync(giftCard.Id, giftCardTransaction);
+                }
+            }
 
             if (result > 0)
             {
