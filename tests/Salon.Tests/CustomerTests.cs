@@ -25,8 +25,10 @@ public sealed class CustomerTests : IDisposable
         Do("type Search by name or phone = evans");
         Assert.Equal(new[] { "Cora Evans" }, _salon.Model<CrmCustomersViewModel>().Customers.Select(c => c.FullName));
 
+        Salon.Off(() => _salon.Backend.PutAsJsonAsync("api/customer/update?id=3", new { preferences = new[] { new CustomerPreferencesDto { PreferenceValue = "Latex" } } }));
         Do("pick 2 1", "tap OK", "tap Edit Customer", "type Last Name = Evans-Hall", "tap Save Customer", "tap OK");
         Assert.Equal("Evans-Hall", Backend<List<CustomerDto>>("api/Customer/GetAll").Single(c => c.Id == 3).LastName);
+        Assert.Equal("Latex", Backend<List<CustomerDto>>("api/Customer/GetAll").Single(c => c.Id == 3).Preferences!.Single().PreferenceValue);
         Assert.Equal(1250, Backend<List<CustomerDto>>("api/Customer/GetAll").Single(c => c.Id == 3).CurrentRewardPoints);
 
         Do("tap New Customer", "type First Name = Eve", "type Last Name = Grant", "type Phone Number = 5556667777", "tap Save Customer", "tap OK");

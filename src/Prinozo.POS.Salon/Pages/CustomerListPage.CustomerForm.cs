@@ -145,10 +145,11 @@ public partial class CustomerListPage : ContentPage
 
         RemarkEditor.Text = customer.Remark;
 
-        // Set preferences
+        // Set preferences: those saved with the customer are chosen
+        var saved = (await _viewModel.CustomerService.GetCustomerByIdAsync(customer.CustomerId))?.Preferences;
         foreach (var pref in _viewModel.Preferences)
         {
-            pref.Chosen = false;
+            pref.Chosen = saved?.Any(p => p.PreferenceValue == pref.DisplayMember) == true;
         }
 
         // Show details view
