@@ -156,9 +156,11 @@ namespace Prinozo.POS.Salon.Services
                 // Clear any past reminders
                 ClearExpiredReminders();
 
-                var tomorrow = DateTime.Today.AddDays(1);
+                // The day whose reminders fall due from now: tomorrow, or further ahead when the
+                // reminder goes out more than a day before (48 hours: the day after tomorrow).
+                var tomorrow = DateTime.Today.AddDays(Math.Max(1, Math.Ceiling(_settings.HoursBeforeAppointment / 24.0)));
 
-                // Fetch appointments for tomorrow
+                // Fetch that day's appointments
                 var appointments = await _appointmentService.GetAppointmentsByDateAsync(tomorrow);
 
                 var appointmentsNeedingReminders = appointments
