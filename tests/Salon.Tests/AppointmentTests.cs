@@ -68,25 +68,28 @@ public sealed class AppointmentTests : IDisposable
         Assert.Contains(SmsService.Sent, m => m.Phone == "+15556667777" && m.Text.Contains("Haircut with Ben Carter"));
     }
 
-    /// <summary>Only confirmed appointments of tomorrow with a phone number are reminded, and then marked "Reminded".</summary>
-    [Fact]
-    public void S4_TomorrowsConfirmedAppointmentsAreRemindedAndMarked()
+    /// <summary>Only confirmed appointments with a phone number, the set hours ahead (tomorrow's by default), are reminded, and then marked "Reminded".</summary>
+    [Theory]
+    [InlineData(24)]
+    [InlineData(48)]
+    public void S4_ConfirmedAppointmentsAreRemindedTheSetHoursAheadAndMarked(int hours)
     {
-        var start = DateTime.UtcNow.AddDays(1).AddSeconds(4);
+        var start = DateTime.UtcNow.AddHours(hours).AddSeconds(4);
         int Add(string phone, string status) => Api(async c => (await (await c.PostAsJsonAsync("api/Appointment/Add", new
             { customerName = "Ivy Jones", customerPhone = phone, status, time = start, startTime = start, endTime = start.AddMinutes(30) })).Content
             .ReadFromJsonAsync<JsonObject>())!["id"]!.GetValue<int>());
-        var confirmed = Add("5558889999", "Confirmed");
-        var pending = Add("5558880000", "Pending");
+        var confirmed = Add($"555{hours}89999", "Confirmed");
+        var pending = Add($"555{hours}80000", "Pending");
         Add("", "Confirmed");
         var login = Api(async c => await (await c.PostAsJsonAsync("api/authenticate/login", new { username = "admin", password = "admin123" })).Content.ReadFromJsonAsync<JsonObject>());
 
         _salon.Screen.SecureStorage.SetAsync("access_token", (string)login!["token"]!);
         _salon.Screen.Preferences.Set("tokenExpiry", DateTime.UtcNow.AddHours(1).ToString("O"));
         _salon.Screen.Preferences.Set("SmsReminderMinBuffer", 0);
+        _salon.Screen.Preferences.Set("SmsReminderHours", hours);
         _salon.Start().Do("wait 7");
 
-        Assert.Single(SmsService.Sent, m => m.Phone.StartsWith("+1555888") && m.Text.Contains("reminder"));
+        Assert.Single(SmsService.Sent, m => m.Phone.StartsWith($"+1555{hours}8") && m.Text.Contains("reminder"));
         Assert.Equal(("Reminded", "Pending"), (Appointment(confirmed).Status, Appointment(pending).Status));
     }
 
@@ -123,14 +126,16 @@ public sealed class AppointmentTests : IDisposable
         Assert.Contains("Request: Haircut in the morning", _salon.Screen.Clipboard.Text);
     }
 
-    [Fact]
-    public void A_time_range_with_am_or_pm_on_both_ends_puts_its_slots_first()
+    [Theory]
+    [InlineData("Haircut 4pm-6pm", 16)]
+    [InlineData("Haircut from 4 to 6", 16)] // no am or pm: the afternoon, when the salon is open
+    public void A_time_range_puts_its_slots_first(string request, double from)
     {
         _salon.Start();
-        Do("go //AIAppointmentOptimizationPage", "type please enter customer request here = Haircut 4pm-6pm",
+        Do("go //AIAppointmentOptimizationPage", $"type please enter customer request here = {request}",
             "tap 🔍 Get AI Optimization Suggestions");
 
-        Assert.Equal(new[] { 16, 16.5, 17 }.Select(h => DateTime.Today.AddHours(h).ToString("h:mm tt")),
+        Assert.Equal(new[] { from, from + 0.5, from + 1 }.Select(h => DateTime.Today.AddHours(h).ToString("h:mm tt")),
             _salon.Model<AIAppointmentOptimizationViewModel>().RecommendedTimeSlots.Take(3));
     }
 

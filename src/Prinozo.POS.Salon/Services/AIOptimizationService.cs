@@ -564,10 +564,12 @@ public class AIOptimizationService
                     // Time range like "10am-12pm"
                     var startHour = int.Parse(match.Groups[1].Value);
                     var endHour = int.Parse(match.Groups[2].Value);
-                    // The "between" and "from ... to" patterns have no meridiem group, so their
-                    // hours stay as written: "from 2 to 4" means 02:00 to 04:00.
+                    // The "between" and "from ... to" patterns have no meridiem group; their hours
+                    // before the 8 AM opening are afternoon hours: "from 2 to 4" means 14:00 to 16:00.
                     var meridiem = match.Groups.Count > 3 ? match.Groups[3].Value : "";
                     var startMeridiem = match.Groups["sm"].Success ? match.Groups["sm"].Value : meridiem;
+                    if (meridiem == "" && startHour < 8) startHour += 12;
+                    if (meridiem == "" && endHour < 8) endHour += 12;
 
                     // Apply meridiem to range
                     if (meridiem == "pm" && endHour != 12) endHour += 12;
