@@ -102,10 +102,10 @@ public class JobTests
     {
         using var kiosk = new Kiosk();
         var api = kiosk.Api.CreateClient();
-        foreach (var (name, minutesAgo, status) in new[] { ("Late", 5, "Pending"), ("Served", 50, "Done"), ("Early", 30, "Pending") })
+        foreach (var (name, secondsAgo, status) in new[] { ("Late", 5, "Pending"), ("Served", 50, "Done"), ("Early", 30, "Pending") })
             Kiosk.Off(() => api.PostAsJsonAsync("api/CustomerSignIn/SignIn", new CustomerSignInDto
             {
-                Phone = "5550000000", FirstName = name, Status = status, Time = DateTime.UtcNow.AddMinutes(-minutesAgo)
+                Phone = "5550000000", FirstName = name, Status = status, Time = DateTime.UtcNow.AddSeconds(-secondsAgo)
             })).EnsureSuccessStatusCode();
 
         kiosk.Do("go CustomerSignInListPage");
