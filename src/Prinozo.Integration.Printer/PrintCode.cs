@@ -57,14 +57,14 @@ namespace Prinozo.Integration.Printer
         {
             // The height is cast straight to one char, so only values 0–255 fit in the single
             // parameter byte.
-            return Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(new char[] { (char)27, (char)51, (char)height }), 0, 3);
+            return Encoding.Latin1.GetString(Encoding.Latin1.GetBytes(new char[] { (char)27, (char)51, (char)height }), 0, 3);
         }
 
         public static String setBarCodeHeight(int height)
         {
             // The barcode height takes one parameter byte and applies to barcodes sent after it,
             // so send it before the barcode command.
-            return Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(new char[] { (char)29, (char)104, (char)height }), 0, 3);
+            return Encoding.Latin1.GetString(Encoding.Latin1.GetBytes(new char[] { (char)29, (char)104, (char)height }), 0, 3);
         }
 
         public static readonly String leftAlign = new string(new char[] { (char)27, (char)97, (char)0 });
@@ -136,7 +136,7 @@ namespace Prinozo.Integration.Printer
             startOfBarCode.CopyTo(newbyte, 0);
             widthbyte.CopyTo(newbyte, 3);
             databytes.CopyTo(newbyte, 4);
-            return Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(newbyte), 0, newbyte.Length);
+            return Encoding.Latin1.GetString(Encoding.Latin1.GetBytes(newbyte), 0, newbyte.Length);
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace Prinozo.Integration.Printer
             startOfBarCode.CopyTo(newbyte, 0);
             widthbyte.CopyTo(newbyte, 3);
             databytes.CopyTo(newbyte, 4);
-            return Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(newbyte), 0, newbyte.Length);
+            return Encoding.Latin1.GetString(Encoding.Latin1.GetBytes(newbyte), 0, newbyte.Length);
         }
 
         /// <summary>
