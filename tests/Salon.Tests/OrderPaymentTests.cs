@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text;
+using System.Text.Json.Nodes;
 using BackendApi;
 using Devices;
 using MauiHost;
@@ -307,7 +308,7 @@ public sealed class OrderPaymentTests : IDisposable
 
         _shop.Do("tap Gift card", "type GC1001", "tap OK", "tap OK");   // card GC1001 holds 50.00 of the 115.00 due
 
-        lock (_shop.Store) Assert.Equal(50m, (decimal)_shop.Store["orderGiftCards"].OfType<System.Text.Json.Nodes.JsonObject>().Single(g => (string?)g["cardNumber"] == "GC1001")["currentBalance"]!);
+        lock (_shop.Store) Assert.Equal(50m, (decimal)_shop.Store["orderGiftCards"].OfType<JsonObject>().Single(g => (string?)g["cardNumber"] == "GC1001")["currentBalance"]!);
     }
 
     [Fact]

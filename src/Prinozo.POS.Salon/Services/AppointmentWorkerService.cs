@@ -158,10 +158,10 @@ namespace Prinozo.POS.Salon.Services
 
                 // The day whose reminders fall due from now: tomorrow, or further ahead when the
                 // reminder goes out more than a day before (48 hours: the day after tomorrow).
-                var tomorrow = DateTime.Today.AddDays(Math.Max(1, Math.Ceiling(_settings.HoursBeforeAppointment / 24.0)));
+                var reminderDay = DateTime.Today.AddDays(Math.Max(1, Math.Ceiling(_settings.HoursBeforeAppointment / 24.0)));
 
                 // Fetch that day's appointments
-                var appointments = await _appointmentService.GetAppointmentsByDateAsync(tomorrow);
+                var appointments = await _appointmentService.GetAppointmentsByDateAsync(reminderDay);
 
                 var appointmentsNeedingReminders = appointments
                     .Where(a => !string.IsNullOrWhiteSpace(a.CustomerPhone) &&
@@ -170,7 +170,7 @@ namespace Prinozo.POS.Salon.Services
                     .ToList();
 
                 _logger.LogInformation("Found {Count} confirmed appointments needing reminders for {Date}",
-                    appointmentsNeedingReminders.Count, tomorrow.ToString("yyyy-MM-dd"));
+                    appointmentsNeedingReminders.Count, reminderDay.ToString("yyyy-MM-dd"));
 
                 // Log all appointments for debugging
                 foreach (var appt in appointments)
